@@ -1,0 +1,21 @@
+/*
+ * Touch contract: a begin call, repeated fixed-step calls while held, an end call, and a settable
+ * interactable flag.
+ */
+using UnityEngine;
+
+namespace CR.Interfaces
+{
+    public interface IInteractable
+    {
+        void OnTouchBegan();
+        void OnTouchFixedUpdate();
+        void OnTouchEnded();
+
+        bool IsInteractable
+        {
+            get;
+            set;
+        }
+    }
+}

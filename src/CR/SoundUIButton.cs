@@ -1,0 +1,60 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ELLEDEX;
+
+namespace CR
+{
+    /// <summary>
+    /// Mute toggle for music or sound effects. State is read once in Start, then flipped locally on
+    /// each click.
+    /// </summary>
+    [RequireComponent(typeof(Button))]
+    public class SoundUIButton : MonoBehaviour
+    {
+        public enum SoundButtonType
+        {
+            music,
+            sound
+        };
+
+        public SoundButtonType soundType;
+        public Image desactivatedImage;
+
+        private bool isMuted;
+
+        // Use this for initialization
+        void Start()
+        {
+            isMuted = soundType.Equals(SoundButtonType.music) ? SoundManager.GetMusicMuted() : SoundManager.GetSoundMuted();
+
+            Button button = GetComponent<Button>();
+
+            if (desactivatedImage == null)
+            {
+                // Without an assigned image the first child Image is used, which may be the
+                // button's own Image, and hiding it hides the button.
+                desactivatedImage = GetComponentInChildren<Image>();
+            }
+
+            desactivatedImage.gameObject.SetActive(isMuted);
+            button.onClick.AddListener(OnSoundButtonClicked);
+        }
+
+        private void OnSoundButtonClicked()
+        {
+            isMuted = !isMuted;
+            desactivatedImage.gameObject.SetActive(isMuted);
+
+            if (soundType.Equals(SoundButtonType.music))
+            {
+                SoundManager.SetMusicMuted(isMuted);
+                // The music toggle also mutes ambiance, so the two stay in step.
+                SoundManager.SetAmbianceMuted(isMuted);
+            }
+            else
+            {
+                SoundManager.SetSoundMuted(isMuted);
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class RandomEventAtStart : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

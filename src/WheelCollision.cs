@@ -1,0 +1,54 @@
+/*
+ * Sets touchingRamp while this wheel's trigger or solid collider touches an object on the Ramp
+ * layer.
+ */
+using UnityEngine;
+
+public class WheelCollision : MonoBehaviour
+{
+    public bool touchingRamp;
+
+    private void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (collision.gameObject.layer == LayerMask.NameToLayer("Ramp"))
+        {
+            touchingRamp = true;
+        }
+    }
+
+    /// <summary>
+    /// Any single exit clears the flag, even if another ramp collider is still touching.
+    /// </summary>
+    private void OnTriggerExit2D(Collider2D collision)
+    {
+        if (collision.gameObject.layer == LayerMask.NameToLayer("Ramp"))
+        {
+            touchingRamp = false;
+        }
+    }
+
+
+    /// <summary>
+    /// Solid contacts are handled the same way as triggers, so both kinds of collider are covered.
+    /// </summary>
+    private void OnCollisionEnter2D(Collision2D collision)
+    {
+
+        if (collision.gameObject.layer == LayerMask.NameToLayer("Ramp"))
+        {
+            touchingRamp = true;
+        }
+
+    }
+
+
+    private void OnCollisionExit2D(Collision2D collision)
+    {
+
+        if (collision.gameObject.layer == LayerMask.NameToLayer("Ramp"))
+        {
+            touchingRamp = false;
+        }
+
+    }
+}
