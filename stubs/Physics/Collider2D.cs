@@ -1,0 +1,112 @@
+// Stand-in for the Unity engine's 2D colliders (Collider2D, Box, Circle, Polygon, Edge): shapes in world space
+// through the transform; written from what this game's scripts call, not the engine's source.
+using System;
+
+namespace UnityEngine {
+    public abstract class Collider2D : Behaviour {
+        public bool isTrigger;
+        public Vector2 offset;
+        public PhysicsMaterial2D sharedMaterial;
+        [NonSerialized] internal readonly int id;
+
+        protected Collider2D() {
+            id = Physics2D.Register(this);
+        }
+
+        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+
+        public Bounds bounds {
+            get {
+                Shape2D s = WorldShape();
+                Vector3 p = transform.position;
+                if (s.Empty) return new Bounds(p, Vector3.zero);
+                Vector2 c = (s.lo + s.hi) * 0.5f;
+                return new Bounds(new Vector3(c.x, c.y, p.z), s.hi - s.lo);
+            }
+        }
+
+        public bool OverlapPoint(Vector2 point) => WorldShape().Contains(point);
+        public bool IsTouching(Collider2D collider) => Physics2D.Touching(this, collider, -1);
+        public bool IsTouchingLayers(int layerMask = -1) => Physics2D.Touching(this, null, layerMask);
+
+        internal abstract Shape2D WorldShape();
+
+        internal Vector2 World(Vector2 local) => transform.TransformPoint(local + offset);
+
+        internal float Scale {
+            get {
+                Vector3 s = transform.lossyScale;
+                return Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y));
+            }
+        }
+    }
+
+    public class BoxCollider2D : Collider2D {
+        public Vector2 size = Vector2.one;
+        public float edgeRadius;
+
+        internal override Shape2D WorldShape() {
+            Vector2 h = size * 0.5f;
+            return new Shape2D(edgeRadius * Scale, true, new[] {
+                World(new Vector2(-h.x, -h.y)), World(new Vector2(h.x, -h.y)), World(new Vector2(h.x, h.y)), World(new Vector2(-h.x, h.y))
+            });
+        }
+    }
+
+    public class CircleCollider2D : Collider2D {
+        public float radius = 0.5f;
+
+        internal override Shape2D WorldShape() => new Shape2D(radius * Scale, false, new[] { World(Vector2.zero) });
+    }
+
+    public class PolygonCollider2D : Collider2D {
+        Vector2[][] shapePaths = { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
+
+        public int pathCount {
+            get => shapePaths.Length;
+            set => Array.Resize(ref shapePaths, Math.Max(0, value));
+        }
+
+        public Vector2[] points {
+            get => GetPath(0);
+            set => SetPath(0, value);
+        }
+
+        public Vector2[] GetPath(int index) => (Vector2[])(shapePaths[index] ?? new Vector2[0]).Clone();
+
+        public void SetPath(int index, Vector2[] points) {
+            var copy = (Vector2[][])shapePaths.Clone();
+            if (index >= copy.Length) Array.Resize(ref copy, index + 1);
+            copy[index] = (Vector2[])points.Clone();
+            shapePaths = copy;
+        }
+
+        internal override Shape2D WorldShape() {
+            var w = new Vector2[shapePaths.Length][];
+            for (int i = 0; i < w.Length; i++) {
+                Vector2[] p = shapePaths[i] ?? new Vector2[0];
+                w[i] = new Vector2[p.Length];
+                for (int j = 0; j < p.Length; j++) w[i][j] = World(p[j]);
+            }
+            return new Shape2D(0f, true, w);
+        }
+    }
+
+    public class EdgeCollider2D : Collider2D {
+        Vector2[] edgePoints = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
+        public float edgeRadius;
+
+        public Vector2[] points {
+            get => (Vector2[])edgePoints.Clone();
+            set => edgePoints = (Vector2[])value.Clone();
+        }
+
+        public int pointCount => edgePoints.Length;
+
+        internal override Shape2D WorldShape() {
+            var w = new Vector2[edgePoints.Length];
+            for (int i = 0; i < w.Length; i++) w[i] = World(edgePoints[i]);
+            return new Shape2D(edgeRadius * Scale, false, w);
+        }
+    }
+}

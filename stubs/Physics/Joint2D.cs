@@ -1,0 +1,51 @@
+// Stand-in for the Unity engine's 2D joints: they keep the values they are given (no joint simulation);
+// connected bodies don't collide unless enableCollision. Written from the game's calls, not the engine's source.
+using System;
+
+namespace UnityEngine {
+    public struct JointMotor2D {
+        public float motorSpeed, maxMotorTorque;
+    }
+
+    public struct JointSuspension2D {
+        public float dampingRatio, frequency, angle;
+    }
+
+    public abstract class Joint2D : Behaviour {
+        public Rigidbody2D connectedBody;
+        public bool enableCollision;
+
+        protected Joint2D() {
+            Physics2D.Register(this);
+        }
+
+        public Rigidbody2D attachedRigidbody => GetComponent<Rigidbody2D>();
+    }
+
+    public abstract class AnchoredJoint2D : Joint2D {
+        public Vector2 anchor, connectedAnchor;
+        public bool autoConfigureConnectedAnchor = true;
+    }
+
+    public class HingeJoint2D : AnchoredJoint2D {
+        public bool useMotor;
+        public JointMotor2D motor;
+    }
+
+    public class WheelJoint2D : AnchoredJoint2D {
+        public bool useMotor;
+        public JointMotor2D motor = new JointMotor2D { maxMotorTorque = 10000f };
+        public JointSuspension2D suspension = new JointSuspension2D { dampingRatio = 0.7f, frequency = 2f, angle = 90f };
+    }
+
+    public class DistanceJoint2D : AnchoredJoint2D {
+        public float distance = 1f;
+        public bool autoConfigureDistance = true, maxDistanceOnly;
+    }
+
+    public class TargetJoint2D : Joint2D {
+        public Vector2 anchor, target;
+        public bool autoConfigureTarget = true;
+        public float maxForce = 1000f, dampingRatio = 1f, frequency = 5f;
+    }
+}

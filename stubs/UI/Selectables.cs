@@ -1,0 +1,67 @@
+// Stand-in for Unity's UI controls (Selectable, Button, ScrollRect): Button.onClick really invokes
+// its listeners when clicked; the rest are state holders.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI {
+    public class Selectable : UIBehaviour {
+        [SerializeField] bool m_Interactable = true;
+        [SerializeField] Graphic m_TargetGraphic;
+
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+
+        public Graphic targetGraphic {
+            get {
+                if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>();
+                return m_TargetGraphic;
+            }
+            set => m_TargetGraphic = value;
+        }
+
+        public Image image { get => targetGraphic as Image; set => m_TargetGraphic = value; }
+
+        public virtual bool IsInteractable() {
+            if (!m_Interactable) return false;
+            for (var t = transform; t != null; t = t.parent) {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group != null && group.enabled) {
+                    if (!group.interactable) return false;
+                    if (group.ignoreParentGroups) break;
+                }
+            }
+            return true;
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler {
+        [System.Serializable]
+        public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+
+        public virtual void OnPointerClick(PointerEventData eventData) {
+            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
+            if (IsActive() && IsInteractable()) m_OnClick.Invoke();
+        }
+    }
+
+    public class ScrollRect : UIBehaviour {
+        [SerializeField] RectTransform m_Content;
+        [SerializeField] bool m_Horizontal = true;
+        [SerializeField] bool m_Vertical = true;
+        Vector2 m_Normalized;
+
+        public RectTransform content { get => m_Content; set => m_Content = value; }
+        public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
+        public bool vertical { get => m_Vertical; set => m_Vertical = value; }
+        public Vector2 velocity { get; set; }
+
+        public Vector2 normalizedPosition {
+            get => m_Normalized;
+            set => m_Normalized = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y));
+        }
+        public float horizontalNormalizedPosition { get => m_Normalized.x; set => m_Normalized.x = Mathf.Clamp01(value); }
+        public float verticalNormalizedPosition { get => m_Normalized.y; set => m_Normalized.y = Mathf.Clamp01(value); }
+    }
+}
