@@ -37,7 +37,7 @@ public class BalloonsTrigger : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (CCFunctions.GetComponentInAll<WheelJointCarMovement>(other.gameObject))
+        if (ELLEDEX.Functions.ComponentUtility.GetComponentInAll<WheelJointCarMovement>(other.gameObject))
         {
             triggerEntered = true;            
         }

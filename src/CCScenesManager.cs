@@ -31,6 +31,8 @@ public class CCScenesManager : Singleton<CCScenesManager> {
 
     public bool isFading;
 
+    public static bool LoadedFromManagerScene;
+
     public const string SceneName_ScenesManager = "ScenesManager";
     public const string SceneName_TitleScreen = "MainMenu";
     public const string SceneName_Garage = "SecondMenu";

@@ -185,7 +185,7 @@ public class CarBodyCollision : MonoBehaviour
 		}
 		if (IsOutsideAngle())
 		{
-			zAngle = CCFunctions.ClampAngle(car.transform.localEulerAngles.z, angMin, angMax);
+			zAngle = ELLEDEX.Functions.Math.ClampAngle(car.transform.localEulerAngles.z, angMin, angMax);
 			targetVector = new Vector3(car.transform.localEulerAngles.x, car.transform.localEulerAngles.y, zAngle);
 		}
 		if (touchingRampWithWheels && !impulsionDone && !car.isLifted && Singleton<TouchManager>.Instance.NumberOfTouches > 0 && car.carRigidbody2D.velocity.sqrMagnitude < 500f)

@@ -349,7 +349,7 @@ public class CarEventTrigger : MonoBehaviour, IInteractable
 			carTargetPos.y = carScript.transform.position.y;
 
 			distanceToPos = carScript.transform.position.x - carTargetPos.x;
-			float dir = CCFunctions.TransformValueInNewRange(distanceToPos, 8f, startDistanceToPos, 0f, startCarDir);
+			float dir = ELLEDEX.Functions.Math.TransformValueInNewRange(distanceToPos, 8f, startDistanceToPos, 0f, startCarDir);
 			dir = Mathf.Abs(dir);
 			dir = Mathf.Max(targetSpeedToPlace, dir);
 
@@ -521,7 +521,7 @@ public class CarEventTrigger : MonoBehaviour, IInteractable
 		if (!eventEnabled)
 		{
 			DesactivateInteractableOnScreenLimits reactivateScript =
-				CCFunctions.GetComponentInAll<DesactivateInteractableOnScreenLimits>(transform);
+				ELLEDEX.Functions.ComponentUtility.GetComponentInAll<DesactivateInteractableOnScreenLimits>(transform);
 
 			if (reactivateScript != null)
 			{

@@ -8,6 +8,7 @@ public class DebugManager : Singleton<DebugManager> {
     public bool logDebugMessages;
     public bool logTweenMessages;
     public bool logFirebaseEvents;
+    public static bool logInternet;
     public bool drawGizmos = true;
 
     [Header( "Change CCScenesManager scene name" )]
@@ -104,6 +105,10 @@ public class DebugManager : Singleton<DebugManager> {
         if( Singleton<DebugManager>.Instance != null && Singleton<DebugManager>.Instance.logDebugMessages) {
             Debug.Log( message );
         }
+    }
+
+    public static void LogCanvas (object message) {
+        Log( message );
     }
 
     public static void LogFirebase(object message) {

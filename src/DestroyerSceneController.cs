@@ -96,7 +96,7 @@ public class DestroyerSceneController : MonoBehaviour
                 {
                     timer += dynamitePositioningSpeed * Time.deltaTime;
                     float dynamiteYPos = dynamitePositioningCurve.Evaluate(timer);
-                    explosionButton.SetXPosition(CCFunctions.TransformValueInNewRange(dynamiteYPos, 0, 1, startingDynamitePosition.x, 115));
+                    explosionButton.SetXPosition(ELLEDEX.Functions.Math.TransformValueInNewRange(dynamiteYPos, 0, 1, startingDynamitePosition.x, 115));
                 }
                 else
                 {

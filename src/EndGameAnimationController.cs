@@ -114,7 +114,7 @@ public class EndGameAnimationController : MonoBehaviour
             Vector3 targetCarPos = carFinalPos.position;
             targetCarPos.y = carScript.transform.position.y;
             distanceToPos = carScript.transform.position.x - targetCarPos.x;
-            float carDir = CCFunctions.TransformValueInNewRange(distanceToPos, 8, startDistanceToPos, 0, startCarDir);
+            float carDir = ELLEDEX.Functions.Math.TransformValueInNewRange(distanceToPos, 8, startDistanceToPos, 0, startCarDir);
 
             // The rescaled value is made positive and never drops below targetMoveDir, so the car
             // keeps moving until it is within 2 units.

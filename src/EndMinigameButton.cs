@@ -2,6 +2,7 @@ using UnityEngine;
 using EvraLio.Functions;
 using EvraLio.Interfaces;
 using UnityEngine.UI;
+using ELLEDEX;
 
 public class EndMinigameButton : MonoBehaviour, IInteractable
 {

@@ -8,6 +8,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Firebase.Analytics;
+using ELLEDEX;
 
 public class FirebaseManager : Singleton<FirebaseManager>
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
-using MM.IAP;
+using ELLEDEX.IAP;
 using ELLEDEX.Functions;
 
 /// <summary>

@@ -8,6 +8,7 @@
 using EvraLio.Functions;
 using UnityEngine;
 using UnityEngine.UI;
+using ELLEDEX;
 
 [RequireComponent(typeof(Button))]
 public class GarageUIButton : MonoBehaviour

@@ -56,7 +56,7 @@ public class HoleEventController : MonoBehaviour
 
         if (goingUpTextTransform)
         {
-            float newY = CCFunctions.TransformValueInNewRange(effect, 0, 1, minMaxLocalPosGoingUp.x, minMaxLocalPosGoingUp.y);
+            float newY = ELLEDEX.Functions.Math.TransformValueInNewRange(effect, 0, 1, minMaxLocalPosGoingUp.x, minMaxLocalPosGoingUp.y);
             Vector3 newPos = goingUpTextTransform.localPosition;
             newPos.y = newY;
             goingUpTextTransform.localPosition = newPos;

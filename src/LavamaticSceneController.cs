@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using EvraLio.Functions;
 using EvraLio.Interfaces;
+using ELLEDEX;
 
 public class LavamaticSceneController : MonoBehaviour
 {
@@ -298,7 +299,7 @@ public class LavamaticSceneController : MonoBehaviour
 	{
 		if (!shower)
 		{
-			shower = CCFunctions.GetComponentInAll<ShowerController>(transform);
+			shower = ELLEDEX.Functions.ComponentUtility.GetComponentInAll<ShowerController>(transform);
 		}
 
 		if (!shower)
@@ -308,7 +309,7 @@ public class LavamaticSceneController : MonoBehaviour
 
 		if (!rollCleaner)
 		{
-			rollCleaner = CCFunctions.GetComponentInAll<Rollcleaner>(transform);
+			rollCleaner = ELLEDEX.Functions.ComponentUtility.GetComponentInAll<Rollcleaner>(transform);
 		}
 
 		if (!rollCleaner)

@@ -2,6 +2,7 @@ using EvraLio;
 using EvraLio.Functions;
 using EvraLio.Interfaces;
 using UnityEngine;
+using ELLEDEX;
 
 public class LoadSceneOnClick : MonoBehaviour, IInteractable
 {
@@ -53,7 +54,7 @@ public class LoadSceneOnClick : MonoBehaviour, IInteractable
 
         if (col2D == null)
         {
-            col2D = CCFunctions.GetComponentInAll<Collider2D>(this.transform);
+            col2D = ELLEDEX.Functions.ComponentUtility.GetComponentInAll<Collider2D>(this.transform);
         }
         IsInteractable = true;
     }

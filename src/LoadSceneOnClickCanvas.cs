@@ -4,6 +4,7 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
+using ELLEDEX;
 
 [RequireComponent(typeof(Button))]
 public class LoadSceneOnClickCanvas : MonoBehaviour

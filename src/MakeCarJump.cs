@@ -12,12 +12,12 @@ public class MakeCarJump : MonoBehaviour
 
     private void Start()
     {
-        skeleton = CCFunctions.GetComponentInAll<SkeletonAnimation>(transform);
+        skeleton = ELLEDEX.Functions.ComponentUtility.GetComponentInAll<SkeletonAnimation>(transform);
     }
 
     private void OnEnable()
     {
-        skeleton = CCFunctions.GetComponentInAll<SkeletonAnimation>(transform);
+        skeleton = ELLEDEX.Functions.ComponentUtility.GetComponentInAll<SkeletonAnimation>(transform);
     }
 
     private void OnTriggerEnter2D(Collider2D collision)

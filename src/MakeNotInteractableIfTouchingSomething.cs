@@ -2,7 +2,6 @@ using UnityEngine;
 
 using EvraLio.Functions;
 
-using CC.Custom;
 
 public class MakeNotInteractableIfTouchingSomething : MonoBehaviour
 {

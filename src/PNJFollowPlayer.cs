@@ -102,7 +102,7 @@ public class PNJFollowPlayer : MonoBehaviour
             distance = Mathf.Abs(carPnj.transform.position.x - targetPos.x);
             // The remapped speed is capped at followSpeed, and anything under 0.1 is set to zero,
             // so the car stops instead of creeping near the target.
-            trueMoveDir = CCFunctions.TransformValueInNewRange(distance, 0.0f, startDistBrakeValue, 0.0f, this.followSpeed);
+            trueMoveDir = ELLEDEX.Functions.Math.TransformValueInNewRange(distance, 0.0f, startDistBrakeValue, 0.0f, this.followSpeed);
             trueMoveDir = Mathf.Min(trueMoveDir, this.followSpeed);
             if (trueMoveDir < .1)
             {

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System;
 using Firebase.Analytics;
 using UnityEngine.Events;
+using ELLEDEX;
 
 public class ParentsOperations : MonoBehaviour {
     [System.Serializable]

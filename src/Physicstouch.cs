@@ -73,7 +73,7 @@ public class Physicstouch : MonoBehaviour, IInteractable
 		{
 			carScript = Camera.main.GetComponent<FollowCamera>().target.GetComponent<WheelJointCarMovement>();
 		}
-		rend = CCFunctions.GetComponentInAll<SpriteRenderer>(base.transform);
+		rend = ELLEDEX.Functions.ComponentUtility.GetComponentInAll<SpriteRenderer>(base.transform);
 		spring = base.transform.GetComponent<TargetJoint2D>();
 		rigidbodyComp = base.transform.GetComponent<Rigidbody2D>();
 		if ((bool)spring)
@@ -82,7 +82,7 @@ public class Physicstouch : MonoBehaviour, IInteractable
 		}
 		startScale = base.transform.localScale;
 		rigidbodyComp.simulated = false;
-		des = CCFunctions.GetComponentInAll<DesactivateInteractableOnScreenLimits>(base.transform);
+		des = ELLEDEX.Functions.ComponentUtility.GetComponentInAll<DesactivateInteractableOnScreenLimits>(base.transform);
 		try
 		{
 			base.transform.parent = GameObject.Find("PhysicTouches").transform;
@@ -207,7 +207,7 @@ public class Physicstouch : MonoBehaviour, IInteractable
 
 	private void OnTriggerEnter2D(Collider2D collider)
 	{
-		if (CCFunctions.GetComponentInAll<CarEventTrigger>(collider.gameObject) != null)
+		if (ELLEDEX.Functions.ComponentUtility.GetComponentInAll<CarEventTrigger>(collider.gameObject) != null)
 		{
 			if (CCTouchInfo.GetCurrentTouchInfo(base.transform) != null)
 			{

@@ -130,7 +130,7 @@ public class PizzaController : MonoBehaviour, IInteractable
                 }
                 animationTime += pizzaScaleVelocity * Time.deltaTime;
                 float posX = pizzaScaleCurve.Evaluate(animationTime);
-                pizzaScale = CCFunctions.TransformValueInNewRange(posX, 0, 1, startingPizzaScale, finalPizzaScale);
+                pizzaScale = ELLEDEX.Functions.Math.TransformValueInNewRange(posX, 0, 1, startingPizzaScale, finalPizzaScale);
                 pizzaScale = Mathf.Clamp(pizzaScale, startingPizzaScale, finalPizzaScale);
                 pizzaScaler.SetXProportion(pizzaScale);
                 pizzaScaler.SetYProportion(pizzaScale);

@@ -84,12 +84,12 @@ public class Rollcleaner : MonoBehaviour, IInteractable
     {
         if (rollCollider == null)
         {
-            rollCollider = CCFunctions.GetComponentInAll<BoxCollider2D>(transform);
+            rollCollider = ELLEDEX.Functions.ComponentUtility.GetComponentInAll<BoxCollider2D>(transform);
         }
 
         if (particles == null)
         {
-            particles = CCFunctions.GetComponentInAll<ParticleSystem>(transform);
+            particles = ELLEDEX.Functions.ComponentUtility.GetComponentInAll<ParticleSystem>(transform);
         }
 
         if (rollerAnimation == null)
@@ -218,7 +218,7 @@ public class Rollcleaner : MonoBehaviour, IInteractable
             return;
         }
 
-        if (sceneController.lavomatic == LavamaticScene.phase1_movingroll && !isUsingTool)
+        if (sceneController.lavomatic == LavamaticSceneController.LavomaticState.dirtyCar && !isUsingTool)
         {
             CCTouchInfo.AssignTouchAccordingToDistance(transform, 100f, true, false);
         }

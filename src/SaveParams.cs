@@ -23,6 +23,7 @@ public class SaveParams : Singleton<SaveParams>
     public string[] carNames;
     public string defaultCarName;
     public WheelJointCarMovement selectedCar;
+    [HideInInspector] public RoadworksSettingsScriptableObject gameData;
     /// <summary>
     /// Captured by RestartRandomSeed and restored by PNJManager before each of its draws.
     /// </summary>
@@ -158,6 +159,7 @@ public class SaveParams : Singleton<SaveParams>
         lastCarID = -1;
         lastMapID = -1;
         currentMinigamePath = string.Empty;
+        gameData = Resources.Load<RoadworksSettingsScriptableObject>("RoadworksSettings");
         SetApplicationForTypeOfUser();
     }
     #endregion

@@ -1,11 +1,10 @@
 /*
  * On Awake, runs Init before the singleton's own Awake, clears
- * ScenesManager.LoadedFromManagerScene, then calls ScenesManager.LoadCCScenesManagerScene(true).
+ * CCScenesManager.LoadedFromManagerScene, then calls CCScenesManager.LoadCCScenesManagerScene(true).
  */
 using Polyglot;
 using ELLEDEX;
 using UnityEngine;
-using ELLEDEX.Rive;
 
 public class SceneManagerLoader : Singleton<SceneManagerLoader>
 {
@@ -13,7 +12,7 @@ public class SceneManagerLoader : Singleton<SceneManagerLoader>
 	{
 		Init();
 		base.Awake();
-		ScenesManager.LoadedFromManagerScene = false;
-		ScenesManager.LoadCCScenesManagerScene(true);
+		CCScenesManager.LoadedFromManagerScene = false;
+		CCScenesManager.LoadCCScenesManagerScene(true);
 	}
 }

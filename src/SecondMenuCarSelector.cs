@@ -6,6 +6,7 @@ using EvraLio.Interfaces;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using ELLEDEX;
 
 public class SecondMenuCarSelector : MonoBehaviour, IInteractable
 {
@@ -691,7 +692,7 @@ public class PanelSelector
         if (panel == null) Debug.LogError("Please assign panel to panelselector");
         if (col == null) col = panel.GetComponent<Collider2D>();
         if (rend == null) rend = panel.GetComponent<SpriteRenderer>();
-        if (animator == null) animator = CCFunctions.GetComponentInAll<BeepScale>(panel);
+        if (animator == null) animator = ELLEDEX.Functions.ComponentUtility.GetComponentInAll<BeepScale>(panel);
         if (post == null) post = rend.transform.Find("Post");
         startLocalPosition = panel.transform.localPosition;
         startLocalEulerAngles = panel.transform.localEulerAngles;

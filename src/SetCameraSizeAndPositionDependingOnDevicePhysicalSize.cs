@@ -16,7 +16,7 @@ using ELLEDEX.Functions;
 [RequireComponent(typeof(Camera))]
 public class SetCameraSizeAndPositionDependingOnDevicePhysicalSize : MonoBehaviour
 {
-	public CR.PlaceObjectInScreenSpaceCR[] placers;
+	public PlaceObjectInScreenSpace[] placers;
 	public ScaleObjectInScreenSpace[] scalers;
     private int numberOfUpdates = 0;
 

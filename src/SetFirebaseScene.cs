@@ -4,6 +4,7 @@
  */
 using UnityEngine;
 using Firebase.Analytics;
+using ELLEDEX;
 /// <summary>
 /// Attach to dedicated prefabs for screens from Canvas (for analytics)
 /// </summary>

@@ -3,7 +3,6 @@
  * the PNJ generator. Start subscribes to the generator's event, and Update does nothing until that
  * event has fired.
  */
-using EvraLio.Functions.Misc;
 using UnityEngine;
 
 public class SetPositionBetweenPlayerAndPNJ : MonoBehaviour

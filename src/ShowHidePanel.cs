@@ -13,6 +13,7 @@ using UnityEngine.UI;
 using System;
 using EvraLio.Functions;
 using EvraLio.Interfaces;
+using ELLEDEX;
 
 public class ShowHidePanel : MonoBehaviour, IInteractable {
 

@@ -22,7 +22,7 @@ public class ShowerBubbleSpawned : MonoBehaviour
 
     private void Start()
     {
-        col = CCFunctions.GetComponentInAll<CircleCollider2D>(transform);
+        col = ELLEDEX.Functions.ComponentUtility.GetComponentInAll<CircleCollider2D>(transform);
         maxTime = Random.Range(randomMinMaxTimeToClean.x, randomMinMaxTimeToClean.y);
         shower = GetComponentInParent<ShowerController>();
 

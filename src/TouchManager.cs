@@ -11,7 +11,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using EvraLio.Interfaces;
-using EvraLio.Inputs;
 using EvraLio.Functions;
 
 public class TouchManager : Singleton<TouchManager>
@@ -312,7 +311,7 @@ public class TouchManager : Singleton<TouchManager>
 									else
 									{
 										DesactivateInteractableOnScreenLimits desactivateScreenLimits = 
-											CCFunctions.GetComponentInAll<DesactivateInteractableOnScreenLimits>(touchInfo.interactableTransform);
+											ELLEDEX.Functions.ComponentUtility.GetComponentInAll<DesactivateInteractableOnScreenLimits>(touchInfo.interactableTransform);
 
 										// Without a DesactivateInteractableOnScreenLimits
 										// component the touch can always activate; otherwise

@@ -30,7 +30,7 @@ public class TriggerSpineAnimation : MonoBehaviour
 
         if (!spineAnimation)
         {
-            spineAnimation = CCFunctions.GetComponentInAll<SkeletonAnimation>(gameObject);
+            spineAnimation = ELLEDEX.Functions.ComponentUtility.GetComponentInAll<SkeletonAnimation>(gameObject);
         }
 
         buildingBoxCol = spineAnimation.GetComponent<BoxCollider2D>();
@@ -85,7 +85,7 @@ public class TriggerSpineAnimation : MonoBehaviour
     {
         if (firstEntry)
         {
-            if(CCFunctions.GetComponentInAll<WheelJointCarMovement>(other.gameObject) == null) { return;  }
+            if(ELLEDEX.Functions.ComponentUtility.GetComponentInAll<WheelJointCarMovement>(other.gameObject) == null) { return;  }
 
             spineAnimation.timeScale = 1;
             spineAnimation.state.SetAnimation(0, animationName, false);

@@ -1,15 +1,13 @@
 using UnityEngine;
 using ELLEDEX.Functions;
 
-namespace CR
-{
 	#region PlaceObjectInScreenSpaceCR
 	/// <summary>
 	/// Places this object at a percentage of the main camera's visible area; 0,0 is bottom-left and
 	/// 100,100 is top-right.
 	/// </summary>
 	[ExecuteInEditMode]
-	public class PlaceObjectInScreenSpaceCR : MonoBehaviour {
+	public class PlaceObjectInScreenSpace : MonoBehaviour {
 
 		public bool updateValuesInGame = false;
 		public bool useSmallRatioProportion = false;
@@ -164,4 +162,3 @@ namespace CR
 		}
 	}
 	#endregion
-}

@@ -11,19 +11,19 @@ namespace CR
     {
         void Awake()
         {
-            if (Managers.Singleton<Managers.DataRoadworks>.Instance != null)
+            if (Singleton<SaveParams>.Instance != null)
             {
                 SetThisAsPlayerCar();
             }
             else
             {
-                Managers.Singleton<Managers.DataRoadworks>.OnInitializedSingleton += SetThisAsPlayerCar;
+                Singleton<SaveParams>.OnInitializedSingleton += SetThisAsPlayerCar;
             }   
         }
 
         void SetThisAsPlayerCar()
         {
-            Managers.Singleton<Managers.DataRoadworks>.Instance.SetPlayerCar(GetComponent<WheelJointCarMovement>());
+            Singleton<SaveParams>.Instance.selectedCar = GetComponent<WheelJointCarMovement>();
         }
     }
 }

@@ -16,12 +16,12 @@ namespace CR
         private bool init;
 
         /// <summary>
-        /// The short delay gives DataRoadworks time to load gameData before its colors are read.
+        /// The short delay gives SaveParams time to load gameData before its colors are read.
         /// </summary>
         IEnumerator Init()
         {
             yield return new WaitForSeconds(0.1f);
-            if (Singleton<DataRoadworks>.Instance.gameData == null)
+            if (Singleton<SaveParams>.Instance.gameData == null)
             {
                 Debug.LogError("something went wrong while getting colors");
                 // init stays false, so a later re-enable retries the coloring.
@@ -30,7 +30,7 @@ namespace CR
 
             if (isGroundColor)
             {
-                Color color = Singleton<DataRoadworks>.Instance.gameData.isChristmas ? Singleton<DataRoadworks>.Instance.gameData.christmasGroundColor : Singleton<DataRoadworks>.Instance.gameData.groundColor;
+                Color color = Singleton<SaveParams>.Instance.gameData.isChristmas ? Singleton<SaveParams>.Instance.gameData.christmasGroundColor : Singleton<SaveParams>.Instance.gameData.groundColor;
 
                 if (isSprite)
                 {

@@ -23,13 +23,13 @@ namespace CR
             // Waits so gameData is loaded before the color is read; a null result leaves init
             // false for a retry.
             yield return new WaitForSeconds(0.1f);
-            if (Singleton<DataRoadworks>.Instance.gameData == null)
+            if (Singleton<SaveParams>.Instance.gameData == null)
             {
                 Debug.LogError("something went wrong while getting colors");
                 yield break;
             }
 
-            Color color = Singleton<DataRoadworks>.Instance.gameData.isChristmas ? Singleton<DataRoadworks>.Instance.gameData.christmasGroundColor : Singleton<DataRoadworks>.Instance.gameData.groundColor;
+            Color color = Singleton<SaveParams>.Instance.gameData.isChristmas ? Singleton<SaveParams>.Instance.gameData.christmasGroundColor : Singleton<SaveParams>.Instance.gameData.groundColor;
 
             if (isSprite)
             {

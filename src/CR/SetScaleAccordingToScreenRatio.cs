@@ -15,7 +15,7 @@ namespace CR
         {
             // A carID other than -1 cancels the extra multiplier, so only -1 gets the 1.25
             // enlargement.
-            if (Singleton<DataRoadworks>.Instance.carID != -1)
+            if (Singleton<SaveParams>.Instance.carID != -1)
                 defaultCarMultiplier = 1.0f;
 
             // Uses the same 1.55 aspect split as the collider sizing.

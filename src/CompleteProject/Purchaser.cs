@@ -205,6 +205,7 @@ namespace CompleteProject
                 String.Equals(args.purchasedProduct.definition.id, kProductIDFullProductSales, StringComparison.Ordinal))
             {
                 SetToPremiumUserAfterPurchase(args);
+                ELLEDEX.IAP.IAPManager.OnProductBought(args.purchasedProduct);
             }
             // Or ... an unknown product has been purchased by this user.
             else

@@ -117,8 +117,8 @@ namespace ELLEDEX
                 if (Instance.Equals(this))
                 {
                     CurrentSceneScreen = CurrentScreen;
-                    ScenesManager.OnBeforeSceneUnloaded += BeforeSceneLoadedLogs;
-                    ScenesManager.OnSceneLoaded += OnSceneLoadedSetCurrentScenePlusLogs;
+                    CCScenesManager.BeforeSceneUnload += () => BeforeSceneLoadedLogs(CCScenesManager.Instance.currentSceneName);
+                    CCScenesManager.AfterSceneLoad += () => OnSceneLoadedSetCurrentScenePlusLogs(CCScenesManager.Instance.currentSceneName);
                 }
             }
 

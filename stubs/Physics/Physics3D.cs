@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
     public class Collider : Component {
         public bool enabled = true, isTrigger;
         [NonSerialized] internal static readonly List<Collider> all = new List<Collider>();
@@ -31,13 +29,12 @@ namespace UnityEngine {
         public float mass = 1f;
         public bool useGravity = true, isKinematic;
 
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force) {
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f) {
             explosionPosition.y -= upwardsModifier;
             Vector3 d = transform.position - explosionPosition;
             float k = explosionRadius > 0f ? Mathf.Clamp01(1f - d.magnitude / explosionRadius) : 1f;
             if (isKinematic || k <= 0f) return;
-            float scale = mode == ForceMode.Force ? Time.fixedDeltaTime / mass : mode == ForceMode.Impulse ? 1f / mass : mode == ForceMode.Acceleration ? Time.fixedDeltaTime : 1f;
-            velocity += d.normalized * explosionForce * k * scale;
+            velocity += d.normalized * (explosionForce * k * Time.fixedDeltaTime / mass);
         }
     }
 
@@ -50,14 +47,11 @@ namespace UnityEngine {
     }
 
     public class ConstantForce : Behaviour {
-        public Vector3 force, relativeForce, torque, relativeTorque;
     }
 
     public class Collision {
         public Collider collider;
         public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.GetComponent<Rigidbody>() : null;
     }
 
     public static class Physics {

@@ -20,8 +20,8 @@ namespace UnityEngine {
                 if (n == 0) continue;
                 loops.Add(p);
                 for (int i = 0; i < n; i++) {
-                    lo = Vector2.Min(lo, p[i]);
-                    hi = Vector2.Max(hi, p[i]);
+                    lo = Min(lo, p[i]);
+                    hi = Max(hi, p[i]);
                     if (n == 1 || i < n - 1 || solid && n > 2) {
                         sa.Add(p[i]);
                         sb.Add(p[(i + 1) % n]);
@@ -34,6 +34,8 @@ namespace UnityEngine {
 
         internal bool Empty => sa.Count == 0;
 
+        static Vector2 Min(Vector2 a, Vector2 b) => new Vector2(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y));
+        static Vector2 Max(Vector2 a, Vector2 b) => new Vector2(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y));
         static float Cross(Vector2 a, Vector2 b) => a.x * b.y - a.y * b.x;
 
         static Vector2 Closest(Vector2 p, Vector2 a, Vector2 b) {
@@ -88,9 +90,9 @@ namespace UnityEngine {
             if (a.lo.x > b.hi.x || b.lo.x > a.hi.x || a.lo.y > b.hi.y || b.lo.y > a.hi.y) return false;
             float rr = a.r + b.r;
             for (int i = 0; i < a.sa.Count; i++) {
-                Vector2 amin = Vector2.Min(a.sa[i], a.sb[i]), amax = Vector2.Max(a.sa[i], a.sb[i]);
+                Vector2 amin = Min(a.sa[i], a.sb[i]), amax = Max(a.sa[i], a.sb[i]);
                 for (int j = 0; j < b.sa.Count; j++) {
-                    Vector2 bmin = Vector2.Min(b.sa[j], b.sb[j]) - new Vector2(rr, rr), bmax = Vector2.Max(b.sa[j], b.sb[j]) + new Vector2(rr, rr);
+                    Vector2 bmin = Min(b.sa[j], b.sb[j]) - new Vector2(rr, rr), bmax = Max(b.sa[j], b.sb[j]) + new Vector2(rr, rr);
                     if (amin.x > bmax.x || bmin.x > amax.x || amin.y > bmax.y || bmin.y > amax.y) continue;
                     float d = SegDist(a.sa[i], a.sb[i], b.sa[j], b.sb[j], out Vector2 p, out Vector2 q);
                     if (d > rr) continue;

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's audio (AudioSource, AudioClip, AudioListener): written from what this game's
 // scripts call, not the engine's source. Nothing is heard; a source plays for its clip's length in real time.
 using System;
+using UnityEngine.Audio;
 
 namespace UnityEngine {
     public sealed class AudioClip : Object {
@@ -26,6 +27,7 @@ namespace UnityEngine {
         [NonSerialized] float oneShotLeft;
 
         public AudioClip clip { get; set; }
+        public AudioMixerGroup outputAudioMixerGroup { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }

@@ -36,12 +36,14 @@ namespace CR
         Game,
         Others
     }
+}
 
     [Serializable]
     public enum LogEventCallback
     {
         Return,
         Finished,
-        Exit_Game = 0
+        ExitGame,
+        COMPLETE = Finished,
+        EXIT = Return
     }
-}

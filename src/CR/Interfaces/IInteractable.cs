@@ -4,7 +4,7 @@
  */
 using UnityEngine;
 
-namespace CR.Interfaces
+namespace EvraLio.Interfaces
 {
     public interface IInteractable
     {

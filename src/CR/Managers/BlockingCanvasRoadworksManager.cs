@@ -20,18 +20,14 @@ namespace CR.Managers {
         private void Start() {
             // Subscribed in Start and removed in OnDestroy, so a destroyed manager gets no
             // scene-load callbacks.
-            ScenesManager.OnSceneLoaded += AllowColliders;
+            CCScenesManager.AfterSceneLoad += AllowColliders;
         }
 
         private void OnDestroy() {
-            ScenesManager.OnSceneLoaded -= AllowColliders;
+            CCScenesManager.AfterSceneLoad -= AllowColliders;
         }
 
-        /// <summary>
-        /// The parameter is there only to match the scene-load event signature; its value is not
-        /// used.
-        /// </summary>
-        public void AllowColliders(string sceneName = "") { // Allow any collider inside any scene
+        public void AllowColliders() { // Allow any collider inside any scene
             allowSceneColliders = true;
         }
 

@@ -153,7 +153,7 @@ namespace EvraLio.Functions
         public static float GetVectorXScreenPositionInPorcentage(Vector3 vector, bool roundToInt = false)
         {
             float screenXPos = Camera.main.WorldToScreenPoint(vector).x;
-            float percentage = CCFunctions.TransformValueInNewRange(screenXPos, 0, Camera.main.pixelWidth, 0, 100);
+            float percentage = ELLEDEX.Functions.Math.TransformValueInNewRange(screenXPos, 0, Camera.main.pixelWidth, 0, 100);
 
             if (roundToInt)
                 percentage = Mathf.Round(percentage);
@@ -165,7 +165,7 @@ namespace EvraLio.Functions
         public static float GetXScreenPositionInPorcentage(this Transform transform, bool roundToInt = false)
         {
             float screenXPos = Camera.main.WorldToScreenPoint(transform.position).x;
-            float percentage = CCFunctions.TransformValueInNewRange(screenXPos, 0, Camera.main.pixelWidth, 0, 100);
+            float percentage = ELLEDEX.Functions.Math.TransformValueInNewRange(screenXPos, 0, Camera.main.pixelWidth, 0, 100);
 
             if (roundToInt)
                 percentage = Mathf.Round(percentage);
@@ -177,7 +177,7 @@ namespace EvraLio.Functions
         public static float GetXScreenPositionInPorcentage(this Vector3 vector3, bool roundToInt = false)
         {
             float screenXPos = Camera.main.WorldToScreenPoint(vector3).x;
-            float percentage = CCFunctions.TransformValueInNewRange(screenXPos, 0, Camera.main.pixelWidth, 0, 100);
+            float percentage = ELLEDEX.Functions.Math.TransformValueInNewRange(screenXPos, 0, Camera.main.pixelWidth, 0, 100);
 
             if (roundToInt)
                 percentage = Mathf.Round(percentage);
@@ -192,8 +192,8 @@ namespace EvraLio.Functions
         public static Vector3 GetScreenPositionInPorcentage(this Transform transform, bool roundToInt = false)
         {
             Vector3 screenPos = Camera.main.WorldToScreenPoint(transform.position);
-            Vector3 percentage = new Vector3(CCFunctions.TransformValueInNewRange(screenPos.x, 0, Camera.main.pixelWidth, 0, 100)
-                , CCFunctions.TransformValueInNewRange(screenPos.y, 0, Camera.main.pixelHeight, 0, 100)
+            Vector3 percentage = new Vector3(ELLEDEX.Functions.Math.TransformValueInNewRange(screenPos.x, 0, Camera.main.pixelWidth, 0, 100)
+                , ELLEDEX.Functions.Math.TransformValueInNewRange(screenPos.y, 0, Camera.main.pixelHeight, 0, 100)
                 , 0);
 
             if (roundToInt)
@@ -211,8 +211,8 @@ namespace EvraLio.Functions
             // touch point, and only the remap is applied.
             Vector3 screenPos = inWorldSpace ? Camera.main.WorldToScreenPoint(vector) : vector;
 
-            Vector3 percentage = new Vector3(CCFunctions.TransformValueInNewRange(screenPos.x, 0, Camera.main.pixelWidth, 0, 100)
-                , CCFunctions.TransformValueInNewRange(screenPos.y, 0, Camera.main.pixelHeight, 0, 100)
+            Vector3 percentage = new Vector3(ELLEDEX.Functions.Math.TransformValueInNewRange(screenPos.x, 0, Camera.main.pixelWidth, 0, 100)
+                , ELLEDEX.Functions.Math.TransformValueInNewRange(screenPos.y, 0, Camera.main.pixelHeight, 0, 100)
                 , 0);
 
             if (roundToInt)
@@ -228,8 +228,8 @@ namespace EvraLio.Functions
         //pivot pos in ScreenPos
         public static Vector3 SetScreenPositionInPorcentage(float xPos, float yPos, float zWorldPos = 0)
         {
-            Vector3 screen = new Vector3(CCFunctions.TransformValueInNewRange(xPos, 0, 100, 0, Camera.main.pixelWidth)
-                , CCFunctions.TransformValueInNewRange(yPos, 0, 100, 0, Camera.main.pixelHeight)
+            Vector3 screen = new Vector3(ELLEDEX.Functions.Math.TransformValueInNewRange(xPos, 0, 100, 0, Camera.main.pixelWidth)
+                , ELLEDEX.Functions.Math.TransformValueInNewRange(yPos, 0, 100, 0, Camera.main.pixelHeight)
                 , 0);
 
             // ScreenToWorldPoint with a screen z of 0 yields the camera's own z, so z is replaced
@@ -242,8 +242,8 @@ namespace EvraLio.Functions
 
         public static Vector3 SetScreenPositionInPorcentage(float xPos, float yPos, Bounds bounds, BoundPosition pivot, float zWorldPos = 0)
         {
-            Vector3 screen = new Vector3(CCFunctions.TransformValueInNewRange(xPos, 0, 100, 0, Camera.main.pixelWidth)
-                , CCFunctions.TransformValueInNewRange(yPos, 0, 100, 0, Camera.main.pixelHeight)
+            Vector3 screen = new Vector3(ELLEDEX.Functions.Math.TransformValueInNewRange(xPos, 0, 100, 0, Camera.main.pixelWidth)
+                , ELLEDEX.Functions.Math.TransformValueInNewRange(yPos, 0, 100, 0, Camera.main.pixelHeight)
                 , 0);
             Vector3 world = Camera.main.ScreenToWorldPoint(screen);
             world.z = zWorldPos;
