@@ -3,6 +3,7 @@ using Spine.Unity;
 using EvraLio.Functions;
 using Spine;
 using EvraLio.Interfaces;
+using ELLEDEX.Functions;
 
 
 

@@ -10,6 +10,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using ELLEDEX;
 using System;
+using Constants = ELLEDEX.Constants;
 
 public class CalculatorVerification : ParentsVerification
 {

@@ -532,7 +532,7 @@ public class CarEventTrigger : MonoBehaviour, IInteractable
 			}
 		}
 
-		CCTouchInfo currInfo = CCTouchInfo.GetCurrentTouchInfo(transform);
+		TouchInfo currInfo = CCTouchInfo.GetCurrentTouchInfo(transform);
 		if (transform != null)
 		{
 			if (currInfo == null)

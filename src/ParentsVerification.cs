@@ -70,7 +70,7 @@ public abstract class ParentsVerification : MonoBehaviour
 
     public virtual void Close()
     {
-        GAManager.LogReturnEvent("calculator");
+        GAManager.LogReturnEvent("calculator", true, false);
 
         // OnClose fires once and is then cleared, so each opening needs it set again.
         if (OnClose != null)

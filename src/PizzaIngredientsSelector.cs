@@ -182,7 +182,7 @@ public class PizzaIngredientsSelector : MonoBehaviour
         TweenIngredientOutside(eatButton, false, startXButtonPos, time, LeanTweenType.easeInOutSine, delay, callback);
     }
 
-    public void PlaceInScreenSpaceEnabled(bool toppings, bool enabled)
+    public void PlaceInScreenSpaceEnabled(bool toppings, bool enabled = true)
     {
         if (toppings)
         {

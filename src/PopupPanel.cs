@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ELLEDEX;
 using UnityEngine.Events;
+using Constants = ELLEDEX.Constants;
 
 /// <summary>
 /// Configurable popup. Callers switch on sub-panels through the Set methods, which activate their

@@ -275,10 +275,10 @@ public class Rollcleaner : MonoBehaviour, IInteractable
 
         if (isFirstTouch)
         {
-            CCTween.CancelTween(rollCollider.gameObject);
+            CCTween.CancelTweensInGameObject(rollCollider.gameObject);
             CCTween.Launch(LeanTween.alpha(startingArrow.gameObject, 0f, 1f), () =>
             {
-                CCTween.CancelTween(startingArrow.gameObject);
+                CCTween.CancelTweensInGameObject(startingArrow.gameObject);
             });
 
             isFirstTouch = false;

@@ -274,7 +274,7 @@ public class WheelJointCarMovement : MonoBehaviour, IInteractable
         if (!motorSoundPlaying && !string.IsNullOrEmpty(motorSound))
         {
             SoundManager.LoadSound(motorSound);
-            motorClip = SoundManager.InitLoopSound(motorSound, 0f, minPitch, .5f) ?? motorClip;
+            motorClip = SoundManager.InitLoopSound(motorSound, 0f, minPitch, .5f);
             motorSoundPlaying = true;
         }
     }
@@ -385,7 +385,7 @@ public class WheelJointCarMovement : MonoBehaviour, IInteractable
 
         isLifted = false;
         leftScreen = true;
-        carRigidbody2D.velocity = Vector2.ClampMagnitude(carRigidbody2D.velocity, 40f);
+        carRigidbody2D.velocity = Vector3.ClampMagnitude(carRigidbody2D.velocity, 40f);
     }
 
     private float LocalX(Transform t)

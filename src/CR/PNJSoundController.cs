@@ -25,9 +25,9 @@ namespace CR {
 
 		void PlayOnEnterScreenSound() {
 			if (!isInEnding) {
-				SoundManager.PlaySound (PNJManagerRoadworks.Instance.pnjInfo.onEnterScreenSound);
+				SoundManager.PlaySound (PNJManager.Instance.pnjs[PNJManager.Instance.pnjID].onEnterScreenSound);
 			} else {
-				SoundManager.PlaySound (PNJManagerRoadworks.Instance.pnjInfo.onEndingEnterSound);
+				SoundManager.PlaySound (PNJManager.Instance.pnjs[PNJManager.Instance.pnjID].onEndingSound);
 			}
 		}
 	}

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-namespace CR
-{
     /// <summary>
     /// Every randomly chosen interval, plays a ping-pong Z rotation or scale tween on one randomly
     /// picked object from the list.
@@ -91,4 +89,3 @@ namespace CR
             }
         }
     }
-}

@@ -8,14 +8,14 @@ namespace BezierCurves {
         public Vector3 leftHandleLocalPosition = new Vector3(-0.5f, 0f, 0f);
         public Vector3 rightHandleLocalPosition = new Vector3(0.5f, 0f, 0f);
 
-        public Vector3 Position { get { return transform.position; } }
+        public Vector3 Position { get { return transform.position; } set { transform.position = value; } }
         public Vector3 LeftHandlePosition { get { return transform.TransformPoint(leftHandleLocalPosition); } }
         public Vector3 RightHandlePosition { get { return transform.TransformPoint(rightHandleLocalPosition); } }
     }
 
     public class BezierCurve3D : MonoBehaviour {
         public int sampling = 25;
-        public List<BezierPoint3D> keyPoints = new List<BezierPoint3D>();
+        public List<BezierPoint3D> KeyPoints = new List<BezierPoint3D>();
 
         static Vector3 Cubic(float t, Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3) {
             float u = 1f - t;
@@ -23,13 +23,13 @@ namespace BezierCurves {
         }
 
         Vector3 SegmentPoint(int segment, float t) {
-            BezierPoint3D a = keyPoints[segment], b = keyPoints[segment + 1];
+            BezierPoint3D a = KeyPoints[segment], b = KeyPoints[segment + 1];
             return Cubic(t, a.Position, a.RightHandlePosition, b.LeftHandlePosition, b.Position);
         }
 
         public float GetApproximateLength() {
             float length = 0f;
-            for (int s = 0; s + 1 < keyPoints.Count; s++) {
+            for (int s = 0; s + 1 < KeyPoints.Count; s++) {
                 for (int i = 1; i <= sampling; i++) {
                     length += Vector3.Distance(SegmentPoint(s, (i - 1f) / sampling), SegmentPoint(s, (float)i / sampling));
                 }
@@ -39,10 +39,10 @@ namespace BezierCurves {
 
         // t in [0, 1] is the fraction of the curve's approximate length.
         public Vector3 GetPoint(float t) {
-            if (keyPoints.Count == 0) return transform.position;
-            if (keyPoints.Count == 1) return keyPoints[0].Position;
+            if (KeyPoints.Count == 0) return transform.position;
+            if (KeyPoints.Count == 1) return KeyPoints[0].Position;
             float target = Mathf.Clamp01(t) * GetApproximateLength(), walked = 0f;
-            int last = keyPoints.Count - 2;
+            int last = KeyPoints.Count - 2;
             for (int s = 0; s <= last; s++) {
                 for (int i = 1; i <= sampling; i++) {
                     float t0 = (i - 1f) / sampling, t1 = (float)i / sampling;
@@ -53,7 +53,7 @@ namespace BezierCurves {
                     walked += step;
                 }
             }
-            return keyPoints[last + 1].Position;
+            return KeyPoints[last + 1].Position;
         }
 
         public Vector3 GetTangent(float t) {

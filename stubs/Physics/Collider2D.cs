@@ -3,13 +3,13 @@
 using System;
 
 namespace UnityEngine {
-    public abstract class Collider2D : Behaviour {
+    public class Collider2D : Behaviour {
         public bool isTrigger;
         public Vector2 offset;
         public PhysicsMaterial2D sharedMaterial;
         [NonSerialized] internal readonly int id;
 
-        protected Collider2D() {
+        public Collider2D() {
             id = Physics2D.Register(this);
         }
 
@@ -29,7 +29,7 @@ namespace UnityEngine {
         public bool IsTouching(Collider2D collider) => Physics2D.Touching(this, collider, -1);
         public bool IsTouchingLayers(int layerMask = -1) => Physics2D.Touching(this, null, layerMask);
 
-        internal abstract Shape2D WorldShape();
+        internal virtual Shape2D WorldShape() => new Shape2D(0f, false);
 
         internal Vector2 World(Vector2 local) => transform.TransformPoint(local + offset);
 

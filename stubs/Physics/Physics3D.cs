@@ -44,6 +44,7 @@ namespace UnityEngine {
     }
 
     public class HingeJoint : Joint {
+        public bool useSpring;
     }
 
     public class ConstantForce : Behaviour {

@@ -67,7 +67,7 @@ namespace UnityEngine {
 
         public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) {
             if (bodyType != RigidbodyType2D.Dynamic) return;
-            if (mode == ForceMode2D.Impulse) angular += torque / Inertia() * Mathf.Rad2Deg;
+            if (mode == ForceMode2D.Impulse) angular += torque * InvInertia() * Mathf.Rad2Deg;
             else this.torque += torque;
         }
 
@@ -77,20 +77,22 @@ namespace UnityEngine {
             AddTorque(arm.x * force.y - arm.y * force.x, mode);
         }
 
-        float Inertia() {
+        // Box2D-like: a body without collider area doesn't turn under torque.
+        float InvInertia() {
             Bounds b = new Bounds(transform.position, Vector3.zero);
             foreach (var c in GetComponentsInChildren<Collider2D>()) {
                 if (c.attachedRigidbody == this) b.Encapsulate(c.bounds);
             }
             Vector3 s = b.size;
-            return Mathf.Max(mass * (s.x * s.x + s.y * s.y) / 12f, 1e-4f);
+            float i = mass * (s.x * s.x + s.y * s.y) / 12f;
+            return i > 1e-6f ? 1f / i : 0f;
         }
 
         // p, q: the world position and rotation at the start of the step.
         internal void Integrate(float dt, Vector3 p, Quaternion q) {
             if (bodyType == RigidbodyType2D.Dynamic) {
                 linear += (Physics2D.gravity * gravityScale + force / mass) * dt;
-                if (torque != 0f) angular += torque / Inertia() * Mathf.Rad2Deg * dt;
+                if (torque != 0f) angular += torque * InvInertia() * Mathf.Rad2Deg * dt;
                 linear *= 1f / (1f + dt * drag);
                 angular *= 1f / (1f + dt * angularDrag);
             }

@@ -48,11 +48,13 @@ namespace UnityEngine.UI {
 
     public class ScrollRect : UIBehaviour {
         [SerializeField] RectTransform m_Content;
+        [SerializeField] RectTransform m_Viewport;
         [SerializeField] bool m_Horizontal = true;
         [SerializeField] bool m_Vertical = true;
         Vector2 m_Normalized;
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
+        public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
         public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
         public bool vertical { get => m_Vertical; set => m_Vertical = value; }
         public Vector2 velocity { get; set; }

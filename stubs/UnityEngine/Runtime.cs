@@ -148,6 +148,17 @@ namespace UnityEngine {
         public static bool SupportsRenderTextureFormat(RenderTextureFormat format) { return true; }
     }
 
+    // Android's Java bridge: there is no Java VM here, so every call answers null or default.
+    public class AndroidJavaObject : IDisposable {
+        public AndroidJavaObject(string className, params object[] args) { }
+        public T Call<T>(string methodName, params object[] args) { return default(T); }
+        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+        public void Dispose() { }
+    }
+    public class AndroidJavaClass : AndroidJavaObject {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+
     public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Shadowmap, RGB565, ARGB4444, ARGB1555, Default, ARGB2101010, DefaultHDR, ARGB64, ARGBFloat, RGFloat, RGHalf, RFloat, RHalf, R8 }
 
     public static class Debug {
@@ -227,7 +238,8 @@ namespace UnityEngine {
         public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(Load(path)); }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.SetDone(); return op; }
         public static void UnloadAsset(Object asset) { }
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Object.FindObjectsOfType<T>(); }
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object { return FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray(); }
+        public static Object[] FindObjectsOfTypeAll(Type type) { return Host.assets.Values.Where(type.IsInstanceOfType).Concat(Object.FindObjectsOfType(type)).Distinct().ToArray(); }
     }
 
     public class ResourceRequest : AsyncOperation {

@@ -172,7 +172,7 @@ namespace EvraLio.Functions {
 		/// <param name="gameObject">GameObject to search tweens and then cancel its type</param>
 		/// <param name="actionType">LTDescr type</param>
 		/// <param name="callbackAction">if not null, adds an OnComplete callback from tween called</param>
-		public static bool CancelTween(GameObject gameObject, TweenAction actionType, Action callbackAction = null) {
+		public static bool CancelTween(this GameObject gameObject, TweenAction actionType, Action callbackAction = null) {
 
 
 			DebugManager.LogCustom(logTweenMessages, "called cancel");

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Color and Color32: written from what this game's scripts call, not the engine's source.
+// Stand-in for the Unity engine's Color, Color32 and ColorUtility: written from what this game's scripts call, not the engine's source.
 using System;
 using System.Globalization;
 
@@ -17,25 +17,15 @@ namespace UnityEngine {
         public static Color black => new Color(0, 0, 0);
         public static Color yellow => new Color(1, 0.92156863f, 0.015686275f);
         public static Color cyan => new Color(0, 1, 1);
-        public static Color magenta => new Color(1, 0, 1);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-        public static Color grey => gray;
         public static Color clear => new Color(0, 0, 0, 0);
 
-        public float this[int i] {
-            get { return i == 0 ? r : i == 1 ? g : i == 2 ? b : i == 3 ? a : throw new IndexOutOfRangeException(); }
-            set { if (i == 0) r = value; else if (i == 1) g = value; else if (i == 2) b = value; else if (i == 3) a = value; else throw new IndexOutOfRangeException(); }
+        public static Color Lerp(Color x, Color y, float t) {
+            t = Mathf.Clamp01(t);
+            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
         }
 
-        public static Color Lerp(Color x, Color y, float t) => LerpUnclamped(x, y, Mathf.Clamp01(t));
-        public static Color LerpUnclamped(Color x, Color y, float t) => new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-
-        public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
-        public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
-        public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
         public static Color operator *(Color x, float f) => new Color(x.r * f, x.g * f, x.b * f, x.a * f);
-        public static Color operator *(float f, Color x) => x * f;
-        public static Color operator /(Color x, float f) => new Color(x.r / f, x.g / f, x.b / f, x.a / f);
         public static bool operator ==(Color x, Color y) => (Vector4)x == (Vector4)y;
         public static bool operator !=(Color x, Color y) => !(x == y);
         public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
@@ -61,5 +51,32 @@ namespace UnityEngine {
         public override bool Equals(object o) => o is Color32 c && Equals(c);
         public override int GetHashCode() => r | g << 8 | b << 16 | a << 24;
         public override string ToString() => string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a);
+    }
+
+    public static class ColorUtility {
+        const string Names = "red:f00,cyan:0ff,blue:00f,darkblue:0000a0,lightblue:add8e6,purple:800080,yellow:ff0,lime:0f0,fuchsia:f0f,white:fff,silver:c0c0c0,grey:808080,black:000,orange:ffa500,brown:a52a2a,maroon:800000,green:008000,olive:808000,navy:000080,teal:008080,aqua:0ff,magenta:f0f";
+
+        public static bool TryParseHtmlString(string s, out Color color) {
+            color = new Color(0, 0, 0, 1);
+            if (string.IsNullOrEmpty(s)) return false;
+            string hex = null;
+            if (s[0] == '#') {
+                hex = s.Substring(1);
+            } else {
+                foreach (string n in Names.Split(',')) {
+                    if (n.StartsWith(s.ToLowerInvariant() + ":")) hex = n.Substring(s.Length + 1);
+                }
+            }
+            if (hex == null || (hex.Length != 3 && hex.Length != 4 && hex.Length != 6 && hex.Length != 8)) return false;
+            if (!uint.TryParse(hex, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out _)) return false;
+            int w = hex.Length > 4 ? 2 : 1;
+            byte[] c = { 0, 0, 0, 255 };
+            for (int i = 0; i < hex.Length / w; i++) {
+                int v = Convert.ToInt32(hex.Substring(i * w, w), 16);
+                c[i] = (byte)(w == 1 ? v * 17 : v);
+            }
+            color = new Color32(c[0], c[1], c[2], c[3]);
+            return true;
+        }
     }
 }
