@@ -1,8 +1,8 @@
 // Stand-in for Unity's web requests (UnityEngine.Networking.UnityWebRequest, download handlers, UnityEngine.WWW): written from what
 // this game's scripts call, not the engine's source. Requests are real, through HttpClient (file:// URLs read the file); results are
 // handed to the request on the main thread at the next fixed step, so isDone flips there and a yielding coroutine resumes after it.
-// Setting: when the environment variable UNITY_STUB_WEB_BASE is set (e.g. http://127.0.0.1:8080), it replaces the scheme, host and
-// port of every http(s) URL requested, so tests reach a server on this machine and never the host the code names.
+// Setting: the environment variable UNITY_STUB_WEB_BASE (default http://127.0.0.1:8080) replaces the scheme, host and port of every
+// http(s) URL requested, so requests reach a server on this machine and never the host the code names.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,8 +33,8 @@ namespace UnityEngine.Networking
 
         internal static string Route(string url)
         {
-            string b = Environment.GetEnvironmentVariable("UNITY_STUB_WEB_BASE");
-            if (string.IsNullOrEmpty(b) || !Uri.TryCreate(url, UriKind.Absolute, out Uri u) || (u.Scheme != "http" && u.Scheme != "https")) {
+            string b = Environment.GetEnvironmentVariable("UNITY_STUB_WEB_BASE") ?? "http://127.0.0.1:8080";
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri u) || (u.Scheme != "http" && u.Scheme != "https")) {
                 return url;
             }
             return b.TrimEnd('/') + u.PathAndQuery;

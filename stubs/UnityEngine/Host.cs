@@ -148,6 +148,7 @@ namespace UnityEngine {
         internal static Component Attach(GameObject go, Type type) {
             var c = (Component)Activator.CreateInstance(type, true);
             c.owner = go;
+            Deserialize(c, 0);
             if (c is Transform t) go.transform = t;
             go.components.Add(c);
             if (!go.asset) all.Add(c);
@@ -292,6 +293,23 @@ namespace UnityEngine {
         }
 
         static readonly HashSet<string> standIns = new HashSet<string> { "UnityEngine", "Rendering", "Physics", "UI", "Libraries", "Plugins", "Services" };
+        // as Unity's serializer leaves them: serialized strings, arrays, lists and [Serializable] classes are never null
+        static void Deserialize(object o, int depth) {
+            for (var t = o.GetType(); t != null && !IsStub(t) && depth < 7; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+                    var ft = f.FieldType;
+                    if (f.GetValue(o) != null || f.IsNotSerialized || f.IsInitOnly || !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || !Serializable(ft)) continue;
+                    if (ft == typeof(string)) f.SetValue(o, "");
+                    else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && !ft.IsAbstract) {
+                        var v = ft.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(ft) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft);
+                        Deserialize(v, depth + 1);
+                        f.SetValue(o, v);
+                    }
+                }
+        }
+
         static bool IsStub(Type t) { return standIns.Contains(t.Assembly.GetName().Name); }
 
         static bool Serializable(Type t) {

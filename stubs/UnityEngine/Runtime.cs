@@ -171,7 +171,7 @@ namespace UnityEngine {
         public static void LogError(object message) { Application.Log(Text(message), "", LogType.Error); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-        public static void LogException(Exception e) { Application.Log(e.GetType().Name + ": " + e.Message, e.StackTrace, LogType.Exception); }
+        public static void LogException(Exception e) { Application.Log(e.ToString(), e.StackTrace, LogType.Exception); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }

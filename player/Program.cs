@@ -1,0 +1,61 @@
+// The start: loads the first scene, "ScenesManager", as the engine would from its scene file (the
+// CCScenesManager with what its serialized fields name, and the managers the other scenes expect
+// to find alive), registers the build list, then runs the player loop for the given seconds of
+// game time. The log is printed as it comes.
+using System;
+using System.Globalization;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program {
+    static void Main(string[] args) {
+        float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 10f;
+        Host.RegisterScenes(CCScenesManager.SceneName_ScenesManager, CCScenesManager.SceneName_TitleScreen,
+            CCScenesManager.SceneName_Garage, CCScenesManager.SceneName_Road, CCScenesManager.SceneName_Fireworks,
+            CCScenesManager.SceneName_Carwash, CCScenesManager.SceneName_Pizza);
+        Host.OnSceneLoad(CCScenesManager.SceneName_ScenesManager, BuildScenesManager);
+        SceneManager.sceneLoaded += (scene, mode) => Debug.Log("Scene loaded: " + scene.name + " (" + mode + ")");
+        Host.LoadFirstScene(CCScenesManager.SceneName_ScenesManager);
+        Host.Run(seconds);
+        Debug.Log("Active scene after " + seconds + " s: " + SceneManager.GetActiveScene().name);
+    }
+
+    // The scene's objects are made inactive, given their serialized values, then woken together.
+    public static void BuildScenesManager(Scene scene) {
+        var root = new GameObject("ScenesManager");
+        root.SetActive(false);
+        var manager = root.AddComponent<CCScenesManager>();
+        manager.faderCanvasGroup = Child(root, "Fader", typeof(RectTransform)).AddComponent<CanvasGroup>();
+        Set(manager, "cam", Tag(Child(root, "Camera"), "MainCamera").AddComponent<Camera>());
+        var splash = Child(root, "Splashscreen", typeof(RectTransform)).AddComponent<SplashscreenAnim>();
+        splash.splashscreenGroup = splash.gameObject.AddComponent<CanvasGroup>();
+        Set(manager, "splashScreen", splash);
+        var loading = Child(root, "Loading", typeof(RectTransform)).AddComponent<CanvasGroup>();
+        Child(loading.gameObject, "Bump", typeof(RectTransform)).AddComponent<UIBump>();
+        Set(manager, "loadingAnimation", loading);
+        foreach (var type in new[] { typeof(DebugManager), typeof(SaveParams), typeof(SoundManager), typeof(FirebaseManager),
+            typeof(XMLSerializationManager), typeof(CompleteProject.Purchaser), typeof(ELLEDEX.IAP.IAPManager), typeof(PNJManager) })
+            Child(root, type.Name).AddComponent(type);
+        // the trucks PNJManager draws from: one, with a cover
+        var truck = (PNJ)RuntimeHelpers.GetUninitializedObject(typeof(PNJ));
+        truck.carName = "Truck";
+        truck.carSize = 1.3f;
+        truck.hasCache = true;
+        root.GetComponentInChildren<PNJManager>(true).pnjs = new[] { truck };
+        root.SetActive(true);
+    }
+
+    static GameObject Child(GameObject parent, string name, params Type[] components) {
+        var go = new GameObject(name, components);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static GameObject Tag(GameObject go, string tag) { go.tag = tag; return go; }
+
+    static void Set(object target, string field, object value) {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+}
