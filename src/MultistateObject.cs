@@ -781,6 +781,14 @@ public class MultistateObject : MonoBehaviour
     }
 
 
+    /// <summary>
+    /// The destroy without animation, invoked by name half a second after the last state.
+    /// </summary>
+    void DestroyObject()
+    {
+        StartDestroy();
+    }
+
     void StartDestroy()
     {
 
