@@ -17,6 +17,8 @@ public static class Program {
             CCScenesManager.SceneName_Carwash, CCScenesManager.SceneName_Pizza);
         Host.OnSceneLoad(CCScenesManager.SceneName_ScenesManager, BuildScenesManager);
         SceneManager.sceneLoaded += (scene, mode) => Debug.Log("Scene loaded: " + scene.name + " (" + mode + ")");
+        SceneManager.sceneUnloaded += scene => Debug.Log("Scene unloaded: " + scene.name);
+        SceneManager.activeSceneChanged += (from, to) => Debug.Log("Active scene: " + to.name);
         Host.LoadFirstScene(CCScenesManager.SceneName_ScenesManager);
         Host.Run(seconds);
         Debug.Log("Active scene after " + seconds + " s: " + SceneManager.GetActiveScene().name);
@@ -38,6 +40,8 @@ public static class Program {
         foreach (var type in new[] { typeof(DebugManager), typeof(SaveParams), typeof(SoundManager), typeof(FirebaseManager),
             typeof(XMLSerializationManager), typeof(CompleteProject.Purchaser), typeof(ELLEDEX.IAP.IAPManager), typeof(PNJManager) })
             Child(root, type.Name).AddComponent(type);
+        var debug = root.GetComponentInChildren<DebugManager>(true);
+        debug.logDebugMessages = debug.logTweenMessages = debug.logFirebaseEvents = true;
         // the trucks PNJManager draws from: one, with a cover
         var truck = (PNJ)RuntimeHelpers.GetUninitializedObject(typeof(PNJ));
         truck.carName = "Truck";

@@ -253,6 +253,7 @@ public class CCScenesManager : Singleton<CCScenesManager> {
                     break;
                 } else {
                     yield return SceneManager.UnloadSceneAsync( SceneName_TitleScreen );
+                    break;
                 }
             }
         }
@@ -292,6 +293,7 @@ public class CCScenesManager : Singleton<CCScenesManager> {
                     break;
                 } else {
                     yield return SceneManager.UnloadSceneAsync( SceneName_TitleScreen );
+                    break;
                 }
             }
         }

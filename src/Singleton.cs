@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// One live instance of T: the first to wake up becomes Instance, then OnAwake runs and the
-/// listeners of OnInitializedSingleton and AfterInitCallback are told.
+/// listeners of OnInitializedSingleton and AfterInitCallback are told. A later copy removes itself.
 /// </summary>
 public class Singleton<T> : MonoBehaviour where T : Singleton<T> {
     public static T Instance { get; private set; }
@@ -36,6 +36,7 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T> {
 
     protected virtual void Awake () {
         if (Instance != null && Instance != this) {
+            Destroy( this );
             return;
         }
 

@@ -43,6 +43,7 @@ namespace Firebase.Analytics
         public static void SetAnalyticsCollectionEnabled(bool enabled)
         {
             CollectionEnabled = enabled;
+            UnityEngine.Debug.Log("Firebase Analytics: collection " + (enabled ? "enabled" : "disabled"));
         }
 
         public static void LogEvent(string name, params Parameter[] parameters)

@@ -69,10 +69,7 @@ namespace UnityEngine {
         public static void SetScreen(int width, int height, float dpi) { Screen.width = width; Screen.height = height; Screen.dpi = dpi; }
         public static void Touch(int fingerId, Vector2 position) { Input.Feed(fingerId, position, false); }
         public static void Release(int fingerId) { Input.Feed(fingerId, Vector2.zero, true); }
-        public static void LoadFirstScene(string name) {
-            foreach (var s in scenes.ToArray()) UnloadNow(s);
-            activeScene = LoadNow(name);
-        }
+        public static void LoadFirstScene(string name) { SceneManager.Load(name, LoadSceneMode.Single, null); }
         public static void Step(int frames = 1) { for (int i = 0; i < frames; i++) Frame(); }
         public static void Run(float seconds) { Step(Mathf.RoundToInt(seconds / FrameTime)); }
 

@@ -62,7 +62,7 @@ namespace UnityEngine {
                 if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) found.Add(go);
                 foreach (var c in go.components)
-                    if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) found.Add(c);
+                    if (type.IsInstanceOfType(c)) found.Add(c);
             }
             return found.ToArray();
         }
@@ -103,6 +103,9 @@ namespace UnityEngine {
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type) {
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var t in r.types)
+                    if (!t.IsAbstract && !t.IsInterface && GetComponent(t) == null) AddComponent(t);
             var c = Host.Attach(this, type);
             Host.Wake(c);
             return c;

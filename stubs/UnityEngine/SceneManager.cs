@@ -72,7 +72,7 @@ namespace UnityEngine.SceneManagement {
             return name;
         }
 
-        static void Load(string name, LoadSceneMode mode, AsyncOperation op) {
+        internal static void Load(string name, LoadSceneMode mode, AsyncOperation op) {
             if (mode == LoadSceneMode.Single)
                 foreach (var s in Host.scenes.ToArray()) UnloadNow(s);
             var data = Host.LoadNow(name);

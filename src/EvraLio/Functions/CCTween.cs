@@ -328,7 +328,7 @@ namespace EvraLio.Functions {
 		/// Passed as the first argument to each DebugManager.LogCustom call in this class; the
 		/// plain Debug.Log and DebugManager.Log calls do not use it.
 		/// </summary>
-		private static bool logTweenMessages = false;
+		private static bool logTweenMessages { get { return DebugManager.Instance != null && DebugManager.Instance.logTweenMessages; } }
 
 	}
 }

@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game as the player does: the build list, the "ScenesManager" scene, the log kept.
+static class Scenes {
+    public static readonly List<string> Log = new List<string>();
+
+    static Scenes() {
+        Application.logMessageReceived += (message, trace, type) => Log.Add(message);
+    }
+
+    public static void Start(string first = CCScenesManager.SceneName_ScenesManager, Action<UnityEngine.SceneManagement.Scene> build = null) {
+        Host.Reset();
+        Log.Clear();
+        Host.RegisterScenes(CCScenesManager.SceneName_ScenesManager, CCScenesManager.SceneName_TitleScreen,
+            CCScenesManager.SceneName_Garage, CCScenesManager.SceneName_Road, CCScenesManager.SceneName_Fireworks,
+            CCScenesManager.SceneName_Carwash, CCScenesManager.SceneName_Pizza);
+        Host.OnSceneLoad(CCScenesManager.SceneName_ScenesManager, Program.BuildScenesManager);
+        if (build != null) Host.OnSceneLoad(first, build);
+        Host.LoadFirstScene(first);
+    }
+
+    // boots to the title screen, the fade done
+    public static CCScenesManager Boot() {
+        Start();
+        Host.Run(7f);
+        return CCScenesManager.Instance;
+    }
+
+    public static void RunUntil(Func<bool> condition, float seconds = 10f) {
+        for (float t = 0; t < seconds && !condition(); t += Host.FrameTime) Host.Step();
+        Assert.True(condition());
+    }
+}
