@@ -10,6 +10,7 @@ static class Scenes {
     public static readonly List<string> Log = new List<string>();
 
     static Scenes() {
+        Environment.SetEnvironmentVariable("UNITY_DATA", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-tests-" + Environment.ProcessId));
         Application.logMessageReceived += (message, trace, type) => Log.Add(message);
     }
 

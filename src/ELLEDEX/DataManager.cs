@@ -1,5 +1,5 @@
 // Shared game data: the random helper, the online flag set by WWWUtility's check, and the answers
-// the user gave about age and gender (OnAnswered fires once they arrive).
+// the user gave about age and gender.
 using System;
 using UnityEngine;
 
@@ -15,16 +15,6 @@ namespace ELLEDEX
             public GenderType Gender;
             public bool Answered;
             public event Action OnAnswered;
-
-            public void Answer(int age, GenderType gender)
-            {
-                Age = age;
-                Gender = gender;
-                Answered = true;
-
-                if (OnAnswered != null)
-                    OnAnswered();
-            }
         }
 
         public static readonly UserData UserInfo = new UserData();
