@@ -158,7 +158,6 @@ namespace UnityEngine {
             Root(go, activeScene);
             go.lastActive = true;
         }
-        internal static bool BuildingAsset { get { return buildingAsset; } }
 
         internal static void Root(GameObject go, SceneData scene) {
             if (go.asset) return;
@@ -419,6 +418,5 @@ namespace UnityEngine {
         }
 
         internal static void Queue(Action load) { pendingLoads.Add(load); }
-        internal static IEnumerable<SceneData> Loaded { get { return scenes; } }
     }
 }

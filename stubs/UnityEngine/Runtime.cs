@@ -207,7 +207,6 @@ namespace UnityEngine {
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
         static void Set(string key, string value) { Values[key] = value; Save(); }
-        internal static void Reload() { values = null; }
     }
 
     public static class Resources {
@@ -340,8 +339,6 @@ namespace UnityEngine.Events {
     public abstract class UnityEventBase {
         [NonSerialized] protected readonly List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() { listeners.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
-        protected void Fire(params object[] args) { foreach (var l in listeners.ToArray()) l.DynamicInvoke(args); }
     }
     [Serializable]
     public class UnityEvent : UnityEventBase {
