@@ -10,7 +10,7 @@ namespace ELLEDEX.Constants
 
     public static class Store
     {
-        public const string EvraLioTV = "market://search?q=EvraLio TV";
+        public const string EvraLioTV = "https://kids-studio.example/tv";
     }
 
     public static class IAP

@@ -19,7 +19,7 @@ namespace ELLEDEX
         }
 
         const string kContactEmail = "contact@kids-studio.example";
-        const string kYoutubeUrl = "https://www.youtube.com/ExampleKidsStudio";
+        const string kYoutubeUrl = "https://www.youtube.com/kids-studio.example";
         const string kPrivacyPolicyUrl = "https://kids-studio.example/privacy";
         const string kStoreUrl = "market://details?id=";
 
