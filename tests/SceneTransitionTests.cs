@@ -12,11 +12,18 @@ public class SceneTransitionTests {
         CCScenesManager.BeforeSceneUnload += before;
         CCScenesManager.AfterSceneLoad += after;
 
+        var loading = manager.transform.Find("Loading").gameObject;
+        Assert.False(loading.activeSelf);
+
         manager.FadeAndLoadScene(CCScenesManager.SceneName_Garage);
         Host.Run(0.5f);
         Assert.True(manager.isFading);
         Assert.True(manager.faderCanvasGroup.alpha > 0.3f);
-        Host.Run(5f);
+        Host.Run(1f);
+        Assert.True(loading.activeSelf);
+        Assert.True(EvraLio.Functions.CCTween.HasTweenOfType(loading.transform.GetChild(0).gameObject, TweenAction.SCALE));
+        Host.Run(4f);
+        Assert.False(loading.activeSelf);
         CCScenesManager.BeforeSceneUnload -= before;
         CCScenesManager.AfterSceneLoad -= after;
 
