@@ -51,15 +51,15 @@ public static class Program {
         root.SetActive(true);
     }
 
-    static GameObject Child(GameObject parent, string name, params Type[] components) {
+    public static GameObject Child(GameObject parent, string name, params Type[] components) {
         var go = new GameObject(name, components);
         go.transform.SetParent(parent.transform, false);
         return go;
     }
 
-    static GameObject Tag(GameObject go, string tag) { go.tag = tag; return go; }
+    public static GameObject Tag(GameObject go, string tag) { go.tag = tag; return go; }
 
-    static void Set(object target, string field, object value) {
+    public static void Set(object target, string field, object value) {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 }

@@ -17,6 +17,8 @@ static class Scenes {
     public static void Start(string first = CCScenesManager.SceneName_ScenesManager, Action<UnityEngine.SceneManagement.Scene> build = null) {
         Host.Reset();
         Log.Clear();
+        PlayerPrefs.DeleteAll();
+        PaidStore.Uninstall();
         Host.RegisterScenes(CCScenesManager.SceneName_ScenesManager, CCScenesManager.SceneName_TitleScreen,
             CCScenesManager.SceneName_Garage, CCScenesManager.SceneName_Road, CCScenesManager.SceneName_Fireworks,
             CCScenesManager.SceneName_Carwash, CCScenesManager.SceneName_Pizza);
