@@ -37,7 +37,7 @@ public class ScreenAdaptationTests : IDisposable {
         PlaceObjectInScreenSpace placer = null;
         ScaleObjectInScreenSpace scaler = null;
         FillScreenspace background = null;
-        Transform ratioScaled = null, deviceScaled = null;
+        Transform ratioScaled = null, deviceScaled = null, carScaled = null;
         BoxCollider2D collider = null;
         GameObject iosOnly = null, canvas = null;
         RectTransform panel = null;
@@ -70,6 +70,9 @@ public class ScreenAdaptationTests : IDisposable {
             var byDevice = Add<ScaleTransformDependingOnDevicePhysicSize>(root, "Device Scaled");
             byDevice.tabletScale = 2f;
             deviceScaled = byDevice.transform;
+            var car = Add<CR.SetScaleAccordingToScreenRatio>(root, "Car Scaled");
+            car.smallRatioScale = Vector3.one * 0.8f;
+            carScaled = car.transform;
             var colliderSetter = Add<SetColliderSizeDependingOnRatio>(root, "Collider");
             colliderSetter.smallRatioSize = new Vector2(1f, 1f);
             colliderSetter.bigRatioSize = new Vector2(2f, 1f);
@@ -116,6 +119,8 @@ public class ScreenAdaptationTests : IDisposable {
         Assert.Equal(ratio == 0 ? screenWorldWidth / 2f : 2f * main.orthographicSize, background.GetComponent<SpriteRenderer>().bounds.size.y, 4);
         Assert.Equal(Vector3.one * (ratio == 0 ? 0.5f : 1f), ratioScaled.localScale);
         Assert.Equal(Vector3.one * (tablet ? 2f : 1f), deviceScaled.localScale);
+        Assert.Equal(Vector3.one * (ratio == 0 ? 0.8f : 1f), carScaled.localScale);
+        Assert.Null(carScaled.GetComponent<CR.SetScaleAccordingToScreenRatio>());
         Assert.Equal(ratio == 0 ? 1f : 2f, collider.size.x);
         Assert.Equal(os == RuntimePlatform.IPhonePlayer, iosOnly.activeSelf);
         Assert.Equal(tablet ? 1f : 0f, canvas.GetComponent<CanvasScaler>().matchWidthOrHeight);
