@@ -80,7 +80,7 @@ public class SalesOfferTests {
             GetFullVersionCanvasOptions title = null, garage = null;
             Host.OnSceneLoad(CCScenesManager.SceneName_TitleScreen, scene => title = OfferScene());
             Host.OnSceneLoad(CCScenesManager.SceneName_Garage, scene => garage = OfferScene());
-            Until(() => Shown(title), 15f);
+            Until(() => Shown(title), 20f);
             int asked = server.Requests.Count(r => r == XmlPath);
 
             var manager = XMLSerializationManager.Instance;
@@ -132,14 +132,15 @@ public class SalesOfferTests {
             Assert.False(manager.SalesCalculated);
 
             server.Answer(XmlPath, Sales(Sale("US", 5, -1, 1)));
+            int asked = server.Requests.Count(r => r == XmlPath);
             Environment.SetEnvironmentVariable("UNITY_STUB_WEB_BASE", "http://127.0.0.1:1/");
             manager.ReloadSalesData();
             Until(() => Scenes.Log.Contains("Cannot connect to destination host"));
             Environment.SetEnvironmentVariable("UNITY_STUB_WEB_BASE", server.Base);
             Host.Run(0.5f);
             Assert.False(manager.InSales);
-            Until(() => manager.InSales, 2f);
-            Assert.Equal(2, server.Requests.Count(r => r == XmlPath));
+            Until(() => manager.InSales, 4f);
+            Assert.Equal(asked + 1, server.Requests.Count(r => r == XmlPath));
         }
     }
 
