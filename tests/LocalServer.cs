@@ -7,8 +7,10 @@ using System.Threading.Tasks;
 
 // A small web server on this machine for the tests: answers each path with the body a test gives it (404 for the
 // rest, or the status given) and counts the requests. Start points the web stand-in (UNITY_STUB_WEB_BASE) and .NET's
-// default proxy (what System.Net.WebClient uses) at it, so no request leaves the machine.
+// default proxy (what System.Net.WebClient uses) at it, so no request leaves the machine. Without a server the proxy
+// is a closed port here (set by Scenes), so the code's online check finds no network.
 sealed class LocalServer : IDisposable {
+    public static readonly IWebProxy Nowhere = new WebProxy("http://127.0.0.1:9");
     readonly HttpListener listener = new HttpListener();
     readonly Dictionary<string, (int status, string body)> routes = new Dictionary<string, (int, string)>();
     public readonly List<string> Requests = new List<string>();
@@ -50,6 +52,6 @@ sealed class LocalServer : IDisposable {
     public void Dispose() {
         listener.Stop();
         Environment.SetEnvironmentVariable("UNITY_STUB_WEB_BASE", null);
-        WebRequest.DefaultWebProxy = null;
+        WebRequest.DefaultWebProxy = Nowhere;
     }
 }

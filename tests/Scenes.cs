@@ -12,6 +12,7 @@ static class Scenes {
     static Scenes() {
         Environment.SetEnvironmentVariable("UNITY_DATA", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-tests-" + Environment.ProcessId));
         Application.logMessageReceived += (message, trace, type) => Log.Add(message);
+        System.Net.WebRequest.DefaultWebProxy = LocalServer.Nowhere;
     }
 
     public static void Start(string first = CCScenesManager.SceneName_ScenesManager, Action<UnityEngine.SceneManagement.Scene> build = null) {
