@@ -165,7 +165,7 @@ public class ForParentsBase : CanvasTools
 
     public void OpenFacebookCheckingInternet() 
     {
-        WWWUtility.GetOnlineConnection(true, OpenFacebookCheckingInternet);
+        WWWUtility.GetOnlineConnection(true, OpenFacebookIfConnection);
     }
 
     public virtual void OpenFacebookPageWithoutCheckingInternet()
