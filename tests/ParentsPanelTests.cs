@@ -237,7 +237,7 @@ public class ParentsPanelTests {
         System.Environment.SetEnvironmentVariable("UNITY_STUB_WEB_BASE", "http://127.0.0.1:1");
         try {
             area.panel.OpenFacebookCheckingInternet();
-            Scenes.RunUntil(() => area.popup.panelOpen);
+            OtherGamesTests.RunUntil(() => area.popup.panelOpen);
         } finally {
             System.Environment.SetEnvironmentVariable("UNITY_STUB_WEB_BASE", null);
         }
@@ -254,7 +254,7 @@ public class ParentsPanelTests {
         using (var server = new LocalServer()) {
             server.Answer("/api/v1/apps/1.json", "{}");
             area.panel.OpenFacebookCheckingInternet();
-            Scenes.RunUntil(() => Host.OpenedUrls.Count > 0);
+            OtherGamesTests.RunUntil(() => Host.OpenedUrls.Count > 0);
             Host.Run(0.5f);
             Assert.Equal(new[] { "https://www.facebook.com/ExampleKidsStudio/" }, Host.OpenedUrls);
             Assert.Single(server.Requests);

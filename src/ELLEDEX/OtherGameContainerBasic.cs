@@ -33,7 +33,7 @@ namespace ELLEDEX {
 
 		public GameObject onLoadedDestroyGameObject;
 
-		private List<UnityEngine.GameObject> m_otherGameList;
+		private List<UnityEngine.GameObject> m_otherGameList = new List<UnityEngine.GameObject>();
 
 		private int m_gamesLength = 0;
 		static readonly float m_baseRatio = 1.77f;
@@ -106,6 +106,7 @@ namespace ELLEDEX {
 					OtherGameManagerBasic.Instance.InitializeOtherGames(this, true);
 				};
 			}
+			StartCoroutine(DisplayGames());
 
 			if(elementsParent != null) elementsParent.gameObject.SetActive(false);
 

@@ -309,7 +309,10 @@ namespace UnityEngine {
 
     public static class JsonUtility {
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
-        public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
+        // a malformed text throws ArgumentException, as Unity's parser does
+        public static T FromJson<T>(string json) {
+            try { return JsonSerializer.Deserialize<T>(json, options); } catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message); }
+        }
         public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
     }
 
