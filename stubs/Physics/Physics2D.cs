@@ -118,10 +118,10 @@ namespace UnityEngine {
 
         public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => ignoredPairs.Contains(Key(collider1.id, collider2.id));
 
-        // In the physics world: enabled, on an active object, its body (if any) simulated.
+        // In the physics world: enabled, on an active object in a scene (not a prefab asset), its body (if any) simulated.
         static bool Live(Collider2D c, out Rigidbody2D rb) {
             rb = null;
-            if (c == null || !c.enabled || !c.gameObject.activeInHierarchy) return false;
+            if (c == null || !c.enabled || !c.gameObject.activeInHierarchy || !c.gameObject.scene.IsValid()) return false;
             rb = c.attachedRigidbody;
             if (rb == null) rb = null;
             return rb == null || rb.simulated;
@@ -223,10 +223,12 @@ namespace UnityEngine {
 
         static void Step() {
             bodies.RemoveAll(b => b == null);
-            var moving = bodies.Where(b => b.simulated && b.bodyType != RigidbodyType2D.Static && b.gameObject.activeInHierarchy)
+            var moving = bodies.Where(b => b.simulated && b.bodyType != RigidbodyType2D.Static && b.gameObject.activeInHierarchy && b.gameObject.scene.IsValid())
                 .OrderBy(b => Depth(b.transform)).ToList();
             var start = moving.Select(b => (p: b.transform.position, q: b.transform.rotation)).ToList();
+            var wheels = WheelMotors();
             for (int i = 0; i < moving.Count; i++) moving[i].Integrate(Time.fixedDeltaTime, start[i].p, start[i].q);
+            foreach (var (j, local) in wheels) HoldWheel(j, local);
 
             joints.RemoveAll(j => j == null);
             var linked = new HashSet<ulong>();
@@ -285,6 +287,26 @@ namespace UnityEngine {
             foreach (var k in exit) Send(k, "Exit");
             foreach (var k in enter) Send(k, "Enter");
             foreach (var k in stay) Send(k, "Stay");
+        }
+
+        // A used WheelJoint2D motor rolls the body it belongs to along x at the wheel's rim speed (motorSpeed in
+        // degrees per second, negative forward); the wheel keeps its place on the body (no suspension).
+        static List<(WheelJoint2D j, Vector3 local)> WheelMotors() {
+            var held = new List<(WheelJoint2D, Vector3)>();
+            foreach (var j in joints.OfType<WheelJoint2D>().Where(x => x != null)) {
+                Rigidbody2D a = j.attachedRigidbody, w = j.connectedBody;
+                if (!j.enabled || !j.gameObject.activeInHierarchy || !j.gameObject.scene.IsValid() || a == null || w == null || !a.simulated || !w.simulated) continue;
+                Collider2D rim = w.GetComponent<Collider2D>();
+                if (j.useMotor && rim != null) a.velocity = new Vector2(-j.motor.motorSpeed * Mathf.Deg2Rad * rim.bounds.extents.y, a.velocity.y);
+                held.Add((j, a.transform.InverseTransformPoint(w.transform.position)));
+            }
+            return held;
+        }
+
+        static void HoldWheel(WheelJoint2D j, Vector3 local) {
+            Rigidbody2D a = j.attachedRigidbody, w = j.connectedBody;
+            w.transform.position = a.transform.TransformPoint(local);
+            w.velocity = a.velocity;
         }
 
         static void Send(Contact k, string phase) {
