@@ -30,7 +30,7 @@ public static class Program {
         root.SetActive(false);
         var manager = root.AddComponent<CCScenesManager>();
         manager.faderCanvasGroup = Child(root, "Fader", typeof(RectTransform)).AddComponent<CanvasGroup>();
-        Set(manager, "cam", Tag(Child(root, "Camera"), "MainCamera").AddComponent<Camera>());
+        Set(manager, "cam", Child(root, "Camera").AddComponent<Camera>());
         var splash = Child(root, "Splashscreen", typeof(RectTransform)).AddComponent<SplashscreenAnim>();
         splash.splashscreenGroup = splash.gameObject.AddComponent<CanvasGroup>();
         Set(manager, "splashScreen", splash);
