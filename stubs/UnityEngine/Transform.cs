@@ -89,11 +89,12 @@ namespace UnityEngine {
             for (var t = p; t != null; t = t.parentRef) if (t == this) return;
             Vector3 wp = position, ws = lossyScale;
             Quaternion wr = rotation;
+            var home = root.gameObject.sceneData; // an unparented object stays in its scene
             if (parentRef != null) parentRef.children.Remove(this);
             else Host.Unroot(gameObject);
             parentRef = p;
             if (p != null) p.children.Add(this);
-            else Host.Root(gameObject, Host.activeScene);
+            else Host.Root(gameObject, home ?? Host.activeScene);
             if (worldPositionStays) {
                 position = wp;
                 rotation = wr;
