@@ -6,7 +6,8 @@ using Xunit;
 
 // The road scene ("Test") as the engine would load it, and the prefabs it loads from Resources: blocks of 10 units
 // of ground (the end block 30), a minigame block at position 1, an event block at position 2 holding a zone, a prop
-// and a random event, the end block with its ending and truck generator, four cars and a truck.
+// and a random event, the end block with its ending and truck generator, four cars (tagged "Player Car": the
+// generator clears such cars before it makes the chosen one) and a truck.
 static class RoadScene {
     public static readonly string[] Cars = { "Carl", "Pelleteuse", "Grue", "Foreuse" };
     public const string Brake = "SFX/Brake", ZoneSound = "SFX/Zone", EnterSound = "SFX/Minigame";
@@ -33,9 +34,15 @@ static class RoadScene {
 
     // runs until the road is built and the fade is over
     public static WheelJointCarMovement Arrive() {
-        Scenes.RunUntil(() => SceneManager.GetActiveScene().name == CCScenesManager.SceneName_Road && SaveParams.Instance.selectedCar != null
-            && CCScenesManager.Instance.faderCanvasGroup.alpha == 0f);
+        Reach(CCScenesManager.SceneName_Road);
+        Assert.True(SaveParams.Instance.selectedCar != null);
         return SaveParams.Instance.selectedCar;
+    }
+
+    public static void Reach(string scene) {
+        Host.Step();
+        Scenes.RunUntil(() => SceneManager.GetActiveScene().name == scene && CCScenesManager.Instance.faderCanvasGroup.alpha == 0f
+            && !CCScenesManager.Instance.isFading);
     }
 
     public static string[] Blocks() {
@@ -117,7 +124,7 @@ static class RoadScene {
     static void Register() {
         for (int i = 0; i < Cars.Length; i++) Prefab("Drivables/" + Cars[i], () => Car(Cars[i]));
         Prefab("PNJ/Truck", () => {
-            var truck = Car("Truck");
+            var truck = Program.Tag(Car("Truck"), "Untagged");
             Child(truck.transform.Find("Body").gameObject, "Cache", 0f, 0f, typeof(SpriteRenderer));
             return truck;
         });
@@ -140,7 +147,7 @@ static class RoadScene {
 
     // body, two wheels on motors, input and skeleton; it rests on the road (no gravity: the stand-in has no contact)
     static GameObject Car(string name) {
-        var car = new GameObject(name, typeof(Rigidbody2D), typeof(WheelJointCarMovement));
+        var car = Program.Tag(new GameObject(name, typeof(Rigidbody2D), typeof(WheelJointCarMovement)), "Player Car");
         car.GetComponent<Rigidbody2D>().gravityScale = 0f;
         car.GetComponent<WheelJointCarMovement>().brakeSounds = new[] { Brake };
         car.AddComponent<SetCarInteractable>().notInteractableTriggerMask = LayerMask.GetMask("NoCarTouch");
