@@ -83,4 +83,64 @@ public class RoadDrivingTests {
         Host.Run(1f);
         Assert.Equal(0.6f, arrow.alpha, 2);
     }
+
+    static GameObject Piece(string name, string layer, float x, float y, float width, float height, bool trigger, params System.Type[] components) {
+        var piece = new GameObject(name, components);
+        piece.layer = LayerMask.NameToLayer(layer);
+        piece.transform.position = new Vector3(x, y, 0f);
+        var box = piece.GetComponent<BoxCollider2D>() ?? piece.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(width, height);
+        box.isTrigger = trigger;
+        return piece;
+    }
+
+    static void Put(WheelJointCarMovement car, float x, float y = 1.5f) {
+        car.transform.position = new Vector3(x, y, 0f);
+        Host.Step(3);
+    }
+
+    [Fact]
+    public void The_cars_parts_answer_the_pieces_of_the_road() {
+        var car = RoadScene.Load(carID: 3);
+        Piece("NoTouch", "NoCarTouch", 8f, 1.5f, 2f, 10f, true);
+        Piece("beton", "Default", 12f, 1.5f, 1f, 3f, false);
+        Piece("Ramp", "Ramp", 16f, -0.5f, 1f, 1f, false);
+        var dig = Piece("DigZone", "Default", 8f, -20f, 6f, 4f, false, typeof(TrailRenderer), typeof(DiggingController));
+        var spring = Piece("Spring", "Default", 19f, 1.5f, 1f, 3f, true, typeof(MakeCarJump), typeof(Spine.Unity.SkeletonAnimation));
+        Host.Step(10);
+
+        Put(car, 8f);
+        Assert.False(car.IsInteractable);
+        Put(car, 3f);
+        Assert.True(car.IsInteractable);
+
+        Put(car, 12f);
+        Assert.True(car.isTouchingBeton);
+        Assert.True(car.GetComponentInChildren<CarBodyCollision>().bodyColliding);
+        Put(car, 3f);
+        Assert.False(car.isTouchingBeton);
+
+        Put(car, 15f);
+        Assert.True(car.wheels[1].GetComponent<WheelCollision>().touchingRamp);
+        Assert.False(car.wheels[0].GetComponent<WheelCollision>().touchingRamp);
+        Assert.True(car.wheelsTouchingRamp[1]);
+        Put(car, 3f);
+        Assert.False(car.wheels[1].GetComponent<WheelCollision>().touchingRamp);
+
+        Put(car, 8f, -20f);
+        Assert.True(car.isDigging);
+        Assert.Equal(0f, car.carRigidbody2D.gravityScale);
+        Assert.True(dig.GetComponent<TrailRenderer>().enabled);
+        Put(car, 3f);
+        Assert.False(car.isDigging);
+
+        Put(car, 19f);
+        Assert.True(car.isJumping);
+        Assert.False(car.allowLifting);
+        Assert.True(car.carRigidbody2D.velocity.y > 0f);
+        Assert.Equal("ressort_on", spring.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationName);
+        Host.Run(1.1f);
+        Assert.False(car.isJumping);
+        Assert.True(car.allowLifting);
+    }
 }

@@ -145,7 +145,8 @@ static class RoadScene {
 
     static void Prefab(string path, System.Func<GameObject> build) { Host.RegisterAsset("Prefabs/" + path, Host.Asset(build)); }
 
-    // body, two wheels on motors, input and skeleton; it rests on the road (no gravity: the stand-in has no contact)
+    // body, two wheels on motors, input and skeleton (the drill car a digging part); it rests on the road (no gravity:
+    // the stand-in has no contact response)
     static GameObject Car(string name) {
         var car = Program.Tag(new GameObject(name, typeof(Rigidbody2D), typeof(WheelJointCarMovement)), "Player Car");
         car.GetComponent<Rigidbody2D>().gravityScale = 0f;
@@ -158,6 +159,11 @@ static class RoadScene {
             var wheel = Child(car, x < 0 ? "BackWheel" : "FrontWheel", x, -1f, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(WheelCollision));
             wheel.GetComponent<Rigidbody2D>().gravityScale = 0f;
             car.AddComponent<WheelJoint2D>().connectedBody = wheel.GetComponent<Rigidbody2D>();
+        }
+        if (name == "Foreuse") {
+            var digger = Child(car, "Digger", 1.5f, -1f, typeof(BoxCollider2D));
+            digger.layer = Layer("DiggingCarLayer");
+            digger.GetComponent<BoxCollider2D>().isTrigger = true;
         }
         Child(car, "Input", 0f, 0f, typeof(MoveCarInput));
         Child(car, "Spine", 0f, 0f, typeof(SkeletonAnimation));
