@@ -1,9 +1,10 @@
 /*
  * Times gameplay activities in seconds of unpaused frame time and reports each one as an analytics
  * event when it ends. The singleton holds a session timer started on awake, one level timer, one
- * mini-game timer and a list of secondary timers. Update advances the level, session and listed
- * timers by frame delta, and app pause freezes them. Starting or ending a level, or changing
- * screen, first reports and clears every listed timer, so none of them outlives such a transition.
+ * mini-game timer and a list of secondary timers. Update advances the level, mini-game, session and
+ * listed timers by frame delta, and app pause freezes all but the mini-game's. Starting or ending a
+ * level, or changing screen, first reports and clears every listed timer, so none of them outlives
+ * such a transition.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -79,6 +80,9 @@ public class FirebaseManager : Singleton<FirebaseManager>
     {
         if(levelEvent != null)
             levelEvent.UpdateTimer(Time.deltaTime);
+
+        if(minigameEvent != null)
+            minigameEvent.UpdateTimer(Time.deltaTime);
 
         if(gameSessionEvent != null)
             gameSessionEvent.UpdateTimer(Time.deltaTime);

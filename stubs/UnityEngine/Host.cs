@@ -72,6 +72,12 @@ namespace UnityEngine {
         public static void LoadFirstScene(string name) { SceneManager.Load(name, LoadSceneMode.Single, null); }
         public static void Step(int frames = 1) { for (int i = 0; i < frames; i++) Frame(); }
         public static void Run(float seconds) { Step(Mathf.RoundToInt(seconds / FrameTime)); }
+        // the app going to the background and back (OnApplicationPause), and quitting: OnApplicationQuit, then every object goes
+        public static void Pause(bool paused) { foreach (var c in all.ToArray()) if (c.started && !c.destroyed && c.Live) Call(c, "OnApplicationPause", paused); }
+        public static void Quit() {
+            Broadcast("OnApplicationQuit");
+            foreach (var go in LiveObjects().ToArray()) if (go.transform.parent == null) DestroyNow(go);
+        }
 
         // ---- the loop ----
         static void Frame() {
