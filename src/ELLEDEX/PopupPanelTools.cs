@@ -31,6 +31,7 @@ namespace ELLEDEX
 
             CloseAllMenus();
             inLikePanel = true;
+            Show(panel, null);
             panel.SetTitleInfo(PopupPanel.TitleInfo.TitleType.Stars, string.Empty);
             panel.SetCarlPlusTextPanel(PopupPanel.CarlPlusTextPanel.CarlPanelType.Happy, "POPUP_LIKE_TEXT");
             panel.SetTextButtonsPanel(PopupPanel.TextButtonsPanel.PanelType.AcceptOrCancel, "POPUP_LIKE_RATE", () =>
@@ -38,7 +39,6 @@ namespace ELLEDEX
                 UIManager.WriteGoodFeedback();
                 panel.ClosePopup();
             }, true, "POPUP_LIKE_LATER", panel.ClosePopup);
-            Show(panel, null);
         }
 
         // Runs onLikePanelClosedAction once.
@@ -58,10 +58,10 @@ namespace ELLEDEX
                 return;
 
             CloseAllMenus();
+            Show(panel, onPanelClosed);
             panel.SetTitleInfo(PopupPanel.TitleInfo.TitleType.TextOnly, "POPUP_NO_INTERNET_TITLE");
             panel.SetCarlPlusTextPanel(PopupPanel.CarlPlusTextPanel.CarlPanelType.Sad, "POPUP_NO_INTERNET_TEXT");
             panel.SetTextButtonsPanel(PopupPanel.TextButtonsPanel.PanelType.OneOption, "POPUP_OK", panel.ClosePopup);
-            Show(panel, onPanelClosed);
         }
 
         static void Show(PopupPanel panel, UnityAction onPanelClosed)
@@ -82,7 +82,8 @@ namespace ELLEDEX
             UIManager.Instance.HidePanel(panel.canvasGroup, onPanelClosed);
         }
 
-        // Deactivates every sub-panel, so only those a Set method turns on are shown.
+        // Deactivates every sub-panel, so only those a Set method turns on are shown; the text buttons' panel stays
+        // active, as SetTextButtonsPanel reads its buttons' labels through the active hierarchy and shows each button itself.
         public static void CloseAllMenus()
         {
             PopupPanel panel = Panel;
@@ -94,7 +95,6 @@ namespace ELLEDEX
             Hide(panel.imageButtonsPanel?.panel);
             Hide(panel.complexButton1?.panel);
             Hide(panel.complexButton2?.panel);
-            Hide(panel.textButtonsPanel?.panel);
             Hide(panel.thanksForBuyingSpecialPanel == null ? null : panel.thanksForBuyingSpecialPanel.gameObject);
             Hide(panel.backCoolStuff);
             Hide(panel.frontCoolStuff);
