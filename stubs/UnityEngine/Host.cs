@@ -1,6 +1,7 @@
 // The host's part, not Unity's API: the player loop that runs the game's scripts as the engine would
 // (messages by reflection, coroutines, Invoke, end-of-frame Destroy, scenes, cloning), and the one small
-// entry a driver (tests, player) uses to step frames, feed touches, set the screen and register scenes/assets.
+// entry a driver (tests, player) uses to step frames, feed touches, set the screen, register scenes/assets,
+// and pause or quit the app.
 using System;
 using System.Collections;
 using System.Collections.Generic;
