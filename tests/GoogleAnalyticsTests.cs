@@ -6,19 +6,8 @@ using UnityEngine;
 using Xunit;
 
 public class GoogleAnalyticsTests {
-    // a listener as a module of the game would register one with GAManager.AddListener
-    class Listener : IGoogleAnalyticsLogger {
-        public readonly List<string> Heard = new List<string>();
-        public void LogCurrentScreen() { Heard.Add("screen"); }
-        public void OnCurrentScreenChanged(ScreenType currentScreen) { Heard.Add("changed " + currentScreen); }
-        public void LogStartEvent(string actionName, bool isPanel, bool useScreenName) { Heard.Add("start " + actionName); }
-        public void LogReturnEvent(string actionName, bool isPanel, bool useScreenName) { Heard.Add("return " + actionName); }
-        public void OnSceneLoadedSetCurrentScenePlusLogs(string sceneName) { Heard.Add("loaded " + sceneName); }
-        public void BeforeSceneLoadedLogs(string sceneName) { Heard.Add("unloading " + sceneName); }
-    }
-
     // boots with a GAManager and its tracker in the ScenesManager scene, as the scene file would hold them
-    static Listener Boot() {
+    static void Boot() {
         GoogleAnalyticsV4.Hits.Clear();
         Scenes.Start(CCScenesManager.SceneName_ScenesManager, scene => {
             Program.BuildScenesManager(scene);
@@ -29,19 +18,18 @@ public class GoogleAnalyticsTests {
             root.SetActive(true);
         });
         Host.Run(7f);
-        var listener = new Listener();
-        GAManager.AddListener(listener);
-        return listener;
     }
 
+    // events as category/action/label/value, screens as "screen name"
     static string[] Events() {
-        return GoogleAnalyticsV4.Hits.OfType<EventHitBuilder>().Select(h =>
-            h.GetEventCategory() + "/" + h.GetEventAction() + "/" + h.GetEventLabel() + "/" + h.GetEventValue()).ToArray();
+        return GoogleAnalyticsV4.Hits.Select(h => h is AppViewHitBuilder v ? "screen " + v.GetScreenName() : h is EventHitBuilder e ?
+            e.GetEventCategory() + "/" + e.GetEventAction() + "/" + e.GetEventLabel() + "/" + e.GetEventValue() : null)
+            .Where(h => h != null).ToArray();
     }
 
     [Fact]
     public void Screens_start_and_return_events_clicks_and_a_purchase_reach_the_tracker() {
-        var listener = Boot();
+        Boot();
         Assert.True(GAManager.Tracker.sessionStarted);
         GAManager.SetCurrentScreen(ScreenType.main_menu_screen);
         Host.Run(2f);
@@ -57,32 +45,33 @@ public class GoogleAnalyticsTests {
 
         Assert.Equal(new[] {
             "system/language/english/0",
+            "screen main_menu_screen",
+            "panels/forparents/start/0",
             "game/main_menu_screen/time_screen/9",
+            "screen for_parents_screen",
             "panels/forparents/click_youtube/0",
             "panels/calculator/goodanswer_all/0",
             "panels/calculator/goodanswer_for_parents_screen/0",
+            "panels/forparents/return/0",
             "panels/for_parents_screen/time_screen_all/1",
             "panels/for_parents_screen/time_screen_main_menu_screen/1",
+            "screen main_menu_screen",
         }, Events());
-        Assert.Equal(new[] { "screen", "changed main_menu_screen", "start forparents", "screen", "changed for_parents_screen",
-            "return forparents", "screen" }, listener.Heard);
         var item = Assert.Single(GoogleAnalyticsV4.Hits.OfType<ItemHitBuilder>());
         Assert.Equal(new object[] { "full_product", 0.99, 1L, "USD" }, new object[] { item.GetSKU(), item.GetPrice(), item.GetQuantity(), item.GetCurrencyCode() });
         Assert.StartsWith("T", item.GetTransactionID());
     }
 
     [Fact]
-    public void During_a_scene_change_nothing_is_timed_then_the_time_goes_under_the_loading_screen() {
-        var listener = Boot();
+    public void A_scene_change_is_timed_under_the_loading_screen_then_the_scene_screen_comes_back() {
+        Boot();
         GAManager.SetCurrentScreen(ScreenType.main_menu_screen);
         Host.Run(1f);
         CCScenesManager.Instance.FadeAndLoadScene(CCScenesManager.SceneName_Garage);
         Host.Run(5f);
         GAManager.SetCurrentScreen(ScreenType.map_screen);
 
-        Assert.Equal(new[] { "system/language/english/0", "game/loading_screen/time_screen/13" }, Events());
-        // (the screen logs left out: a GAManager of an earlier test still listens to the scene events and calls them)
-        Assert.Equal(new[] { "changed main_menu_screen", "unloading ScenesManager", "loaded SecondMenu", "changed map_screen" },
-            listener.Heard.Where(h => h != "screen"));
+        Assert.Equal(new[] { "system/language/english/0", "screen main_menu_screen",
+            "game/loading_screen/time_screen/10", "screen main_menu_screen", "game/main_menu_screen/time_screen/3", "screen map_screen" }, Events());
     }
 }

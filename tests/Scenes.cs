@@ -20,6 +20,9 @@ static class Scenes {
         Log.Clear();
         PlayerPrefs.DeleteAll();
         PaidStore.Uninstall();
+        // a new run of the app: no handler of an earlier one still listens to the scene events
+        foreach (var e in new[] { "BeforeSceneUnload", "AfterSceneLoad" })
+            typeof(CCScenesManager).GetField(e, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         Host.RegisterScenes(CCScenesManager.SceneName_ScenesManager, CCScenesManager.SceneName_TitleScreen,
             CCScenesManager.SceneName_Garage, CCScenesManager.SceneName_Road, CCScenesManager.SceneName_Fireworks,
             CCScenesManager.SceneName_Carwash, CCScenesManager.SceneName_Pizza);

@@ -23,6 +23,8 @@ public class GoogleAnalyticsV4 : MonoBehaviour
 
     public virtual void LogItem(ItemHitBuilder builder) => Hits.Add(builder);
 
+    public virtual void LogScreen(string title) => Hits.Add(new AppViewHitBuilder().SetScreenName(title));
+
     public virtual void LogException(string exceptionDescription, bool isFatal)
     {
         Hits.Add(new ExceptionHitBuilder().SetExceptionDescription(exceptionDescription).SetFatal(isFatal));
@@ -42,6 +44,13 @@ public class EventHitBuilder
     public string GetEventAction() => action;
     public string GetEventLabel() => label;
     public long GetEventValue() => value;
+}
+
+public class AppViewHitBuilder
+{
+    string screenName;
+    public AppViewHitBuilder SetScreenName(string v) { screenName = v; return this; }
+    public string GetScreenName() => screenName;
 }
 
 public class ExceptionHitBuilder
