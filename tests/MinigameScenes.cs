@@ -64,6 +64,9 @@ static class MinigameScenes {
         Host.Step();
     }
 
+    // nothing the scene ran threw
+    public static void NoExceptions() { Xunit.Assert.DoesNotContain(Scenes.Log, l => l.Contains("Exception")); }
+
     public static bool RoadLoaded() { return SceneManager.GetActiveScene().name == CCScenesManager.SceneName_Road; }
 
     public static string Logged(string name) {

@@ -153,6 +153,7 @@ public class PizzaTests {
         Scenes.RunUntil(() => p.controller.pizzaState == PizzaController.PizzaState.PizzaEaten, 4f);
         Assert.True(p.bites.biteMarks[1].gameObject.activeSelf);
         Scenes.RunUntil(RoadLoaded, 6f);
+        NoExceptions();
         Assert.EndsWith("ended=Finished", Logged("minigame_pizza"));
     }
 }
