@@ -10,9 +10,10 @@ static class MinigameScenes {
     // a 1 x 1 unit sprite
     public static Sprite Square() { return UnityEngine.Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f)); }
 
-    // boots to the title screen, then fades into the scene that build fills; returns once the fade is done
-    public static void Enter(string scene, Action<Scene> build) {
+    // boots to the title screen, then (after booted) fades into the scene that build fills; returns once the fade is done
+    public static void Enter(string scene, Action<Scene> build, Action booted = null) {
         Scenes.Boot();
+        booted?.Invoke();
         Firebase.Analytics.FirebaseAnalytics.Logged.Clear();
         Host.OnSceneLoad(scene, build);
         CCScenesManager.Instance.FadeAndLoadScene(scene);

@@ -118,10 +118,10 @@ namespace UnityEngine {
 
         public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => ignoredPairs.Contains(Key(collider1.id, collider2.id));
 
-        // In the physics world: enabled, on an active object, its body (if any) simulated.
+        // In the physics world: enabled, on an active object in a scene (not a prefab asset), its body (if any) simulated.
         static bool Live(Collider2D c, out Rigidbody2D rb) {
             rb = null;
-            if (c == null || !c.enabled || !c.gameObject.activeInHierarchy) return false;
+            if (c == null || !c.enabled || !c.gameObject.activeInHierarchy || !c.gameObject.scene.IsValid()) return false;
             rb = c.attachedRigidbody;
             if (rb == null) rb = null;
             return rb == null || rb.simulated;
