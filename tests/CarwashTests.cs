@@ -15,25 +15,6 @@ public class CarwashTests {
         public RainMaker rain;
     }
 
-    // the cars the game instantiates from Resources: a body, the drive input and a tool
-    public static void RegisterCars() {
-        SaveParams.Instance.carNames = new[] { "Digger", "Crane", "Drill", "Bulldozer" };
-        for (int id = 0; id < 4; id++) {
-            int carID = id;
-            Host.RegisterAsset("Prefabs/Drivables/" + SaveParams.Instance.carNames[id], Host.Asset(() => {
-                var car = new GameObject(SaveParams.Instance.carNames[carID], typeof(Rigidbody2D));
-                car.GetComponent<Rigidbody2D>().isKinematic = true;
-                var movement = car.AddComponent<WheelJointCarMovement>();
-                movement.carID = carID;
-                Program.Child(car, "Body", typeof(PolygonCollider2D)).transform.localScale = new Vector3(3f, 1.5f, 1f);
-                Program.Child(car, "Input", typeof(MoveCarInput));
-                movement.toolTransform = Program.Child(car, "Tool").transform;
-                movement.additionalToolTransform = Program.Child(car, "Arm").transform;
-                return car;
-            }));
-        }
-    }
-
     static Carwash Enter(int carID) {
         var w = new Carwash();
         MinigameScenes.Enter(CCScenesManager.SceneName_Carwash, scene => {

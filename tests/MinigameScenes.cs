@@ -20,6 +20,36 @@ static class MinigameScenes {
         Scenes.RunUntil(() => SceneManager.GetActiveScene().name == scene && CCScenesManager.Instance.faderCanvasGroup.alpha == 0f && !CCScenesManager.Instance.isFading);
     }
 
+    // the cars the game instantiates from Resources: a body wearing the disguises, stripes and a cabin
+    // painted by them, the drive input, a tool and an arm
+    public static void RegisterCars() {
+        SaveParams.Instance.carNames = new[] { "Digger", "Crane", "Drill", "Bulldozer" };
+        for (int id = 0; id < 4; id++) {
+            int carID = id;
+            Host.RegisterAsset("Prefabs/Drivables/" + SaveParams.Instance.carNames[id], Host.Asset(() => {
+                var car = new GameObject(SaveParams.Instance.carNames[carID], typeof(Rigidbody2D));
+                car.GetComponent<Rigidbody2D>().isKinematic = true;
+                var movement = car.AddComponent<WheelJointCarMovement>();
+                movement.carID = carID;
+                var body = Program.Child(car, "Body", typeof(SpriteRenderer), typeof(PolygonCollider2D));
+                body.transform.localScale = new Vector3(3f, 1.5f, 1f);
+                body.AddComponent<CarDisguise>().disguises = Enumerable.Range(0, 6).Select(i => Square()).ToArray();
+                var stripes = Program.Child(car, "Stripes", typeof(SpriteRenderer)).AddComponent<CarDisguise>();
+                stripes.changeDisguise = false;
+                stripes.changeColors11 = true;
+                stripes.colors = Enumerable.Range(0, 6).Select(i => new Color11 { color1 = new Color32((byte)i, 0, 0, 255) }).ToArray();
+                var cabin = Program.Child(car, "Cabin", typeof(SpriteRenderer)).AddComponent<CarDisguise>();
+                cabin.changeDisguise = false;
+                cabin.changeColors5 = true;
+                cabin.colors5 = Enumerable.Range(0, 6).Select(i => new Color5 { color5 = new Color32(0, (byte)i, 0, 255) }).ToArray();
+                Program.Child(car, "Input", typeof(MoveCarInput));
+                movement.toolTransform = Program.Child(car, "Tool").transform;
+                movement.additionalToolTransform = Program.Child(car, "Arm").transform;
+                return car;
+            }));
+        }
+    }
+
     public static GameObject Root(string name, params Type[] components) {
         var go = new GameObject(name);
         go.SetActive(false);
