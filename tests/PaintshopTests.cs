@@ -6,14 +6,15 @@ public class PaintshopTests {
     const string Scene = "Paintshop";
 
     // the paint shop scene: the car's place, the brush, two paint pots and the done button
-    class Paintshop {
+    internal class Paintshop {
         public PaintshopController controller;
         public CarPainter[] pots = new CarPainter[2];
         public EndMinigameButton done;
         public Transform specialToolPos;
     }
 
-    static Paintshop Enter(int carID) {
+    // extra adds to the scene's root what another test needs there
+    internal static Paintshop Enter(int carID, System.Action<GameObject> extra = null) {
         var s = new Paintshop();
         MinigameScenes.Enter(Scene, scene => {
             var common = CameraAndBackButton();
@@ -35,6 +36,7 @@ public class PaintshopTests {
             s.done = Sprite(root, "Done", new Vector3(5f, -3f, 0f), typeof(BoxCollider2D), typeof(ScaleObjectInScreenSpace)).AddComponent<EndMinigameButton>();
             s.done.GetComponent<ScaleObjectInScreenSpace>().yProportion = s.done.GetComponent<ScaleObjectInScreenSpace>().smallRatioYProportion = 10f;
 
+            extra?.Invoke(root);
             common.SetActive(true);
             root.SetActive(true);
         }, () => {
