@@ -15,7 +15,7 @@ public class CarwashTests {
         public RainMaker rain;
     }
 
-    static Carwash Enter(int carID) {
+    static Carwash Enter(int carID, float bubbleStep = 1f) {
         var w = new Carwash();
         MinigameScenes.Enter(CCScenesManager.SceneName_Carwash, scene => {
             var common = CameraAndBackButton();
@@ -25,8 +25,9 @@ public class CarwashTests {
             Program.Set(c, "showerStartPlacingSpeed", 20f);
             Program.Set(c, "showerLeavingPlacingSpeed", 20f);
             c.carPosition = Program.Child(root, "CarPosition").transform;
-            c.carPosition.position = new Vector3(0f, -1f, 0f);
+            c.carPosition.position = new Vector3(-1f, -1f, 0f);
             Program.Set(c, "specialToolPos", Program.Child(root, "SpecialToolPos").transform);
+            root.transform.Find("SpecialToolPos").localPosition = new Vector3(1f, 2f, 0f);
             c.carColliders = new Collider2D[3];
             for (int i = 0; i < 3; i++) {
                 var dirt = Program.Child(root, "CarDirt" + i);
@@ -49,7 +50,7 @@ public class CarwashTests {
             Program.Child(roller, "Bubbles", typeof(ParticleSystem), typeof(ShowerBubbleParticles));
             var r = w.roller = roller.AddComponent<Rollcleaner>();
             r.startingArrow = Program.Child(roller, "Arrow").transform;
-            r.stepXToSpawnBubblesRange = r.stepYToSpawnBubblesRange = Vector2.one;
+            r.stepXToSpawnBubblesRange = r.stepYToSpawnBubblesRange = Vector2.one * bubbleStep;
             Program.Set(r, "carLayer", (LayerMask)LayerMask.GetMask("CarDirt"));
             Program.Set(r, "bubblesPooler", Program.Child(root, "BubblesPooler").transform);
             Program.Set(r, "bubbleSpawnPrefab", Host.Asset(() => {
@@ -118,7 +119,7 @@ public class CarwashTests {
         Vector3 finger = At(w.roller);
         Touch(finger);
         Host.Step(2);
-        while (finger.x > -3f) {
+        while (finger.x > -4f) {
             finger.x -= 0.25f;
             Touch(finger);
             Host.Step(2);
@@ -134,12 +135,12 @@ public class CarwashTests {
         Assert.True(w.shower.canUseTool);
 
         // the shower, led over the car, rains on the bubbles until none is left
-        finger = new Vector3(-2.5f, -1f, 0f);
+        finger = new Vector3(-3.5f, -1f, 0f);
         Touch(finger);
         Host.Run(0.5f);
         Assert.True(w.shower.isUsingTool);
         Assert.True(w.rain.rainDrops.Count(d => d.activeSelf) > 5);
-        while (w.roller.visibleBubbles.Count > 0 && finger.x < 2.5f) {
+        while (w.roller.visibleBubbles.Count > 0 && finger.x < 1.5f) {
             finger.x += 0.05f;
             Touch(finger);
             Host.Step(2);
@@ -163,5 +164,40 @@ public class CarwashTests {
         NoExceptions();
         Assert.Equal("ended=Finished", Logged("minigame_carwash").Split(',')[1]);
         Assert.Equal("screen_name=road,screen_class=Game", Logged("screen_view"));
+    }
+
+    [Fact]
+    public void Let_go_on_the_left_third_the_roller_runs_to_its_limit_and_a_few_bubbles_clean_themselves() {
+        var w = Enter(2, 2.5f);
+        var car = w.controller.carToWash.GetComponent<WheelJointCarMovement>();
+        Assert.Equal(w.controller.transform.Find("SpecialToolPos").localPosition, car.toolTransform.localPosition);
+
+        Vector3 finger = At(w.roller);
+        Touch(finger);
+        Host.Step(2);
+        while (finger.x > -2.5f) {
+            finger.x -= 0.25f;
+            Touch(finger);
+            Host.Step(2);
+        }
+        Host.Release(0);
+        Host.Step();
+        Assert.Equal(LavamaticSceneController.LavomaticState.dirtyCar, w.controller.lavomatic);
+        Host.Run(0.5f);
+        Assert.NotEqual(LavamaticSceneController.LavomaticState.dirtyCar, w.controller.lavomatic);
+        Scenes.RunUntil(() => w.controller.lavomatic == LavamaticSceneController.LavomaticState.showering, 2f);
+
+        // with no more than five bubbles showing, lifting the shower anywhere cleans them
+        int left = w.roller.visibleBubbles.Count;
+        Assert.InRange(left, 1, 5);
+        Touch(new Vector3(5f, 3f, 0f));
+        Host.Step(3);
+        Assert.True(w.shower.isUsingTool);
+        Host.Release(0);
+        Host.Step();
+        Assert.Equal(left, w.roller.visibleBubbles.Count);
+        Assert.All(w.roller.visibleBubbles, b => Assert.True(b.GetComponent<ShowerBubbleSpawned>().autoClean));
+        Scenes.RunUntil(() => w.controller.lavomatic == LavamaticSceneController.LavomaticState.cleaned, 2f);
+        Assert.Empty(w.roller.visibleBubbles);
     }
 }

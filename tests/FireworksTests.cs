@@ -116,4 +116,46 @@ public class FireworksTests {
         NoExceptions();
         Assert.Equal("ended=Finished", Logged("minigame_fireworks").Split(',')[1]);
     }
+
+    [Fact]
+    public void Off_the_structure_a_firework_falls_away_and_back_on_its_spawner_it_places_itself() {
+        var f = Enter();
+        // the screen edges a falling firework is checked against, as the scene before left them for this view
+        EvraLio.Functions.CCScreenInfo.Calculate();
+        Drag(At(f.spawners[0]), new Vector3(-2.5f, -4.6f, 0f));
+        var fallen = Object.FindObjectOfType<DynamiteSpawned>();
+        Assert.True(fallen.dynamitePlaced && !fallen.IsInteractable);
+        Assert.Equal("Carl", fallen.GetComponent<SpriteRenderer>().sortingLayerName);
+        Assert.Empty(f.pooler.dynamiteSpawns);
+
+        Tap(At(f.spawners[1]));
+        var placed = Object.FindObjectsOfType<DynamiteSpawned>().Single(d => d != fallen);
+        Assert.False(f.spawners[1].GetComponent<Collider2D>().enabled);
+        Host.Run(1f);
+        Assert.True(f.spawners[1].GetComponent<Collider2D>().enabled);
+        Scenes.RunUntil(() => fallen == null, 4f);
+        Assert.Equal(new[] { placed }, f.pooler.dynamiteSpawns);
+        Assert.True(placed.IsInteractable);
+        Assert.Same(f.pooler.transform, placed.transform.parent);
+    }
+
+    [Fact]
+    public void The_plunger_before_the_maximum_sends_the_spawners_away_and_still_ends_the_level() {
+        var f = Enter();
+        Drag(At(f.spawners[0]), Ramp);
+        Drag(At(f.spawners[1]), Ramp + Vector3.right);
+        Host.Run(0.5f);
+        Assert.Equal(DestroyerSceneController.DestroyerState.placingDynamite, f.controller.destroyerState);
+
+        Tap(At(f.plunger));
+        Assert.All(f.spawners, s => Assert.Equal("Carl", s.GetComponent<SpriteRenderer>().sortingLayerName));
+        Host.Run(2f);
+        var place = f.spawners[1].GetComponent<PlaceObjectInScreenSpace>();
+        Assert.Equal(135f, place.GetYPosition(), 1);
+        Assert.Equal(105f, place.GetXPosition(), 1);
+        Assert.Equal(DestroyerSceneController.DestroyerState.exploding, f.controller.destroyerState);
+        Scenes.RunUntil(RoadLoaded, 6f);
+        Assert.Empty(Object.FindObjectsOfType<DynamiteSpawned>());
+        Assert.Equal("ended=Finished", Logged("minigame_fireworks").Split(',')[1]);
+    }
 }

@@ -96,4 +96,20 @@ public class PaintshopTests {
         Assert.Same(later.transform.Find("Body").GetComponent<CarDisguise>().disguises[2], later.transform.Find("Body").GetComponent<SpriteRenderer>().sprite);
         Assert.Equal(new Color32(2, 0, 0, 255), (Color32)Stripe(later.transform));
     }
+
+    [Fact]
+    public void Car_3_swings_its_arm_out_and_the_pot_of_the_disguise_worn_changes_nothing() {
+        var s = Enter(3);
+        var car = Object.FindObjectOfType<WheelJointCarMovement>();
+        Assert.Equal(9.2f, car.additionalToolTransform.localPosition.x, 3);
+        Assert.Equal(Vector3.zero, car.toolTransform.localPosition);
+        var body = car.transform.Find("Body").GetComponent<CarDisguise>();
+        Assert.Same(body.disguises[1], body.GetComponent<SpriteRenderer>().sprite);
+        Assert.Equal(new Color32(1, 0, 0, 255), (Color32)Stripe(car));
+
+        Tap(At(s.pots[0]));
+        Assert.Null(s.controller.selectedPainter);
+        Assert.False(EvraLio.Functions.CCTween.HasTweenOfType(s.pots[0].gameObject, TweenAction.SCALE));
+        Assert.Same(body.disguises[1], body.GetComponent<SpriteRenderer>().sprite);
+    }
 }

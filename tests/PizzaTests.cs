@@ -156,4 +156,22 @@ public class PizzaTests {
         NoExceptions();
         Assert.EndsWith("ended=Finished", Logged("minigame_pizza"));
     }
+
+    [Fact]
+    public void Off_the_pizza_a_topping_falls_away_and_on_its_spawner_it_lands_by_itself() {
+        var p = Enter();
+        Scenes.RunUntil(() => p.controller.pizzaState == PizzaController.PizzaState.AddingIngredients, 3f);
+        Host.Run(1.2f);
+
+        Drag(At(p.spawners[0]), new Vector3(-2.5f, -4.6f, 0f));
+        var fallen = p.spawned.GetChild(0).GetComponent<PizzaIngredientSpawned>();
+        Assert.False(fallen.IsPlaced);
+        Assert.Equal("Carl", fallen.GetComponent<SpriteRenderer>().sortingLayerName);
+
+        Tap(At(p.spawners[1]));
+        var landed = p.spawned.GetChild(1).GetComponent<PizzaIngredientSpawned>();
+        Assert.True(landed.IsPlaced);
+        Scenes.RunUntil(() => fallen == null, 4f);
+        Assert.True(p.controller.pizzaCollider.OverlapPoint(At(landed)));
+    }
 }
