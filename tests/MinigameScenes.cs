@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 // What the minigame scenes share: the way in from the title screen, their camera and back button, and
 // touches given in world positions.
@@ -50,10 +49,10 @@ static class MinigameScenes {
         }
     }
 
-    public static GameObject Root(string name, params Type[] components) {
+    // a scene root, made inactive until its objects hold their values
+    public static GameObject Root(string name) {
         var go = new GameObject(name);
         go.SetActive(false);
-        foreach (var type in components) go.AddComponent(type);
         return go;
     }
 

@@ -41,7 +41,7 @@ public class PizzaTests {
             p.bites.timeBetweenBites = 0.1f;
             p.bites.biteMarks = new[] { Program.Child(bites, "Bite1").transform, Program.Child(bites, "Bite2").transform };
             p.spawned = Program.Child(root, "Ingredients").transform;
-            c.camEndPos = Program.Child(root, "CamEnd").transform;
+            c.camEndPos = Program.Child(root, "CamEnd", typeof(PlacePizzaInScreenSpace)).transform;
 
             var selector = Program.Child(root, "Selector").AddComponent<PizzaIngredientsSelector>();
             c.ingredientsSelector = selector;
@@ -147,11 +147,13 @@ public class PizzaTests {
         Assert.Equal(p.spicer.startPosition, At(p.spicer));
         Assert.True(p.tutorial.animate);
 
+        Assert.True(new Vector3(10f / 3f, 2.5f, 0f) == p.controller.camEndPos.position);
         Tap(At(p.eat));
         Assert.False(p.tutorial.animate);
         Assert.Equal(PizzaController.PizzaState.EatingPizza, p.controller.pizzaState);
         Scenes.RunUntil(() => p.controller.pizzaState == PizzaController.PizzaState.PizzaEaten, 4f);
         Assert.True(p.bites.biteMarks[1].gameObject.activeSelf);
+        Assert.True(Camera.main.transform.position.x > 0f && Camera.main.orthographicSize < 5f);
         Scenes.RunUntil(RoadLoaded, 6f);
         NoExceptions();
         Assert.EndsWith("ended=Finished", Logged("minigame_pizza"));
