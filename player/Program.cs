@@ -52,8 +52,10 @@ public static class Program {
     }
 
     public static GameObject Child(GameObject parent, string name, params Type[] components) {
-        var go = new GameObject(name, components);
+        // parented first, so its components wake with the parent's and not before
+        var go = new GameObject(name, Array.FindAll(components, typeof(Transform).IsAssignableFrom));
         go.transform.SetParent(parent.transform, false);
+        foreach (var type in components) if (!typeof(Transform).IsAssignableFrom(type)) go.AddComponent(type);
         return go;
     }
 
