@@ -12,6 +12,8 @@ using UnityEngine.SceneManagement;
 public static class Program {
     static void Main(string[] args) {
         float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 10f;
+        // the code's own online check (System.Net.WebClient) goes where the web stand-in goes, not to the host it names
+        System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy(Environment.GetEnvironmentVariable("UNITY_STUB_WEB_BASE") ?? "http://127.0.0.1:8080");
         Host.RegisterScenes(CCScenesManager.SceneName_ScenesManager, CCScenesManager.SceneName_TitleScreen,
             CCScenesManager.SceneName_Garage, CCScenesManager.SceneName_Road, CCScenesManager.SceneName_Fireworks,
             CCScenesManager.SceneName_Carwash, CCScenesManager.SceneName_Pizza);
