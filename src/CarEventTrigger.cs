@@ -513,7 +513,7 @@ public class CarEventTrigger : MonoBehaviour, IInteractable
 	public void OnTouchEnded()
 	{
 		DebugManager.Log("Touch end interactable object");
-		if (!carScript.isGrounded || !cleanFirstTouch)
+		if (!carScript.isGrounded || (eventEnabled && !cleanFirstTouch))
 		{
 			return;
 		}

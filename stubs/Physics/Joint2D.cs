@@ -47,5 +47,13 @@ namespace UnityEngine {
         public Vector2 anchor, target;
         public bool autoConfigureTarget = true;
         public float maxForce = 1000f, dampingRatio = 1f, frequency = 5f;
+
+        // The target joint's step: while enabled, the body's velocity takes the anchor toward the target at
+        // each fixed step, as a stiff spring of this frequency would, without overshooting in one step.
+        internal void Pull(float dt) {
+            Rigidbody2D rb = attachedRigidbody;
+            if (!enabled || !gameObject.activeInHierarchy || rb == null || !rb.simulated || rb.bodyType != RigidbodyType2D.Dynamic) return;
+            rb.velocity = (target - (Vector2)transform.TransformPoint(anchor)) * Mathf.Min(2f * Mathf.PI * frequency, 1f / dt);
+        }
     }
 }

@@ -222,6 +222,7 @@ namespace UnityEngine {
         }
 
         static void Step() {
+            foreach (var t in joints.OfType<TargetJoint2D>()) if (t != null) t.Pull(Time.fixedDeltaTime);
             bodies.RemoveAll(b => b == null);
             var moving = bodies.Where(b => b.simulated && b.bodyType != RigidbodyType2D.Static && b.gameObject.activeInHierarchy)
                 .OrderBy(b => Depth(b.transform)).ToList();

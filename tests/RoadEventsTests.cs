@@ -1,0 +1,104 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static RoadEventsScene;
+
+public class RoadEventsTests {
+    // the crane's pince hanging from the car, with its pulley and rest place
+    static Transform Crane() {
+        var car = Car.gameObject;
+        var pince = Child(car, "Pince", new Vector3(3f, 3f), typeof(Rigidbody2D), typeof(TargetJoint2D), typeof(DistanceJoint2D), typeof(CircleCollider2D), typeof(BoxCollider2D));
+        pince.layer = LayerMask.NameToLayer("NoCarCol");
+        var body = pince.GetComponent<Rigidbody2D>();
+        body.simulated = false;
+        body.gravityScale = 0f;
+        pince.GetComponent<TargetJoint2D>().enabled = false;
+        pince.GetComponent<DistanceJoint2D>().connectedBody = car.GetComponent<Rigidbody2D>();
+        pince.GetComponent<CircleCollider2D>().enabled = false;
+        pince.GetComponent<BoxCollider2D>().enabled = false;
+        Child(pince, "Pince_right", Vector3.zero);
+        Child(pince, "Pince_left", Vector3.zero);
+        Car.toolTransform = pince.transform;
+        Car.additionalToolTransform = Child(car, "Poulie", new Vector3(2f, 6f)).transform;
+        Car.restToolPosTransform = Child(car, "ToolRest", new Vector3(3f, 3f)).transform;
+        return pince.transform;
+    }
+
+    // an event at x: the car's trigger on its left edge, the tap area (its bump object) over x-3..x+5,
+    // the car's place in front of it at x 0.5
+    static CarEventTrigger Event(string name, float x) {
+        var go = Root(name, new Vector3(x, 2f), typeof(BoxCollider2D), typeof(DesactivateInteractableOnScreenLimits));
+        Box(go, new Vector2(1f, 10f), new Vector2(-4.5f, 0f));
+        var trigger = go.AddComponent<CarEventTrigger>();
+        trigger.eventName = name;
+        Child(go, "CarPosTransform", new Vector3(0.5f - x, -2f));
+        trigger.bumpTransform = Child(go, "BumpObject", Vector3.zero, typeof(BoxCollider2D)).transform;
+        Box(trigger.bumpTransform.gameObject, new Vector2(8f, 10f), new Vector2(1f, 0f));
+        return trigger;
+    }
+
+    static void Box(GameObject go, Vector2 size, Vector2 offset) {
+        var box = go.GetComponent<BoxCollider2D>();
+        box.size = size;
+        box.offset = offset;
+        box.isTrigger = true;
+    }
+
+    // a wall of six bricks at x 17 and 18.2 for the crane to knock down
+    static CarEventTrigger Wall() {
+        var wall = Event("wall", 15f);
+        wall.isGrueCasserMur = true;
+        var bricks = Child(wall.bumpTransform.gameObject, "Briques", Vector3.zero);
+        for (int i = 0; i < 6; i++) {
+            var brick = Child(bricks, "Brick" + i, new Vector3(2f + i % 2 * 1.2f, -1.5f + i / 2 * 1.2f), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(DeleteBricks));
+            brick.GetComponent<Rigidbody2D>().gravityScale = 0f;
+            brick.GetComponent<DeleteBricks>().isSensiblebrick = true;
+        }
+        return wall;
+    }
+
+    // the garage button, which finds the level's end through the map generator
+    static GarageUIButton Garage() {
+        var map = Root("Map", Vector3.zero, typeof(MapGenerator2));
+        map.GetComponent<MapGenerator2>().enabled = false;
+        map.GetComponent<MapGenerator2>().endBlock = Child(map, "End", Vector3.zero, typeof(EndGameAnimationController));
+        var end = map.GetComponentInChildren<EndGameAnimationController>(true);
+        end.enabled = false;
+        end.particlesParent = Child(end.gameObject, "Particles", Vector3.zero);
+        return Root("GarageButton", Vector3.zero, typeof(RectTransform), typeof(GarageUIButton)).GetComponent<GarageUIButton>();
+    }
+
+    [Fact]
+    public void A_tapped_wall_is_knocked_down_by_the_crane_that_follows_the_finger() {
+        CarEventTrigger wall = null;
+        GarageUIButton garage = null;
+        Transform pince = null;
+        Start(() => { pince = Crane(); wall = Wall(); garage = Garage(); });
+        Host.Run(3f);
+        Touch(13f, 2f);
+        Host.Step();
+        Host.Release(0);
+        Host.Step();
+
+        Assert.Same(wall, Car.currentEvent);
+        Assert.Contains("wall__started", Scenes.Log);
+        Assert.False(TouchManager.Instance.allowToTakeObjects);
+        Assert.False(garage.GetComponent<Button>().interactable);
+
+        Host.Run(1f);
+        Touch(13f, 2f);
+        Host.Step();
+        Touch(16f, 1f);
+        Host.Run(0.3f);
+        Assert.True(Vector2.Distance(pince.position, new Vector2(16f, 1f)) < 0.1f);
+        Touch(17f, 0.5f);
+        Host.Run(4f);
+
+        Assert.Null(Car.currentEvent);
+        Assert.Contains(Firebase.Analytics.FirebaseAnalytics.Logged, e => e.name == "wall");
+        Assert.True(Car.carMove.allowCarMovement);
+        Assert.True(TouchManager.Instance.allowToTakeObjects);
+        Assert.True(garage.GetComponent<Button>().interactable);
+    }
+}
