@@ -52,7 +52,7 @@ namespace UnityEngine {
         // each fixed step, as a stiff spring of this frequency would, without overshooting in one step.
         internal void Pull(float dt) {
             Rigidbody2D rb = attachedRigidbody;
-            if (!enabled || !gameObject.activeInHierarchy || rb == null || !rb.simulated || rb.bodyType != RigidbodyType2D.Dynamic) return;
+            if (!enabled || !gameObject.activeInHierarchy || !gameObject.scene.IsValid() || rb == null || !rb.simulated || rb.bodyType != RigidbodyType2D.Dynamic) return;
             rb.velocity = (target - (Vector2)transform.TransformPoint(anchor)) * Mathf.Min(2f * Mathf.PI * frequency, 1f / dt);
         }
     }

@@ -122,6 +122,7 @@ namespace UnityEngine {
         static bool Live(Collider2D c, out Rigidbody2D rb) {
             rb = null;
             if (c == null || !c.enabled || !c.gameObject.activeInHierarchy) return false;
+            if (!c.gameObject.scene.IsValid()) return false; // a prefab asset lies in no scene's physics
             rb = c.attachedRigidbody;
             if (rb == null) rb = null;
             return rb == null || rb.simulated;
@@ -226,6 +227,7 @@ namespace UnityEngine {
             bodies.RemoveAll(b => b == null);
             var moving = bodies.Where(b => b.simulated && b.bodyType != RigidbodyType2D.Static && b.gameObject.activeInHierarchy)
                 .OrderBy(b => Depth(b.transform)).ToList();
+            moving.RemoveAll(b => !b.gameObject.scene.IsValid());
             var start = moving.Select(b => (p: b.transform.position, q: b.transform.rotation)).ToList();
             for (int i = 0; i < moving.Count; i++) moving[i].Integrate(Time.fixedDeltaTime, start[i].p, start[i].q);
 
