@@ -19,8 +19,8 @@ static class RoadEventsScene {
     public static void Start(Action build = null) {
         Scenes.Start(CCScenesManager.SceneName_Road, scene => {
             roots.Clear();
-            Host.RegisterAsset("Prefabs/PNJ/Truck", Host.Asset(() => Vehicle(new GameObject("Truck"), "Truck")));
-            Host.RegisterAsset("Prefabs/PNJ/Van", Host.Asset(() => Vehicle(new GameObject("Van"), "Van")));
+            Host.RegisterAsset("Prefabs/PNJ/Truck", Host.Asset(() => Vehicle(new GameObject("Truck"), "Truck").gameObject));
+            Host.RegisterAsset("Prefabs/PNJ/Van", Host.Asset(() => Vehicle(new GameObject("Van"), "Van").gameObject));
             var managers = Root("Managers", Vector3.zero);
             Program.Child(managers, "DebugManager").AddComponent<DebugManager>().logFirebaseEvents = true;
             managers.GetComponentInChildren<DebugManager>(true).logDebugMessages = true;
@@ -89,6 +89,15 @@ static class RoadEventsScene {
 
     // a finger put on the world point and moved, or lifted
     public static void Touch(float x, float y, int finger = 0) { Host.Touch(finger, Screen(x, y)); }
+
+    // the finger slid from one world point to another over the given time
+    public static void Drag(float x0, float y0, float x1, float y1, float seconds, int finger = 0) {
+        int frames = Mathf.RoundToInt(seconds / Host.FrameTime);
+        for (int i = 1; i <= frames; i++) {
+            Touch(Mathf.Lerp(x0, x1, (float)i / frames), Mathf.Lerp(y0, y1, (float)i / frames), finger);
+            Host.Step();
+        }
+    }
 
     // the truck that a car entering the returned trigger makes the PNJ manager bring
     public static GeneratePNJ Generator(GameObject parent, Vector3 localPosition, bool withCache = false) {

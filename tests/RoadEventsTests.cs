@@ -25,11 +25,29 @@ public class RoadEventsTests {
         return pince.transform;
     }
 
-    // an event at x: the car's trigger on its left edge, the tap area (its bump object) over x-3..x+5,
-    // the car's place in front of it at x 0.5
-    static CarEventTrigger Event(string name, float x) {
-        var go = Root(name, new Vector3(x, 2f), typeof(BoxCollider2D), typeof(DesactivateInteractableOnScreenLimits));
-        Box(go, new Vector2(1f, 10f), new Vector2(-4.5f, 0f));
+    // the digger's bucket on the car, with the place it breaks rocks from
+    static Transform Digger() {
+        var car = Car.gameObject;
+        var pelle = Child(car, "Pelle", new Vector3(3f, 3f), typeof(Rigidbody2D), typeof(TargetJoint2D), typeof(PolygonCollider2D), typeof(BoxCollider2D));
+        pelle.layer = LayerMask.NameToLayer("NoCarCol");
+        pelle.GetComponent<Rigidbody2D>().simulated = false;
+        pelle.GetComponent<Rigidbody2D>().gravityScale = 0f;
+        pelle.GetComponent<TargetJoint2D>().enabled = false;
+        pelle.GetComponent<PolygonCollider2D>().enabled = false;
+        pelle.GetComponent<BoxCollider2D>().enabled = false;
+        Child(pelle, "PelleRockPos", new Vector3(4f, -1f));
+        Car.toolTransform = pelle.transform;
+        Car.restToolPosTransform = Child(car, "ToolRest", new Vector3(3f, 3f)).transform;
+        return pelle.transform;
+    }
+
+    // an event at x, under parent if given: the car's trigger at triggerX (by default on its left edge),
+    // the tap area (its bump object) over x-3..x+5, the car's place in front of it at x 0.5
+    static CarEventTrigger Event(string name, float x, GameObject parent = null, float triggerX = float.NaN) {
+        var go = parent == null ? Root(name, new Vector3(x, 2f)) : Child(parent, name, new Vector3(x, 2f) - parent.transform.position);
+        go.AddComponent<BoxCollider2D>();
+        go.AddComponent<DesactivateInteractableOnScreenLimits>();
+        Box(go, new Vector2(1f, 10f), new Vector2(float.IsNaN(triggerX) ? -4.5f : triggerX - x, 0f));
         var trigger = go.AddComponent<CarEventTrigger>();
         trigger.eventName = name;
         Child(go, "CarPosTransform", new Vector3(0.5f - x, -2f));
@@ -67,6 +85,56 @@ public class RoadEventsTests {
         end.enabled = false;
         end.particlesParent = Child(end.gameObject, "Particles", Vector3.zero);
         return Root("GarageButton", Vector3.zero, typeof(RectTransform), typeof(GarageUIButton)).GetComponent<GarageUIButton>();
+    }
+
+    // a rock of two states, in the way of the event's bump object
+    static MultistateObject Rock(CarEventTrigger ev) {
+        var rock = Child(ev.bumpTransform.gameObject, "Rocktobreak", new Vector3(0f, -1f), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(MultistateObject)).GetComponent<MultistateObject>();
+        rock.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+        rock.GetComponent<BoxCollider2D>().enabled = false;
+        Child(rock.gameObject, "Shadow", Vector3.zero);
+        var texture = new Texture2D(10, 10);
+        rock.spritesArray = new[] { Sprite.Create(texture, new Rect(0, 0, 10, 10), Vector2.one * 0.5f), Sprite.Create(texture, new Rect(0, 0, 10, 10), Vector2.one * 0.5f) };
+        rock.isEvent = true;
+        rock.breakingMask = LayerMask.GetMask("NoCarCol");
+        return rock;
+    }
+
+    [Fact]
+    public void The_car_entering_a_rock_event_starts_it_and_the_broken_rock_sends_the_truck_away() {
+        CarEventTrigger ev = null;
+        GeneratePNJ generator = null;
+        Start(() => {
+            Digger();
+            var block = Root("Block", Vector3.zero);
+            generator = Generator(block, new Vector3(-3f, 0f));
+            Child(block, "PNJMoveTrigger", new Vector3(25f, 0f), typeof(BoxCollider2D), typeof(PNJMoveTrigger));
+            ev = Event("rock", 15f, block, 0.5f);
+            ev.isLaunchAutomatic = ev.isPelleteuseCasserRocher = ev.triggerMoveOnEventFinish = true;
+            Rock(ev);
+            Car.transform.position = new Vector3(-3f, 0f);
+        });
+        Host.Run(3f);
+        var truck = generator.generatedPNJ.GetComponent<WheelJointCarMovement>();
+        Car.transform.position = new Vector3(0.5f, 0f);
+        Host.Run(0.1f);
+        Assert.Same(ev, Car.currentEvent);
+        Assert.False(Car.carMove.allowCarMovement);
+
+        Host.Run(1.5f);
+        Touch(5f, 4f);
+        Host.Run(0.3f);
+        Drag(5f, 4f, 15f, 1f, 0.3f);
+        Assert.Equal(1, ev.rock.currentState);
+        Drag(15f, 1f, 5f, 4f, 0.3f);
+        Drag(5f, 4f, 15f, 1f, 0.3f);
+        Host.Run(1f);
+
+        Assert.Null(Car.currentEvent);
+        Assert.True(ev == null);
+        Assert.Contains(Firebase.Analytics.FirebaseAnalytics.Logged, e => e.name == "rock");
+        Assert.True(truck.autoMove);
+        Assert.Equal(3f, truck.moveDir);
     }
 
     [Fact]
