@@ -99,10 +99,11 @@ static class RoadEventsScene {
         }
     }
 
-    // the truck that a car entering the returned trigger makes the PNJ manager bring
-    public static GeneratePNJ Generator(GameObject parent, Vector3 localPosition, bool withCache = false) {
+    // the truck that a car entering the returned trigger (triggerOffset from it) makes the PNJ manager bring
+    public static GeneratePNJ Generator(GameObject parent, Vector3 localPosition, bool withCache = false, float triggerOffset = 0f) {
         var generator = Child(parent, "GeneratePNJ", localPosition, typeof(GeneratePNJ)).GetComponent<GeneratePNJ>();
         generator.GetComponent<BoxCollider2D>().size = new Vector2(2f, 10f);
+        generator.GetComponent<BoxCollider2D>().offset = new Vector2(triggerOffset, 0f);
         generator.withCache = withCache;
         return generator;
     }

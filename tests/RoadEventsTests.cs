@@ -138,6 +138,96 @@ public class RoadEventsTests {
     }
 
     [Fact]
+    public void The_mud_the_truck_brings_fills_the_hole_and_the_truck_moves_on() {
+        HoleEventController hole = null;
+        GeneratePNJ generator = null;
+        Start(() => {
+            var block = Root("Block", Vector3.zero);
+            generator = Generator(block, new Vector3(-1f, 0f));
+            var move = Child(block, "PNJMoveTrigger", new Vector3(25f, 0f), typeof(BoxCollider2D), typeof(PNJMoveTrigger)).GetComponent<PNJMoveTrigger>();
+            var holeObject = Child(block, "Hole", new Vector3(10f, 0f), typeof(HoleEventController), typeof(BoxCollider2D), typeof(ResetHoleEffect));
+            hole = holeObject.GetComponent<HoleEventController>();
+            hole.movePNJ = move;
+            hole.sumEffect = 0.6f;
+            holeObject.GetComponent<ResetHoleEffect>().holeEvent = hole;
+            holeObject.GetComponent<BoxCollider2D>().isTrigger = true;
+            holeObject.GetComponent<BoxCollider2D>().size = new Vector2(25f, 4f);
+            var mud = Child(holeObject, "Mud", Vector3.zero, typeof(MudParticles));
+            for (int i = 0; i < 2; i++) {
+                var particle = Child(mud, "Particle" + i, new Vector3(i * 0.5f, 2f + 2f * i), typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(FallingInHoleObject)).GetComponent<FallingInHoleObject>();
+                particle.fallPoint = holeObject.transform;
+                particle.holeController = hole;
+            }
+        });
+        Host.Step();
+        var truck = generator.generatedPNJ.GetComponent<WheelJointCarMovement>();
+        Assert.True(hole.startEvent);
+        Host.Run(1.5f);
+
+        Assert.True(hole.effect >= 1f);
+        Assert.True(truck.autoMove);
+        Assert.Equal(3f, truck.moveDir);
+    }
+
+    // ground the tools dig into, over x 0..5 and y 0..2 of go, rising as mud falls in
+    static DynamicGroundMesh Ground(GameObject go, bool forEvent) {
+        go.AddComponent<PolygonCollider2D>().isTrigger = true;
+        var ground = go.AddComponent<DynamicGroundMesh>();
+        ground.width = ground.divisions = 8;
+        ground.meshCurve = new AnimationCurve(new Keyframe(0f, 2f), new Keyframe(1f, 2f));
+        ground.meshCurveMax = new AnimationCurve(new Keyframe(0f, 3f), new Keyframe(1f, 3f));
+        ground.isForEvent = forEvent;
+        return ground;
+    }
+
+    [Fact]
+    public void The_crane_digs_the_ground_into_the_truck_until_the_truck_is_loaded() {
+        CarEventTrigger dig = null;
+        DynamicGroundMesh ground = null;
+        GeneratePNJ generator = null;
+        Start(() => {
+            Host.RegisterAsset("Prefabs/PNJ/Truck", Host.Asset(() => {
+                var truck = Vehicle(new GameObject("Truck"), "Truck").gameObject;
+                Ground(Child(truck, "Load", new Vector3(-2f, 1f)), false);
+                Child(truck, "MudKill", new Vector3(0f, 6f), typeof(BoxCollider2D), typeof(MudKill));
+                Box(truck.transform.Find("MudKill").gameObject, new Vector2(1f, 6f), Vector2.zero);
+                return truck;
+            }));
+            Crane();
+            var block = Root("Block", Vector3.zero);
+            generator = Generator(block, new Vector3(22f, 0f), false, -22f);
+            Child(block, "PNJMoveTrigger", new Vector3(30f, 0f), typeof(BoxCollider2D), typeof(PNJMoveTrigger));
+            dig = Event("dig", 15f, block);
+            dig.isGrueCreuse = true;
+            dig.bumpFeedbackTransform = Child(dig.gameObject, "Ground", new Vector3(-5f, -4f)).transform;
+            ground = Ground(dig.bumpFeedbackTransform.gameObject, true);
+            ground.throwMudPrefab = Host.Asset(() => new GameObject("Mud", typeof(CircleCollider2D)));
+            ground.throwMudPrefab.layer = LayerMask.NameToLayer("Mud");
+        });
+        Host.Run(3f);
+        var truck = generator.generatedPNJ.GetComponent<WheelJointCarMovement>();
+        Touch(13f, 2f);
+        Host.Step();
+        Host.Release(0);
+        Host.Run(1f);
+
+        Touch(13f, 2f);
+        Host.Step();
+        for (int load = 0; load < 4; load++) {
+            Drag(load == 0 ? 13f : 21f, load == 0 ? 2f : 7f, 12.5f, -1.6f, 0.3f);
+            Host.Run(0.1f);
+            Drag(12.5f, -1.6f, 21f, 7f, 0.3f);
+        }
+        Host.Run(2.5f);
+
+        Assert.Null(Car.currentEvent);
+        Assert.Contains(Firebase.Analytics.FirebaseAnalytics.Logged, e => e.name == "dig");
+        Assert.True(GameObject.Find("Mud(Clone)") == null);
+        Assert.True(ground.GetComponent<MeshFilter>().mesh.vertices[4].y < 1f);
+        Assert.True(truck.autoMove);
+    }
+
+    [Fact]
     public void A_tapped_wall_is_knocked_down_by_the_crane_that_follows_the_finger() {
         CarEventTrigger wall = null;
         GarageUIButton garage = null;

@@ -18,6 +18,7 @@ namespace UnityEngine {
         Keyframe[] m_Keys;
 
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+        public AnimationCurve() : this(new Keyframe[0]) { }
 
         public Keyframe[] keys {
             get => (Keyframe[])m_Keys.Clone();
