@@ -259,4 +259,60 @@ public class RoadEventsTests {
         Assert.True(TouchManager.Instance.allowToTakeObjects);
         Assert.True(garage.GetComponent<Button>().interactable);
     }
+
+    [Fact]
+    public void Taps_outside_the_screen_scope_start_nothing_and_a_running_event_does_not_start_again() {
+        CarEventTrigger wall = null, rock = null;
+        Start(() => {
+            Digger();
+            wall = Wall();
+            rock = Event("rock", 24f, null, 0.5f);
+            rock.isLaunchAutomatic = rock.isPelleteuseCasserRocher = true;
+            Car.transform.position = new Vector3(-3f, 0f);
+        });
+        Host.Run(3f);
+        Touch(19f, 2f);
+        Host.Step();
+        Host.Release(0);
+        Host.Step();
+        Touch(13f, 2f);
+        Host.Step();
+        Touch(19.5f, 2f);
+        Host.Step();
+        Host.Release(0);
+        Host.Step();
+        Assert.Null(Car.currentEvent);
+        Assert.Contains("Interactable Touched is in screen scope: False", Scenes.Log);
+
+        Car.transform.position = new Vector3(0.5f, 0f);
+        Host.Run(0.1f);
+        Car.transform.position = new Vector3(-3f, 0f);
+        Host.Run(0.1f);
+        Car.transform.position = new Vector3(0.5f, 0f);
+        Host.Run(0.1f);
+        Assert.Same(rock, Car.currentEvent);
+        Assert.Single(Scenes.Log, "rock__started");
+    }
+
+    [Fact]
+    public void Outside_events_the_crane_hangs_near_its_pulley_and_a_marker_follows_a_free_finger() {
+        Transform hanging = null, marker = null;
+        Start(() => {
+            Crane();
+            hanging = Child(Car.gameObject, "Explo", new Vector3(8f, -3f), typeof(ClampCraneExploPosition)).transform;
+            hanging.GetComponent<ClampCraneExploPosition>().xOffset = 1f;
+            hanging.GetComponent<ClampCraneExploPosition>().yOffset = 4f;
+            marker = Root("Finger", Vector3.zero, typeof(PositionEqualFinger)).transform;
+        });
+        Host.Run(0.1f);
+        Assert.Equal(new Vector3(3f, 2f), hanging.localPosition);
+        Assert.Equal(Vector3.one * 1000f, marker.position);
+
+        Touch(5f, 10f);
+        Host.Run(0.1f);
+        Assert.Equal(new Vector2(5f, 10f), (Vector2)marker.position);
+        Host.Release(0);
+        Host.Run(0.1f);
+        Assert.Equal(Vector3.one * 1000f, marker.position);
+    }
 }
