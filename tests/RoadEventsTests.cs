@@ -100,6 +100,41 @@ public class RoadEventsTests {
         return rock;
     }
 
+    // once the bucket is in place: a finger anywhere takes the bucket, which strikes the rock twice
+    static void BreakRock(CarEventTrigger ev) {
+        Host.Run(1.5f);
+        Touch(5f, 4f);
+        Host.Run(0.3f);
+        Drag(5f, 4f, 15f, 1f, 0.3f);
+        Assert.Equal(1, ev.rock.currentState);
+        Drag(15f, 1f, 5f, 4f, 0.3f);
+        Drag(5f, 4f, 15f, 1f, 0.3f);
+        Host.Run(1f);
+    }
+
+    [Fact]
+    public void A_finished_event_can_hand_the_car_on_to_the_next_one() {
+        CarEventTrigger rock = null, next = null;
+        Start(() => {
+            Digger();
+            var block = Root("Block", Vector3.zero);
+            rock = Event("rock", 15f, block, 0.5f);
+            rock.isLaunchAutomatic = rock.isPelleteuseCasserRocher = rock.goToNextEventWhenFinish = true;
+            Rock(rock);
+            next = Event("next", 24f, block, 0.5f);
+            next.isLaunchAutomatic = true;
+            next.GetComponent<BoxCollider2D>().enabled = false;
+            Car.transform.position = new Vector3(-3f, 0f);
+        });
+        Host.Run(3f);
+        Car.transform.position = new Vector3(0.5f, 0f);
+        BreakRock(rock);
+
+        Assert.Same(next, Car.currentEvent);
+        Assert.Contains("next__started", Scenes.Log);
+        Assert.False(Car.carMove.allowCarMovement);
+    }
+
     [Fact]
     public void The_car_entering_a_rock_event_starts_it_and_the_broken_rock_sends_the_truck_away() {
         CarEventTrigger ev = null;
@@ -121,14 +156,7 @@ public class RoadEventsTests {
         Assert.Same(ev, Car.currentEvent);
         Assert.False(Car.carMove.allowCarMovement);
 
-        Host.Run(1.5f);
-        Touch(5f, 4f);
-        Host.Run(0.3f);
-        Drag(5f, 4f, 15f, 1f, 0.3f);
-        Assert.Equal(1, ev.rock.currentState);
-        Drag(15f, 1f, 5f, 4f, 0.3f);
-        Drag(5f, 4f, 15f, 1f, 0.3f);
-        Host.Run(1f);
+        BreakRock(ev);
 
         Assert.Null(Car.currentEvent);
         Assert.True(ev == null);

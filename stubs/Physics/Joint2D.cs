@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's 2D joints: they keep the values they are given (no joint simulation);
+// Stand-in for the Unity engine's 2D joints: they keep the values they are given (no joint simulation,
+// but an enabled TargetJoint2D pulls its body toward its target);
 // connected bodies don't collide unless enableCollision. Written from the game's calls, not the engine's source.
 using System;
 
