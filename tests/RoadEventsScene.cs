@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.CompilerServices;
 using Spine.Unity;
 using UnityEngine;
 
 // The road scene ("Test") as the engine would load it, with only what the road-works events, trucks and
-// scenery need: the managers the scenes manager keeps alive, the camera (its follow script off, so the
-// view stays on x -10..30, y -13..17 of the 2048 x 1536 screen), the touch manager, the ground and the
-// player's car at the origin. The physics stand-in has no collision response: bodies that would rest on
-// something are given no gravity.
+// scenery need: the managers the first scene keeps alive (woken here first; the debug manager brings the
+// first scene, as in the editor, and its copies give way), the camera (its follow script off, so the view
+// stays on x -10..30, y -13..17 of the 2048 x 1536 screen), the touch manager, the ground and the player's
+// car at the origin, as the map generator leaves it in SaveParams. The physics stand-in has no collision
+// response: bodies that would rest on something are given no gravity.
 static class RoadEventsScene {
     public const float PixelsPerUnit = 51.2f;
     public static WheelJointCarMovement Car;
@@ -19,8 +19,8 @@ static class RoadEventsScene {
     public static void Start(Action build = null) {
         Scenes.Start(CCScenesManager.SceneName_Road, scene => {
             roots.Clear();
-            Host.RegisterAsset("Prefabs/PNJ/Truck", Host.Asset(() => Vehicle(new GameObject("Truck"), "Truck").gameObject));
-            Host.RegisterAsset("Prefabs/PNJ/Van", Host.Asset(() => Vehicle(new GameObject("Van"), "Van").gameObject));
+            Host.RegisterAsset("Prefabs/PNJ/Truck", Host.Asset(() => Vehicle(new GameObject("Truck")).gameObject));
+            Host.RegisterAsset("Prefabs/PNJ/Van", Host.Asset(() => Vehicle(new GameObject("Van")).gameObject));
             var managers = Root("Managers", Vector3.zero);
             Program.Child(managers, "DebugManager").AddComponent<DebugManager>().logFirebaseEvents = true;
             managers.GetComponentInChildren<DebugManager>(true).logDebugMessages = true;
@@ -31,9 +31,10 @@ static class RoadEventsScene {
             camera.tag = "MainCamera";
             camera.GetComponent<Camera>().orthographicSize = 15f;
             Root("TouchManager", Vector3.zero, typeof(TouchManager));
-            Root("Ground", new Vector3(0f, -2.6f), typeof(BoxCollider2D)).layer = LayerMask.NameToLayer("GroundForWheels");
-            roots.Last().GetComponent<BoxCollider2D>().size = new Vector2(400f, 2f);
-            Car = Vehicle(Root("Car", Vector3.zero), "Carl");
+            var ground = Root("Ground", new Vector3(0f, -2.6f), typeof(BoxCollider2D));
+            ground.layer = LayerMask.NameToLayer("GroundForWheels");
+            ground.GetComponent<BoxCollider2D>().size = new Vector2(400f, 2f);
+            Car = Vehicle(Root("Car", Vector3.zero));
             Child(Car.gameObject, "MoveCarInput", Vector3.zero, typeof(MoveCarInput));
             save.selectedCar = Car;
             var follow = camera.GetComponent<FollowCamera>();
@@ -47,7 +48,7 @@ static class RoadEventsScene {
     }
 
     // a car on one wheel that stands on the ground: body on CarBody, wheel, spine
-    public static WheelJointCarMovement Vehicle(GameObject go, string name) {
+    public static WheelJointCarMovement Vehicle(GameObject go) {
         go.AddComponent<Rigidbody2D>().gravityScale = 0f;
         Child(go, "Body", Vector3.zero, typeof(BoxCollider2D)).layer = LayerMask.NameToLayer("CarBody");
         go.transform.Find("Body").GetComponent<BoxCollider2D>().size = new Vector2(4f, 2f);

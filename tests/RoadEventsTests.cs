@@ -215,7 +215,7 @@ public class RoadEventsTests {
         GeneratePNJ generator = null;
         Start(() => {
             Host.RegisterAsset("Prefabs/PNJ/Truck", Host.Asset(() => {
-                var truck = Vehicle(new GameObject("Truck"), "Truck").gameObject;
+                var truck = Vehicle(new GameObject("Truck")).gameObject;
                 Ground(Child(truck, "Load", new Vector3(-2f, 1f)), false);
                 Child(truck, "MudKill", new Vector3(0f, 6f), typeof(BoxCollider2D), typeof(MudKill));
                 Box(truck.transform.Find("MudKill").gameObject, new Vector2(1f, 6f), Vector2.zero);
