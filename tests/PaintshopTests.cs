@@ -45,6 +45,8 @@ public class PaintshopTests {
             SaveParams.Instance.carID = carID;
             SaveParams.Instance.disguiseID = 1;
         });
+        // the controller reads the screen edges that the last calculation left: here, its own camera's
+        EvraLio.Functions.CCScreenInfo.Calculate();
         return s;
     }
 
