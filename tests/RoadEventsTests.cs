@@ -289,6 +289,46 @@ public class RoadEventsTests {
     }
 
     [Fact]
+    public void A_tapped_pipe_is_pushed_back_on_its_hinge_by_the_bucket_and_the_repair_ends_the_event() {
+        CarEventTrigger pipe = null;
+        GarageUIButton garage = null;
+        Transform pelle = null, goutiere = null;
+        Start(() => {
+            pelle = Digger();
+            garage = Garage();
+            pipe = Event("pipe", 15f);
+            pipe.isPelleteuseReparerTuyau = true;
+            goutiere = Child(pipe.bumpTransform.gameObject, "Goutiere2", new Vector3(3f, 3f), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(HingeJoint2D)).transform;
+            goutiere.GetComponent<Rigidbody2D>().gravityScale = 0f;
+            goutiere.localEulerAngles = new Vector3(0f, 0f, 70f);
+        });
+        Host.Run(3f);
+        Touch(13f, 2f);
+        Host.Step();
+        Host.Release(0);
+        Host.Run(1f);
+        Assert.Same(pipe, Car.currentEvent);
+        Assert.Contains("pipe__started", Scenes.Log);
+        Assert.False(garage.GetComponent<Button>().interactable);
+
+        Touch(13f, 2f);
+        Host.Step();
+        Touch(17f, 5f);
+        Host.Run(0.3f);
+        Assert.True(Vector2.Distance(pelle.position, new Vector2(17f, 5f)) < 0.1f);
+        // the bucket pushes the hanging pipe up: the engine swings it on its hinge back into place
+        goutiere.localEulerAngles = new Vector3(0f, 0f, 10f);
+        Host.Run(2f);
+
+        Assert.True(pipe.isFinished);
+        Assert.False(goutiere.GetComponent<HingeJoint2D>().enabled);
+        Assert.Null(Car.currentEvent);
+        Assert.Contains(Firebase.Analytics.FirebaseAnalytics.Logged, e => e.name == "pipe");
+        Assert.True(Car.carMove.allowCarMovement);
+        Assert.True(garage.GetComponent<Button>().interactable);
+    }
+
+    [Fact]
     public void Taps_outside_the_screen_scope_start_nothing_and_a_running_event_does_not_start_again() {
         CarEventTrigger wall = null, rock = null;
         Start(() => {
