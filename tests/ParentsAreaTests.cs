@@ -20,14 +20,7 @@ public class ParentsAreaTests {
                 panelObject.SetActive(false);
                 root.SetActive(true);
             };
-            if (boot) {
-                Scenes.Start();
-                Host.OnSceneLoad(CCScenesManager.SceneName_TitleScreen, build);
-                Host.Run(7f);
-            } else {
-                Scenes.Start(CCScenesManager.SceneName_TitleScreen, build);
-                Host.Step();
-            }
+            Scenes.StartAtTitle(build, boot);
         }
     }
 

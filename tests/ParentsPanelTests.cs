@@ -75,14 +75,7 @@ public class ParentsPanelTests {
                 rateUs.gameObject.AddComponent<RateUsOnClicked>();
                 root.SetActive(true);
             };
-            if (boot) {
-                Scenes.Start();
-                Host.OnSceneLoad(CCScenesManager.SceneName_TitleScreen, build);
-                Host.Run(7f);
-            } else {
-                Scenes.Start(CCScenesManager.SceneName_TitleScreen, build);
-                Host.Step();
-            }
+            Scenes.StartAtTitle(build, boot);
         }
 
         static GameObject Faded(GameObject root, string name) {

@@ -38,6 +38,18 @@ static class Scenes {
         return CCScenesManager.Instance;
     }
 
+    // the title screen built by build: booted to through the splash, or loaded first as the editor does
+    public static void StartAtTitle(Action<UnityEngine.SceneManagement.Scene> build, bool boot) {
+        if (boot) {
+            Start();
+            Host.OnSceneLoad(CCScenesManager.SceneName_TitleScreen, build);
+            Host.Run(7f);
+        } else {
+            Start(CCScenesManager.SceneName_TitleScreen, build);
+            Host.Step();
+        }
+    }
+
     public static void RunUntil(Func<bool> condition, float seconds = 10f) {
         for (float t = 0; t < seconds && !condition(); t += Host.FrameTime) Host.Step();
         Assert.True(condition());
