@@ -37,7 +37,7 @@ public class CarwashTests {
                 var spots = Program.Child(dirt, "Dirt");
                 Sprite(spots, "Spot0", new Vector3(-1f, 0f, 0f));
                 Sprite(spots, "Spot1", new Vector3(1f, 0f, 0f));
-                Program.Child(dirt, "End").transform.localPosition = new Vector3(-2.5f, 0f, 0f);
+                Program.Child(dirt, "End").transform.localPosition = new Vector3(-3f, 0f, 0f);
                 Program.Child(dirt, "Stars");
                 c.carColliders[i] = w.dirt[i] = box;
             }
@@ -135,7 +135,7 @@ public class CarwashTests {
         Assert.True(w.shower.canUseTool);
 
         // the shower, led over the car, rains on the bubbles until none is left
-        finger = new Vector3(-3.5f, -1f, 0f);
+        finger = new Vector3(-4.2f, -1f, 0f);
         Touch(finger);
         Host.Run(0.5f);
         Assert.True(w.shower.isUsingTool);
@@ -152,16 +152,14 @@ public class CarwashTests {
         Assert.True(w.dirt[1].transform.Find("Stars").gameObject.activeSelf);
         Assert.False(Object.FindObjectOfType<LoadSceneOnClickCanvas>().GetComponent<UnityEngine.UI.Button>().interactable);
 
-        // the shower leaves and the car is on its motors; it is past the screen edge the engine would roll it to
+        // the shower leaves and the car drives off on its motors; past the screen edge it brakes
         Host.Run(0.5f);
         Assert.True(car.autoMove);
         Assert.Equal(0.8f, car.moveDir);
-        car.transform.position += new Vector3(10f, 0f, 0f);
-        Host.Step(2);
-        Assert.Equal(0f, car.moveDir);
+        Scenes.RunUntil(() => car.moveDir == 0f, 3f);
+        Assert.True(car.transform.position.x > EvraLio.Functions.CCScreenInfo.maxX);
         Assert.Equal(0.5f, car.brakeTime);
-        Scenes.RunUntil(RoadLoaded, 6f);
-        NoExceptions();
+        BackOnTheRoad();
         Assert.Equal("ended=Finished", Logged("minigame_carwash").Split(',')[1]);
         Assert.Equal("screen_name=road,screen_class=Game", Logged("screen_view"));
     }

@@ -112,8 +112,7 @@ public class FireworksTests {
         Assert.Empty(Object.FindObjectsOfType<DynamiteSpawned>());
         Assert.Equal(3, Object.FindObjectsOfType<Transform>().Count(t => t.name == "Explosion(Clone)"));
         Assert.NotEqual(Vector3.zero, f.platforms.rbds[0].velocity);
-        Scenes.RunUntil(RoadLoaded, 6f);
-        NoExceptions();
+        BackOnTheRoad();
         Assert.Equal("ended=Finished", Logged("minigame_fireworks").Split(',')[1]);
     }
 
@@ -154,7 +153,7 @@ public class FireworksTests {
         Assert.Equal(135f, place.GetYPosition(), 1);
         Assert.Equal(105f, place.GetXPosition(), 1);
         Assert.Equal(DestroyerSceneController.DestroyerState.exploding, f.controller.destroyerState);
-        Scenes.RunUntil(RoadLoaded, 6f);
+        BackOnTheRoad();
         Assert.Empty(Object.FindObjectsOfType<DynamiteSpawned>());
         Assert.Equal("ended=Finished", Logged("minigame_fireworks").Split(',')[1]);
     }

@@ -54,8 +54,7 @@ public class MinigameButtonsTests {
         Assert.Equal("screen_name=garage,screen_class=Game", Logged("screen_view"));
         Assert.True(CCScenesManager.Instance.isFading);
         Assert.Contains(SoundManager.Instance.GetComponents<AudioSource>(), a => a.isPlaying && a.clip == Resources.Load<AudioClip>(back.onClickSound));
-        Scenes.RunUntil(RoadLoaded, 6f);
-        NoExceptions();
+        BackOnTheRoad();
     }
 
     [Fact]

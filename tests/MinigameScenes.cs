@@ -3,31 +3,32 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-// What the minigame scenes share: the way in from the title screen, their camera and back button, and
-// touches given in world positions.
+// What the minigame scenes share: the way in from the road, their camera and back button, and touches
+// given in world positions.
 static class MinigameScenes {
     // a 1 x 1 unit sprite
     public static Sprite Square() { return UnityEngine.Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f)); }
 
-    // boots to the title screen, then (after booted) fades into the scene that build fills; returns once the fade is done
-    public static void Enter(string scene, Action<Scene> build, Action booted = null) {
-        Scenes.Boot();
-        booted?.Invoke();
+    // loads the road as the garage would, then (after onRoad) enters the scene that build fills as the road's camera
+    // does; returns once the fade is done
+    public static void Enter(string scene, Action<Scene> build, Action onRoad = null) {
+        RoadScene.Load();
+        onRoad?.Invoke();
         Firebase.Analytics.FirebaseAnalytics.Logged.Clear();
         Host.OnSceneLoad(scene, build);
-        CCScenesManager.Instance.FadeAndLoadScene(scene);
-        Scenes.RunUntil(() => SceneManager.GetActiveScene().name == scene && CCScenesManager.Instance.faderCanvasGroup.alpha == 0f && !CCScenesManager.Instance.isFading);
+        UnityEngine.Object.FindObjectOfType<FollowCamera>().LoadLevel(scene);
+        RoadScene.Reach(scene);
     }
 
     // the cars the game instantiates from Resources: a body wearing the disguises, stripes and a cabin
-    // painted by them, the drive input, a tool and an arm
+    // painted by them, wheels on motors, the drive input, a tool and an arm
     public static void RegisterCars() {
         SaveParams.Instance.carNames = new[] { "Digger", "Crane", "Drill", "Bulldozer" };
         for (int id = 0; id < 4; id++) {
             int carID = id;
             Host.RegisterAsset("Prefabs/Drivables/" + SaveParams.Instance.carNames[id], Host.Asset(() => {
                 var car = new GameObject(SaveParams.Instance.carNames[carID], typeof(Rigidbody2D));
-                car.GetComponent<Rigidbody2D>().isKinematic = true;
+                car.GetComponent<Rigidbody2D>().gravityScale = 0f;
                 var movement = car.AddComponent<WheelJointCarMovement>();
                 movement.carID = carID;
                 var body = Program.Child(car, "Body", typeof(SpriteRenderer), typeof(PolygonCollider2D));
@@ -41,6 +42,7 @@ static class MinigameScenes {
                 cabin.changeDisguise = false;
                 cabin.changeColors5 = true;
                 cabin.colors5 = Enumerable.Range(0, 6).Select(i => new Color5 { color5 = new Color32(0, (byte)i, 0, 255) }).ToArray();
+                RoadScene.Wheels(car);
                 Program.Child(car, "Input", typeof(MoveCarInput));
                 movement.toolTransform = Program.Child(car, "Tool").transform;
                 movement.additionalToolTransform = Program.Child(car, "Arm").transform;
@@ -97,7 +99,15 @@ static class MinigameScenes {
     // nothing the scene ran threw
     public static void NoExceptions() { Xunit.Assert.DoesNotContain(Scenes.Log, l => l.Contains("Exception")); }
 
-    public static bool RoadLoaded() { return SceneManager.GetActiveScene().name == CCScenesManager.SceneName_Road; }
+    // the minigame's end: the road is loaded once, with its car, its fade over, and nothing threw
+    public static void BackOnTheRoad() {
+        RoadScene.Reach(CCScenesManager.SceneName_Road);
+        Host.Run(2f);
+        Xunit.Assert.Equal(new[] { CCScenesManager.SceneName_ScenesManager, CCScenesManager.SceneName_Road },
+            Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name));
+        Xunit.Assert.Equal(CCScenesManager.SceneName_Road, SaveParams.Instance.selectedCar.gameObject.scene.name);
+        NoExceptions();
+    }
 
     public static string Logged(string name) {
         var e = Firebase.Analytics.FirebaseAnalytics.Logged.LastOrDefault(l => l.name == name);

@@ -61,7 +61,8 @@ public class PaintshopTests {
     [Fact]
     public void A_paint_pot_disguises_the_car_and_the_disguise_outlives_the_road_load() {
         var s = Enter(2);
-        var car = Object.FindObjectOfType<WheelJointCarMovement>();
+        // the road's car went with the road
+        var car = Assert.Single(Object.FindObjectsOfType<WheelJointCarMovement>());
         Assert.Contains(Scenes.Log, l => l.Contains("minigame_paintshop_started"));
         Assert.Same(s.controller.carPosition, car.transform.parent);
         Assert.False(car.IsInteractable || car.allowLifting || car.GetComponentInChildren<MoveCarInput>().allowCarMovement);
@@ -89,12 +90,9 @@ public class PaintshopTests {
         Assert.True(car.autoMove);
         Assert.Equal(0.75f, car.moveDir);
 
-        // past the screen edge the engine would roll it to, the road loads
-        car.transform.position += new Vector3(10f, 0f, 0f);
-        Scenes.RunUntil(RoadLoaded, 6f);
-        NoExceptions();
-        var later = SaveParams.InstantiateCar();
-        Host.Step();
+        // driven past the screen edge on its motors, it leaves for the road, whose car wears the disguise
+        BackOnTheRoad();
+        var later = SaveParams.Instance.selectedCar;
         Assert.Same(later.transform.Find("Body").GetComponent<CarDisguise>().disguises[2], later.transform.Find("Body").GetComponent<SpriteRenderer>().sprite);
         Assert.Equal(new Color32(2, 0, 0, 255), (Color32)Stripe(later.transform));
     }

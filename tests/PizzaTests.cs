@@ -154,8 +154,7 @@ public class PizzaTests {
         Scenes.RunUntil(() => p.controller.pizzaState == PizzaController.PizzaState.PizzaEaten, 4f);
         Assert.True(p.bites.biteMarks[1].gameObject.activeSelf);
         Assert.True(Camera.main.transform.position.x > 0f && Camera.main.orthographicSize < 5f);
-        Scenes.RunUntil(RoadLoaded, 6f);
-        NoExceptions();
+        BackOnTheRoad();
         Assert.EndsWith("ended=Finished", Logged("minigame_pizza"));
     }
 

@@ -155,11 +155,7 @@ static class RoadScene {
         var body = Child(car, "Body", 0f, 0f, typeof(BoxCollider2D), typeof(CarBodyCollision), typeof(BetonCollision));
         body.layer = Layer("CarBody");
         body.GetComponent<BoxCollider2D>().size = new Vector2(3f, 1.5f);
-        foreach (float x in new[] { -1f, 1f }) {
-            var wheel = Child(car, x < 0 ? "BackWheel" : "FrontWheel", x, -1f, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(WheelCollision));
-            wheel.GetComponent<Rigidbody2D>().gravityScale = 0f;
-            car.AddComponent<WheelJoint2D>().connectedBody = wheel.GetComponent<Rigidbody2D>();
-        }
+        Wheels(car);
         if (name == "Foreuse") {
             var digger = Child(car, "Digger", 1.5f, -1f, typeof(BoxCollider2D));
             digger.layer = Layer("DiggingCarLayer");
@@ -168,6 +164,15 @@ static class RoadScene {
         Child(car, "Input", 0f, 0f, typeof(MoveCarInput));
         Child(car, "Spine", 0f, 0f, typeof(SkeletonAnimation));
         return car;
+    }
+
+    // two wheels on WheelJoint2D motors, under the body
+    public static void Wheels(GameObject car) {
+        foreach (float x in new[] { -1f, 1f }) {
+            var wheel = Child(car, x < 0 ? "BackWheel" : "FrontWheel", x, -1f, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(WheelCollision));
+            wheel.GetComponent<Rigidbody2D>().gravityScale = 0f;
+            car.AddComponent<WheelJoint2D>().connectedBody = wheel.GetComponent<Rigidbody2D>();
+        }
     }
 
     // a block whose ground (top at y = 0) sets its length

@@ -23,6 +23,7 @@ namespace UnityEngine {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal IEnumerator Root;
         internal Func<bool> wait;
+        internal object awaited;
         internal int phase, frame;
         internal bool done;
     }
@@ -377,19 +378,25 @@ namespace UnityEngine {
                 catch (Exception e) { Debug.LogException(e); more = false; co.stack.Clear(); break; }
                 if (co.done) return;
                 if (!more) { co.stack.Pop(); continue; }
-                co.phase = 0; co.wait = null; co.frame = Time.frameCount;
+                co.phase = 0; co.wait = null; co.awaited = null; co.frame = Time.frameCount;
                 var y = top.Current;
                 if (y is WaitForSeconds ws) { float until = Time.time + ws.seconds; co.wait = () => Time.time >= until; }
                 else if (y is WaitForFixedUpdate) co.phase = 1;
                 else if (y is WaitForEndOfFrame) co.phase = 2;
-                else if (y is Coroutine inner) co.wait = () => inner.done;
+                else if (y is Coroutine inner) { co.awaited = inner; co.wait = () => inner.done; }
                 else if (y is CustomYieldInstruction cy) co.wait = () => !cy.keepWaiting;
-                else if (y is AsyncOperation op) co.wait = () => op.isDone;
+                else if (y is AsyncOperation op) { co.awaited = op; co.wait = () => op.isDone; }
                 else if (y is IEnumerator e) { co.stack.Push(e); continue; }
                 return;
             }
             co.done = true;
             coroutines.Remove(co);
+            Continue(co);
+        }
+
+        // what a coroutine waits on (another coroutine, an async operation) is done: as in the engine, it goes on at once
+        internal static void Continue(object awaited) {
+            foreach (var co in coroutines.ToArray()) if (!co.done && co.awaited == awaited && co.owner != null) Advance(co);
         }
 
         // ---- Invoke ----

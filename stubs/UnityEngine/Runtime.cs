@@ -252,7 +252,7 @@ namespace UnityEngine {
         public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
         public event Action<AsyncOperation> completed;
-        protected internal void SetDone() { isDone = true; progress = 1f; completed?.Invoke(this); }
+        protected internal void SetDone() { isDone = true; progress = 1f; completed?.Invoke(this); Host.Continue(this); }
     }
 
     public class YieldInstruction { }

@@ -77,8 +77,8 @@ namespace UnityEngine.SceneManagement {
                 foreach (var s in Host.scenes.ToArray()) UnloadNow(s);
             var data = Host.LoadNow(name);
             if (mode == LoadSceneMode.Single || Host.activeScene == null) Host.activeScene = data;
-            op?.SetDone();
             sceneLoaded?.Invoke(new Scene(data), mode);
+            op?.SetDone();
         }
 
         static AsyncOperation Unload(Scene scene) {
