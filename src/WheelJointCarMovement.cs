@@ -1,9 +1,10 @@
 /*
  * The drivable car (player or PNJ). Its wheels hang on WheelJoint2D joints whose motors follow
  * moveDir: dirSpeed ramps toward moveDir * maxFwdSpeed over accelerationTime (or brakeTime when
- * slowing or reversing), and the motors are on only while the car moves. Each fixed step the
- * wheels check the ground below them (wheelsGrounded, wheelsTouchingRamp, isGrounded). As an
- * IInteractable, a touch lifts the car and drags it, or, during a road event, steers the tool.
+ * slowing or reversing), and the motors are on only while the car moves: the step they go off,
+ * the body stops where it is. Each fixed step the wheels check the ground below them
+ * (wheelsGrounded, wheelsTouchingRamp, isGrounded). As an IInteractable, a touch lifts the car
+ * and drags it, or, during a road event, steers the tool.
  */
 using EvraLio.Interfaces;
 using Spine.Unity;
@@ -246,6 +247,8 @@ public class WheelJointCarMovement : MonoBehaviour, IInteractable
         dirSpeed = time > 0f ? Mathf.MoveTowards(dirSpeed, targetSpeed, Mathf.Abs(maxFwdSpeed) / time * Time.fixedDeltaTime) : targetSpeed;
 
         bool moving = moveDir != 0f || Mathf.Abs(dirSpeed) > .01f;
+        if (motorOn && !moving)
+            carRigidbody2D.velocity = new Vector2(0f, carRigidbody2D.velocity.y);
         for (int i = 0; i < wheelJoints.Length; i++)
         {
             JointMotor2D motor = wheelJoints[i].motor;

@@ -22,6 +22,9 @@ public class RoadDrivingTests {
         Host.Run(1f);
         Assert.Equal(0f, car.dirSpeed);
         Assert.False(car.wheelJoints[0].useMotor);
+        float stopped = car.transform.position.x;
+        Host.Run(0.5f);
+        Assert.Equal(stopped, car.transform.position.x);
 
         Host.Touch(0, Left);
         Host.Run(0.5f);

@@ -166,6 +166,23 @@ public class RoadEventsTests {
     }
 
     [Fact]
+    public void A_car_driving_into_an_event_is_stopped_at_its_place_and_holds_there() {
+        CarEventTrigger rock = null;
+        Start(() => {
+            rock = Event("rock", 15f, null, -3f);
+            rock.isLaunchAutomatic = true;
+            Car.transform.position = new Vector3(-9f, 0f);
+        });
+        Host.Run(3f);
+        Car.SetAutomaticDrive(true, 1f);
+        Host.Run(4f);
+
+        Assert.Same(rock, Car.currentEvent);
+        Assert.True(rock.isPlaced);
+        Assert.Equal(0.5f, Car.transform.position.x, 3);
+    }
+
+    [Fact]
     public void The_mud_the_truck_brings_fills_the_hole_and_the_truck_moves_on() {
         HoleEventController hole = null;
         GeneratePNJ generator = null;
