@@ -186,6 +186,15 @@ public class XMLSerializationManager : Singleton<XMLSerializationManager>
                         {
                             foundLanguage = salesData.sales[i].languageIDs[x];
                             foundRegion = salesData.sales[i].regionID;
+
+                            PlayerPrefs.SetInt(current_promotion_ID, salesData.sales[i].promotionID);
+
+                            if (PlayerPrefs.GetInt(last_promotion_ID) != PlayerPrefs.GetInt(current_promotion_ID))
+                            {
+                                PlayerPrefs.SetInt(promotion_times_showed, 0);
+                                PlayerPrefs.SetInt(last_promotion_ID, salesData.sales[i].promotionID);
+                            }
+
                             foundStarDate = salesData.sales[i].startingDate;
                             foundEndingDate = salesData.sales[i].endingDate;
 

@@ -161,6 +161,20 @@ public class SalesOfferTests {
     }
 
     [Fact]
+    public void A_new_promotion_matched_on_the_language_starts_its_own_count() {
+        using (Serve(Sales(Sale("US", 7, -1, 1, "$", "<local_codes><code>en</code></local_codes>")))) {
+            GetFullVersionCanvasOptions options = null;
+            Start(scene => options = OfferScene());
+            PlayerPrefs.SetInt(XMLSerializationManager.last_promotion_ID, 5);
+            PlayerPrefs.SetInt(XMLSerializationManager.promotion_times_showed, 3);
+            Until(() => Shown(options), 20f);
+            Assert.Equal(7, PlayerPrefs.GetInt(XMLSerializationManager.current_promotion_ID));
+            Assert.Equal(7, PlayerPrefs.GetInt(XMLSerializationManager.last_promotion_ID));
+            Assert.Equal(1, PlayerPrefs.GetInt(XMLSerializationManager.promotion_times_showed));
+        }
+    }
+
+    [Fact]
     public void A_premium_user_is_offered_no_sale() {
         using (var server = Serve(Sales(Sale("US", 5, -1, 1)))) {
             Start();
