@@ -67,7 +67,7 @@ public class MenuMapGenerator : MonoBehaviour {
         timer += Time.deltaTime;
         if (timer > updateTime) {
             if (car.transform.position.x > 25000) {
-                SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
+                Singleton<CCScenesManager>.Instance.FadeAndLoadScene(CCScenesManager.SceneName_TitleScreen);
             }
             for (int i = 0; i < distances.Length; i++) {
                 distances[i] = listOfMaps[i].transform.position.x - car.transform.position.x;

@@ -60,12 +60,16 @@ public class TitleScreenTests {
     }
 
     [Fact]
-    public void Past_x_25000_the_title_screen_is_loaded_again() {
+    public void Past_x_25000_the_title_screen_reloads_through_the_scenes_manager_and_the_garage_still_opens() {
         Boot();
         car.transform.position = new Vector3(25001f, 0f, 0f);
-        Host.Run(0.6f);
-        Host.Step();
-        Assert.Equal(2, built);
+        Scenes.RunUntil(() => built == 2 && generator.transform.childCount > 0);
+        Assert.True(CCScenesManager.Instance != null);
+        Assert.Equal(2, SceneManager.sceneCount);
         Assert.Equal(CCScenesManager.SceneName_TitleScreen, SceneManager.GetActiveScene().name);
+
+        Scenes.RunUntil(() => !CCScenesManager.Instance.isFading);
+        CCScenesManager.Instance.FadeAndLoadScene(CCScenesManager.SceneName_Garage);
+        Scenes.RunUntil(() => SceneManager.GetActiveScene().name == CCScenesManager.SceneName_Garage);
     }
 }
