@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's 2D colliders (Collider2D, Box, Circle, Polygon, Edge): shapes in world space
+// Stand-in for the Unity engine's 2D colliders (Collider2D, Box, Circle, Polygon): shapes in world space
 // through the transform; written from what this game's scripts call, not the engine's source.
 using System;
 
@@ -6,7 +6,6 @@ namespace UnityEngine {
     public class Collider2D : Behaviour {
         public bool isTrigger;
         public Vector2 offset;
-        public PhysicsMaterial2D sharedMaterial;
         [NonSerialized] internal readonly int id;
 
         public Collider2D() {
@@ -26,8 +25,6 @@ namespace UnityEngine {
         }
 
         public bool OverlapPoint(Vector2 point) => WorldShape().Contains(point);
-        public bool IsTouching(Collider2D collider) => Physics2D.Touching(this, collider, -1);
-        public bool IsTouchingLayers(int layerMask = -1) => Physics2D.Touching(this, null, layerMask);
 
         internal virtual Shape2D WorldShape() => new Shape2D(0f, false);
 
@@ -62,18 +59,6 @@ namespace UnityEngine {
     public class PolygonCollider2D : Collider2D {
         Vector2[][] shapePaths = { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
 
-        public int pathCount {
-            get => shapePaths.Length;
-            set => Array.Resize(ref shapePaths, Math.Max(0, value));
-        }
-
-        public Vector2[] points {
-            get => GetPath(0);
-            set => SetPath(0, value);
-        }
-
-        public Vector2[] GetPath(int index) => (Vector2[])(shapePaths[index] ?? new Vector2[0]).Clone();
-
         public void SetPath(int index, Vector2[] points) {
             var copy = (Vector2[][])shapePaths.Clone();
             if (index >= copy.Length) Array.Resize(ref copy, index + 1);
@@ -89,24 +74,6 @@ namespace UnityEngine {
                 for (int j = 0; j < p.Length; j++) w[i][j] = World(p[j]);
             }
             return new Shape2D(0f, true, w);
-        }
-    }
-
-    public class EdgeCollider2D : Collider2D {
-        Vector2[] edgePoints = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
-        public float edgeRadius;
-
-        public Vector2[] points {
-            get => (Vector2[])edgePoints.Clone();
-            set => edgePoints = (Vector2[])value.Clone();
-        }
-
-        public int pointCount => edgePoints.Length;
-
-        internal override Shape2D WorldShape() {
-            var w = new Vector2[edgePoints.Length];
-            for (int i = 0; i < w.Length; i++) w[i] = World(edgePoints[i]);
-            return new Shape2D(edgeRadius * Scale, false, w);
         }
     }
 }

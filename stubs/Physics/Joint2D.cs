@@ -8,10 +8,6 @@ namespace UnityEngine {
         public float motorSpeed, maxMotorTorque;
     }
 
-    public struct JointSuspension2D {
-        public float dampingRatio, frequency, angle;
-    }
-
     public abstract class Joint2D : Behaviour {
         public Rigidbody2D connectedBody;
         public bool enableCollision;
@@ -23,31 +19,20 @@ namespace UnityEngine {
         public Rigidbody2D attachedRigidbody => GetComponent<Rigidbody2D>();
     }
 
-    public abstract class AnchoredJoint2D : Joint2D {
-        public Vector2 anchor, connectedAnchor;
-        public bool autoConfigureConnectedAnchor = true;
-    }
+    public class HingeJoint2D : Joint2D { }
 
-    public class HingeJoint2D : AnchoredJoint2D {
-        public bool useMotor;
-        public JointMotor2D motor;
-    }
-
-    public class WheelJoint2D : AnchoredJoint2D {
+    public class WheelJoint2D : Joint2D {
         public bool useMotor;
         public JointMotor2D motor = new JointMotor2D { maxMotorTorque = 10000f };
-        public JointSuspension2D suspension = new JointSuspension2D { dampingRatio = 0.7f, frequency = 2f, angle = 90f };
     }
 
-    public class DistanceJoint2D : AnchoredJoint2D {
+    public class DistanceJoint2D : Joint2D {
         public float distance = 1f;
-        public bool autoConfigureDistance = true, maxDistanceOnly;
     }
 
     public class TargetJoint2D : Joint2D {
         public Vector2 anchor, target;
-        public bool autoConfigureTarget = true;
-        public float maxForce = 1000f, dampingRatio = 1f, frequency = 5f;
+        public float frequency = 5f;
 
         // The target joint's step: while enabled, the body's velocity takes the anchor toward the target at
         // each fixed step, as a stiff spring of this frequency would, without overshooting in one step.

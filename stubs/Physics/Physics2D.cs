@@ -9,22 +9,12 @@ namespace UnityEngine {
         public Vector2 centroid, point, normal;
         public float distance, fraction;
 
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-
-        public Transform transform {
-            get {
-                Rigidbody2D rb = rigidbody;
-                return rb != null ? rb.transform : collider != null ? collider.transform : null;
-            }
-        }
-
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public struct ContactPoint2D {
         public Vector2 point, normal;
         public Collider2D collider, otherCollider;
-        public float separation;
     }
 
     public class Collision2D {
@@ -47,27 +37,14 @@ namespace UnityEngine {
         static Vector2 Velocity(Rigidbody2D rb) => rb != null ? rb.velocity : Vector2.zero;
 
         public Transform transform => gameObject != null ? gameObject.transform : null;
-        public int contactCount => contacts.Length;
-        public ContactPoint2D GetContact(int index) => contacts[index];
-    }
-
-    public class PhysicsMaterial2D : Object {
-        public float friction = 0.4f, bounciness;
-
-        public PhysicsMaterial2D() { }
-
-        public PhysicsMaterial2D(string name) {
-            this.name = name;
-        }
     }
 
     public static class Physics2D {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+        public const int DefaultRaycastLayers = -5;
         public static Vector2 gravity = new Vector2(0f, -9.81f);
         public static bool queriesHitTriggers = true;
 
         static readonly int[] layerMasks = Enumerable.Repeat(-1, 32).ToArray();
-        static readonly HashSet<ulong> ignoredPairs = new HashSet<ulong>();
         static readonly List<Collider2D> colliders = new List<Collider2D>();
         static readonly List<Rigidbody2D> bodies = new List<Rigidbody2D>();
         static readonly List<Joint2D> joints = new List<Joint2D>();
@@ -102,21 +79,11 @@ namespace UnityEngine {
             }
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (layerMasks[layer1] & 1 << layer2) == 0;
-
         public static void SetLayerCollisionMask(int layer, int layerMask) {
             for (int i = 0; i < 32; i++) IgnoreLayerCollision(layer, i, (layerMask & 1 << i) == 0);
         }
 
         public static int GetLayerCollisionMask(int layer) => layerMasks[layer];
-
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true) {
-            ulong key = Key(collider1.id, collider2.id);
-            if (ignore) ignoredPairs.Add(key);
-            else ignoredPairs.Remove(key);
-        }
-
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => ignoredPairs.Contains(Key(collider1.id, collider2.id));
 
         // In the physics world: enabled, on an active object in a scene (not a prefab asset), its body (if any) simulated.
         static bool Live(Collider2D c, out Rigidbody2D rb) {
@@ -174,22 +141,11 @@ namespace UnityEngine {
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Cast(origin, 0f, direction, distance, layerMask).FirstOrDefault();
 
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            Cast(origin, 0f, direction, distance, layerMask);
-
         public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Cast(origin, radius, direction, distance, layerMask).FirstOrDefault();
 
         public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Cast(origin, radius, direction, distance, layerMask);
-
-        internal static bool Touching(Collider2D c, Collider2D other, int layerMask) {
-            foreach (var k in contacts.Values) {
-                Collider2D o = ReferenceEquals(k.a, c) ? k.b : ReferenceEquals(k.b, c) ? k.a : null;
-                if (o != null && (other == null ? (layerMask & 1 << o.gameObject.layer) != 0 : ReferenceEquals(o, other))) return true;
-            }
-            return false;
-        }
 
         internal sealed class Contact {
             internal Collider2D a, b;
@@ -209,7 +165,7 @@ namespace UnityEngine {
 
         static bool Pairs(Entry a, Entry b, bool trigger, HashSet<ulong> linked) {
             if (ReferenceEquals(a.rb, b.rb)) return false;
-            if ((layerMasks[a.c.gameObject.layer] & 1 << b.c.gameObject.layer) == 0 || ignoredPairs.Contains(Key(a.c.id, b.c.id))) return false;
+            if ((layerMasks[a.c.gameObject.layer] & 1 << b.c.gameObject.layer) == 0) return false;
             if (a.rb != null && b.rb != null && linked.Contains(Key(a.rb.id, b.rb.id))) return false;
             if (trigger) return Type(a.rb) != RigidbodyType2D.Static || Type(b.rb) != RigidbodyType2D.Static;
             return Type(a.rb) == RigidbodyType2D.Dynamic || Type(b.rb) == RigidbodyType2D.Dynamic;
