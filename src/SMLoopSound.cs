@@ -6,7 +6,6 @@
  */
 using System;
 using UnityEngine;
-using UnityEngine.Audio;
 
 [Serializable]
 public class SMLoopSound : SMSound

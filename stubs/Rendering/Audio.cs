@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's audio (AudioSource, AudioClip, AudioListener): written from what this game's
 // scripts call, not the engine's source. Nothing is heard; a source plays for its clip's length in real time.
 using System;
-using UnityEngine.Audio;
 
 namespace UnityEngine {
     public sealed class AudioClip : Object {
@@ -18,23 +17,20 @@ namespace UnityEngine {
     }
 
     public sealed class AudioListener : Behaviour {
-        public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }
     }
 
     public sealed class AudioSource : Behaviour {
         [NonSerialized] bool playing, paused;
-        [NonSerialized] float oneShotLeft;
 
         public AudioClip clip { get; set; }
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float time { get; set; }
-        public bool isPlaying { get { return playing && !paused || oneShotLeft > 0f; } }
+        public bool isPlaying { get { return playing && !paused; } }
 
         public void Play() {
             if (clip == null) return;
@@ -42,12 +38,9 @@ namespace UnityEngine {
             paused = false;
             time = 0f;
         }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) {
-            if (clip != null) oneShotLeft = Mathf.Max(oneShotLeft, clip.length);
-        }
         public void Stop() {
             playing = paused = false;
-            time = oneShotLeft = 0f;
+            time = 0f;
         }
         public void Pause() { paused = playing; }
         public void UnPause() { paused = false; }
@@ -60,7 +53,6 @@ namespace UnityEngine {
         void Update() {
             if (AudioListener.pause) return;
             float dt = Time.unscaledDeltaTime * Mathf.Abs(pitch);
-            oneShotLeft = Mathf.Max(0f, oneShotLeft - dt);
             if (!playing || paused) return;
             if (clip == null) { playing = false; return; }
             time += dt;

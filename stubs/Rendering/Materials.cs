@@ -6,8 +6,6 @@ namespace UnityEngine {
     internal class PropertySheet {
         readonly Dictionary<int, object> values = new Dictionary<int, object>();
 
-        public bool isEmpty { get { return values.Count == 0; } }
-        public bool Has(int id) { return values.ContainsKey(id); }
         public void Set(int id, object value) { values[id] = value; }
         public void Clear() { values.Clear(); }
         public void CopyFrom(PropertySheet other) {
@@ -48,7 +46,7 @@ namespace UnityEngine {
 
     public class Material : Object {
         internal readonly PropertySheet sheet = new PropertySheet();
-        static readonly int colorId = Shader.PropertyToID("_Color"), mainTexId = Shader.PropertyToID("_MainTex");
+        static readonly int colorId = Shader.PropertyToID("_Color");
 
         Material() : this(Shader.Find("Standard")) { }
         public Material(Shader shader) {
@@ -66,18 +64,11 @@ namespace UnityEngine {
         public int renderQueue { get; set; } = -1;
 
         public Color color { get { return GetColor(colorId); } set { SetColor(colorId, value); } }
-        public Texture mainTexture { get { return GetTexture(mainTexId); } set { SetTexture(mainTexId, value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-
-        public bool HasProperty(string name) { return sheet.Has(Shader.PropertyToID(name)); }
 
         public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public void SetFloat(int id, float value) { sheet.Set(id, value); }
         public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
         public float GetFloat(int id) { return sheet.Float(id); }
-        public void SetInt(string name, int value) { SetFloat(name, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
 
         public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
         public void SetColor(int id, Color value) { sheet.Set(id, value); }
@@ -86,48 +77,25 @@ namespace UnityEngine {
 
         public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
         public void SetVector(int id, Vector4 value) { sheet.Set(id, value); }
-        public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-        public Vector4 GetVector(int id) { return sheet.Vec(id, Vector4.zero); }
-
-        public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
-        public void SetTexture(int id, Texture value) { sheet.Set(id, value); }
-        public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
-        public Texture GetTexture(int id) { return sheet.Tex(id); }
 
         Vector4 ST(string name) { return sheet.Vec(Shader.PropertyToID(name + "_ST"), new Vector4(1, 1, 0, 0)); }
         public Vector2 GetTextureOffset(string name) { var st = ST(name); return new Vector2(st.z, st.w); }
-        public Vector2 GetTextureScale(string name) { var st = ST(name); return new Vector2(st.x, st.y); }
         public void SetTextureOffset(string name, Vector2 value) {
             var st = ST(name);
             SetVector(name + "_ST", new Vector4(st.x, st.y, value.x, value.y));
-        }
-        public void SetTextureScale(string name, Vector2 value) {
-            var st = ST(name);
-            SetVector(name + "_ST", new Vector4(value.x, value.y, st.z, st.w));
         }
     }
 
     public sealed class MaterialPropertyBlock {
         internal readonly PropertySheet sheet = new PropertySheet();
 
-        public bool isEmpty { get { return sheet.isEmpty; } }
-        public void Clear() { sheet.Clear(); }
-
         public void SetFloat(string name, float value) { sheet.Set(Shader.PropertyToID(name), value); }
-        public void SetFloat(int id, float value) { sheet.Set(id, value); }
         public float GetFloat(string name) { return sheet.Float(Shader.PropertyToID(name)); }
-        public float GetFloat(int id) { return sheet.Float(id); }
         public void SetColor(string name, Color value) { sheet.Set(Shader.PropertyToID(name), value); }
-        public void SetColor(int id, Color value) { sheet.Set(id, value); }
         public Color GetColor(string name) { return sheet.Col(Shader.PropertyToID(name), Color.clear); }
-        public Color GetColor(int id) { return sheet.Col(id, Color.clear); }
         public void SetVector(string name, Vector4 value) { sheet.Set(Shader.PropertyToID(name), value); }
-        public void SetVector(int id, Vector4 value) { sheet.Set(id, value); }
         public Vector4 GetVector(string name) { return sheet.Vec(Shader.PropertyToID(name), Vector4.zero); }
-        public Vector4 GetVector(int id) { return sheet.Vec(id, Vector4.zero); }
         public void SetTexture(string name, Texture value) { sheet.Set(Shader.PropertyToID(name), value); }
-        public void SetTexture(int id, Texture value) { sheet.Set(id, value); }
         public Texture GetTexture(string name) { return sheet.Tex(Shader.PropertyToID(name)); }
-        public Texture GetTexture(int id) { return sheet.Tex(id); }
     }
 }

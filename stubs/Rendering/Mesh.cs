@@ -13,20 +13,8 @@ namespace UnityEngine {
                 RecalculateBounds();
             }
         }
-        public Vector2[] uv { get; set; } = new Vector2[0];
-        public Color[] colors { get; set; } = new Color[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
         public Bounds bounds { get; set; }
-        public int vertexCount { get { return verts.Length; } }
-
-        public void Clear() {
-            verts = new Vector3[0];
-            tris = new int[0];
-            uv = new Vector2[0];
-            colors = new Color[0];
-            normals = new Vector3[0];
-            bounds = new Bounds();
-        }
 
         public void RecalculateBounds() {
             if (verts.Length == 0) { bounds = new Bounds(); return; }

@@ -15,27 +15,10 @@ namespace UnityEngine {
             public float startLifetime { get; set; }
         }
 
-        public struct MinMaxCurve {
-            public MinMaxCurve(float constant) { this.constant = constant; }
-            public float constant { get; set; }
-            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
-        }
-
-        public struct MainModule {
-            readonly ParticleSystem ps;
-            internal MainModule(ParticleSystem ps) { this.ps = ps; }
-            public float duration { get { return ps.duration; } set { ps.duration = value; } }
-            public bool loop { get { return ps.loop; } set { ps.loop = value; } }
-            public bool playOnAwake { get { return ps.playOnAwake; } set { ps.playOnAwake = value; } }
-            public MinMaxCurve startLifetime { get { return ps.startLifetime; } set { ps.startLifetime = value.constant; } }
-            public int maxParticles { get { return ps.maxParticles; } set { ps.maxParticles = value; } }
-        }
-
         public struct EmissionModule {
             readonly ParticleSystem ps;
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
             public bool enabled { get { return ps.emissionEnabled; } set { ps.emissionEnabled = value; } }
-            public MinMaxCurve rateOverTime { get { return ps.rate; } set { ps.rate = value.constant; } }
         }
 
         float duration = 5f, startLifetime = 5f, rate = 10f;
@@ -43,15 +26,11 @@ namespace UnityEngine {
         int maxParticles = 1000;
 
         [NonSerialized] readonly List<Particle> particles = new List<Particle>();
-        [NonSerialized] bool playing, paused, emitting;
+        [NonSerialized] bool playing, emitting;
         [NonSerialized] float elapsed, pending;
 
-        public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
 
-        public bool isPlaying { get { return playing && !paused; } }
-        public bool isPaused { get { return paused; } }
-        public bool isStopped { get { return !playing && !paused; } }
         public int particleCount { get { return particles.Count; } }
 
         IEnumerable<ParticleSystem> Systems(bool withChildren) {
@@ -64,39 +43,19 @@ namespace UnityEngine {
                     ps.elapsed = ps.pending = 0f;
                     ps.playing = ps.emitting = true;
                 }
-                ps.paused = false;
             }
         }
 
         public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting) {
             foreach (var ps in Systems(withChildren)) {
-                ps.playing = ps.paused = ps.emitting = false;
+                ps.playing = ps.emitting = false;
                 if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) ps.particles.Clear();
             }
-        }
-
-        public void Pause(bool withChildren = true) {
-            foreach (var ps in Systems(withChildren)) ps.paused = true;
-        }
-
-        public void Clear(bool withChildren = true) {
-            foreach (var ps in Systems(withChildren)) ps.particles.Clear();
         }
 
         public void Emit(int count) {
             for (int i = 0; i < count && particles.Count < maxParticles; i++)
                 particles.Add(new Particle { position = transform.position, remainingLifetime = startLifetime, startLifetime = startLifetime });
-        }
-
-        public int GetParticles(Particle[] buffer) {
-            int n = Math.Min(buffer.Length, particles.Count);
-            particles.CopyTo(0, buffer, 0, n);
-            return n;
-        }
-
-        public void SetParticles(Particle[] buffer, int size) {
-            particles.Clear();
-            for (int i = 0; i < size && i < buffer.Length; i++) particles.Add(buffer[i]);
         }
 
         public int GetTriggerParticles(ParticleSystemTriggerEventType type, List<Particle> result) {
@@ -111,7 +70,6 @@ namespace UnityEngine {
         void OnDisable() { Stop(false, ParticleSystemStopBehavior.StopEmittingAndClear); }
 
         void Update() {
-            if (paused) return;
             float dt = Time.deltaTime;
             for (int i = particles.Count - 1; i >= 0; i--) {
                 var p = particles[i];

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's renderers (Renderer, SpriteRenderer, MeshRenderer, MeshFilter, LineRenderer,
-// TrailRenderer, ParticleSystemRenderer): written from what this game's scripts call, not the engine's source.
+// TrailRenderer): written from what this game's scripts call, not the engine's source.
 // Nothing is drawn; state is kept, bounds come from the sprite or mesh and the transform.
 using System;
 using System.Collections.Generic;
@@ -37,7 +37,6 @@ namespace UnityEngine {
             set { owned = shared = value; }
         }
 
-        public bool HasPropertyBlock() { return !block.isEmpty; }
         public void GetPropertyBlock(MaterialPropertyBlock properties) { properties.sheet.CopyFrom(block); }
         public void SetPropertyBlock(MaterialPropertyBlock properties) {
             if (properties == null) block.Clear();
@@ -91,8 +90,6 @@ namespace UnityEngine {
         }
     }
 
-    public sealed class ParticleSystemRenderer : Renderer { }
-
     public sealed class LineRenderer : Renderer {
         Vector3[] positions = { Vector3.zero, new Vector3(0, 0, 1) };
 
@@ -113,8 +110,6 @@ namespace UnityEngine {
 
         public float time { get; set; } = 5f;
         public bool autodestruct { get; set; }
-        public bool emitting { get; set; } = true;
-        public void Clear() { idle = -1f; }
 
         void Update() {
             var p = transform.position;

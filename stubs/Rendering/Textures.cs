@@ -25,11 +25,6 @@ namespace UnityEngine {
         public TextureFormat format { get; private set; }
         Color[] Pixels { get { return pixels ?? (pixels = new Color[w * h]); } }
 
-        public Color GetPixel(int x, int y) { return Pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)]; }
-        public void SetPixel(int x, int y, Color color) {
-            if (x >= 0 && y >= 0 && x < w && y < h) Pixels[y * w + x] = color;
-        }
-        public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) {
             var block = new Color[blockWidth * blockHeight];
             for (int j = 0; j < blockHeight; j++)
