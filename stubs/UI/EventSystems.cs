@@ -15,7 +15,6 @@ namespace UnityEngine.EventSystems {
 
     public class EventSystem : UIBehaviour {
         static readonly List<EventSystem> s_Systems = new List<EventSystem>();
-        [System.NonSerialized] GameObject m_Selected;
 
         public static EventSystem current {
             get {
@@ -26,9 +25,6 @@ namespace UnityEngine.EventSystems {
                 return null;
             }
         }
-
-        public GameObject currentSelectedGameObject => m_Selected;
-        public void SetSelectedGameObject(GameObject selected) { m_Selected = selected; }
 
         protected override void OnEnable() {
             if (!s_Systems.Contains(this)) s_Systems.Add(this);
@@ -41,21 +37,12 @@ namespace UnityEngine.EventSystems {
 
     public class BaseEventData {
         public BaseEventData(EventSystem eventSystem) { }
-        public bool used { get; private set; }
-        public void Use() { used = true; }
     }
 
     public class PointerEventData : BaseEventData {
         public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public int pointerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public int clickCount { get; set; }
         public InputButton button { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
     }
 
     public interface IEventSystemHandler { }

@@ -4,13 +4,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine {
     [System.Serializable]
     public class RectOffset {
-        public int left, right, top, bottom;
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) {
-            this.left = left; this.right = right; this.top = top; this.bottom = bottom;
-        }
-        public int horizontal => left + right;
-        public int vertical => top + bottom;
+        public int left;
     }
 }
 
@@ -22,26 +16,13 @@ namespace UnityEngine.UI {
         public virtual void SetLayoutVertical() { }
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup {
-        public float spacing { get; set; }
-    }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup {
-    }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup {
+    public class VerticalLayoutGroup : LayoutGroup {
     }
 
     public class GridLayoutGroup : LayoutGroup {
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-        public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
-        public Vector2 spacing { get; set; }
-        public Constraint constraint { get; set; }
-        public int constraintCount { get; set; } = 2;
     }
 
     public class CanvasScaler : UIBehaviour {
         public float matchWidthOrHeight { get; set; }
-        public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
     }
 }

@@ -51,19 +51,10 @@ namespace UnityEngine.UI {
         [SerializeField] RectTransform m_Viewport;
         [SerializeField] bool m_Horizontal = true;
         [SerializeField] bool m_Vertical = true;
-        Vector2 m_Normalized;
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
         public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
         public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-        public Vector2 velocity { get; set; }
-
-        public Vector2 normalizedPosition {
-            get => m_Normalized;
-            set => m_Normalized = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y));
-        }
-        public float horizontalNormalizedPosition { get => m_Normalized.x; set => m_Normalized.x = Mathf.Clamp01(value); }
-        public float verticalNormalizedPosition { get => m_Normalized.y; set => m_Normalized.y = Mathf.Clamp01(value); }
     }
 }
