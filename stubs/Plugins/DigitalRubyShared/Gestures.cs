@@ -1,10 +1,7 @@
 // Stand-in for Fingers gestures (DigitalRubyShared): the recognizer types this game's scripts name or derive from,
 // as plain state holders. Written from what the scripts call, not the library's source.
 namespace DigitalRubyShared {
-    public struct GestureTouch {
-        public int Id;
-        public float X, Y;
-    }
+    public struct GestureTouch { }
 
     public class GestureRecognizer { }
 

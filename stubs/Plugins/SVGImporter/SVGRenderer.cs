@@ -22,9 +22,7 @@ namespace SVGImporter {
         public SVGLayer[] layers;
     }
 
-    public interface ISVGRenderer {
-        void UpdateRenderer();
-    }
+    public interface ISVGRenderer { }
 
     // layers: the asset's layers after the enabled modifiers and the colour substitution, rebuilt in LateUpdate
     // when something changed (or at once by UpdateRenderer).
@@ -39,9 +37,6 @@ namespace SVGImporter {
             get { return _vectorGraphics; }
             set { _vectorGraphics = value; dirty = true; }
         }
-
-        public Color32[] OriginalColors { get { return originalColors; } }
-        public Color32[] NewColors { get { return newColors; } }
 
         // Fills whose colour is originals[i] are drawn with replacements[i]; null removes the substitution.
         public void SubstituteColors(Color32[] originals, Color32[] replacements) {

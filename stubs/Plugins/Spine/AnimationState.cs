@@ -67,7 +67,6 @@ namespace Spine {
         public bool Loop { get; set; }
         public float TimeScale { get; set; } = 1;
         public float TrackTime { get { return trackTime; } set { trackTime = value; } }
-        public bool IsComplete { get { return trackTime >= Animation.Duration; } }
 
         internal TrackEntry(int trackIndex, Animation animation, bool loop) {
             TrackIndex = trackIndex;

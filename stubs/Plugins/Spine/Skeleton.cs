@@ -10,10 +10,7 @@ namespace Spine {
         public Animation(string name, float duration) { Name = name; Duration = duration; }
     }
 
-    public class Event {
-        public string Name;
-        public float Time;
-    }
+    public class Event { }
 
     public class SlotData {
         public int Index { get; }

@@ -4,10 +4,7 @@ using System;
 using UnityEngine;
 
 namespace Spine.Unity {
-    public interface ISkeletonComponent {
-        SkeletonDataAsset SkeletonDataAsset { get; }
-        Skeleton Skeleton { get; }
-    }
+    public interface ISkeletonComponent { }
 
     public class SkeletonDataAsset : ScriptableObject {
         [NonSerialized] SkeletonData data;
@@ -28,9 +25,7 @@ namespace Spine.Unity {
         public SkeletonDataAsset skeletonDataAsset;
         [NonSerialized] Skeleton skel;
 
-        public SkeletonDataAsset SkeletonDataAsset { get { return skeletonDataAsset; } }
         public Skeleton skeleton { get { if (skel == null) Initialize(false); return skel; } }
-        public Skeleton Skeleton { get { return skeleton; } }
 
         public virtual void Initialize(bool overwrite) {
             if (skel != null && !overwrite) return;
@@ -97,9 +92,4 @@ namespace Spine.Unity {
             this.slotField = slotField;
         }
     }
-}
-
-// Named by a using in the game's copy of the library; nothing of it is called.
-namespace Spine.Unity.AnimationTools {
-    public static class TimelineExtensions { }
 }

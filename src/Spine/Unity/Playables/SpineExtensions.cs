@@ -2,7 +2,6 @@
  * Declares a callback taking one Event, which resolves to Spine.Event through the enclosing Spine
  * namespace.
  */
-using Spine.Unity.AnimationTools;
 using UnityEngine;
 
 namespace Spine.Unity.Playables
