@@ -60,8 +60,6 @@ public class ExceptionHitBuilder
 
     public ExceptionHitBuilder SetExceptionDescription(string v) { description = v; return this; }
     public ExceptionHitBuilder SetFatal(bool v) { fatal = v; return this; }
-    public string GetExceptionDescription() => description;
-    public bool IsFatal() => fatal;
 }
 
 public class ItemHitBuilder
@@ -77,7 +75,6 @@ public class ItemHitBuilder
     public ItemHitBuilder SetQuantity(long v) { quantity = v; return this; }
     public ItemHitBuilder SetCurrencyCode(string v) { currencyCode = v; return this; }
     public string GetTransactionID() => transactionID;
-    public string GetName() => name;
     public string GetSKU() => sku;
     public double GetPrice() => price;
     public long GetQuantity() => quantity;

@@ -114,7 +114,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
-        public bool isHttpError => responseCode >= 400;
         public bool isError => isNetworkError;
         public string error { get; private set; }
         public long responseCode { get; private set; }

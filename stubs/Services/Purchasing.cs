@@ -36,8 +36,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IExtensionProvider
@@ -87,7 +85,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; }
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
 
         internal Product(ProductDefinition definition, ProductMetadata metadata)
         {
@@ -201,10 +198,6 @@ namespace UnityEngine.Purchasing
                     StandardPurchasingModule.Instance().Purchase(product, listener, pending);
                 }
             }
-
-            public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
-
-            public void ConfirmPendingPurchase(Product product) => pending.Remove(product);
 
             public T GetExtension<T>() where T : IStoreExtension => this is T t ? t : default(T);
 
