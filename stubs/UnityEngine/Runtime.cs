@@ -19,8 +19,6 @@ namespace UnityEngine {
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         static float frameDelta;
 
         internal static void Reset() { time = unscaledTime = fixedTime = deltaTime = unscaledDeltaTime = 0f; frameCount = 0; timeScale = 1f; }
@@ -35,16 +33,10 @@ namespace UnityEngine {
         internal static void EndFixed() { deltaTime = frameDelta; }
     }
 
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-
     public static class Screen {
         public static int width { get; internal set; } = 2048;
         public static int height { get; internal set; } = 1536;
         public static float dpi { get; internal set; } = 264f;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
-        public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -64,14 +56,9 @@ namespace UnityEngine {
         static readonly List<Touch> current = new List<Touch>();
 
         public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
         public static Touch[] touches { get { return current.ToArray(); } }
         public static int touchCount { get { return current.Count; } }
-        public static Touch GetTouch(int index) { return current[index]; }
         public static Vector3 mousePosition { get; private set; }
-        public static bool GetMouseButton(int button) { return button == 0 && current.Count > 0 && current[0].phase != TouchPhase.Ended; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && current.Count > 0 && current[0].phase == TouchPhase.Began; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && current.Count > 0 && current[0].phase == TouchPhase.Ended; }
 
         internal static void Reset() { fed.Clear(); current.Clear(); mousePosition = Vector3.zero; }
         // a touch fed by the driver: down/move at a position, or released
@@ -110,12 +97,10 @@ namespace UnityEngine {
 
         public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         // settings: UNITY_PLATFORM (a RuntimePlatform name), UNITY_LANGUAGE (a SystemLanguage name), UNITY_DATA (a folder)
         public static RuntimePlatform platform { get; set; } = Setting("UNITY_PLATFORM", RuntimePlatform.Android);
         public static SystemLanguage systemLanguage { get; set; } = Setting("UNITY_LANGUAGE", SystemLanguage.English);
         public static string identifier { get { return "com.game.standin"; } }
-        public static string version { get { return "1.0"; } }
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string persistentDataPath {
@@ -125,8 +110,6 @@ namespace UnityEngine {
                 return dir;
             }
         }
-        public static string dataPath { get { return persistentDataPath; } }
-        public static string streamingAssetsPath { get { return Path.Combine(persistentDataPath, "StreamingAssets"); } }
         public static void OpenURL(string url) { Host.OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
         public static void Quit() { Host.QuitRequested = true; }
 
@@ -141,7 +124,6 @@ namespace UnityEngine {
 
     public static class SystemInfo {
         public static string deviceModel { get { return Environment.GetEnvironmentVariable("UNITY_DEVICE_MODEL") ?? Environment.MachineName; } }
-        public static string deviceUniqueIdentifier { get { return Environment.MachineName; } }
         public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
         public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20); } }
         public static int graphicsMemorySize { get { return 0; } }
@@ -162,7 +144,6 @@ namespace UnityEngine {
     public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Shadowmap, RGB565, ARGB4444, ARGB1555, Default, ARGB2101010, DefaultHDR, ARGB64, ARGBFloat, RGFloat, RGHalf, RFloat, RHalf, R8 }
 
     public static class Debug {
-        public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { Application.Log(Text(message), "", LogType.Log); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
@@ -170,10 +151,8 @@ namespace UnityEngine {
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Application.Log(Text(message), "", LogType.Error); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception e) { Application.Log(e.ToString(), e.StackTrace, LogType.Exception); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }
     }
 
@@ -197,20 +176,14 @@ namespace UnityEngine {
             }
         }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) ? v : defaultValue; }
         public static void SetInt(string key, int value) { Set(key, value.ToString()); }
-        public static void SetFloat(string key, float value) { Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-        public static void SetString(string key, string value) { Set(key, value); }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
         static void Set(string key, string value) { Values[key] = value; Save(); }
     }
 
     public static class Resources {
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         // a registered asset, or else a blank placeholder of the asked type named after the path
         public static Object Load(string path, Type type) {
@@ -234,10 +207,7 @@ namespace UnityEngine {
             return Host.assets.Where(p => p.Key.StartsWith(path) && p.Value is T).Select(p => (T)p.Value).ToArray();
         }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(Load<T>(path)); }
-        public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(Load(path)); }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.SetDone(); return op; }
-        public static void UnloadAsset(Object asset) { }
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object { return FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray(); }
         public static Object[] FindObjectsOfTypeAll(Type type) { return Host.assets.Values.Where(type.IsInstanceOfType).Concat(Object.FindObjectsOfType(type)).Distinct().ToArray(); }
     }
 
@@ -250,7 +220,6 @@ namespace UnityEngine {
         public bool isDone { get; private set; }
         public float progress { get; protected set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         protected internal void SetDone() { isDone = true; progress = 1f; completed?.Invoke(this); }
     }
@@ -268,16 +237,6 @@ namespace UnityEngine {
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
     }
     public class WaitForSecondsRealtime : CustomYieldInstruction {
         readonly float until;
@@ -313,7 +272,6 @@ namespace UnityEngine {
         public static T FromJson<T>(string json) {
             try { return JsonSerializer.Deserialize<T>(json, options); } catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message); }
         }
-        public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
@@ -346,20 +304,12 @@ namespace UnityEngine.Events {
     [Serializable]
     public class UnityEvent : UnityEventBase {
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void Invoke() { foreach (UnityAction l in listeners.ToArray()) l(); }
     }
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase {
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> l in listeners.ToArray()) l(arg0); }
-    }
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase {
-        public void AddListener(UnityAction<T0, T1> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { listeners.Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> l in listeners.ToArray()) l(arg0, arg1); }
     }
 }
 
