@@ -395,7 +395,6 @@ namespace UnityEngine {
         // ---- Invoke ----
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate) { invokes.Add((owner, method, Time.time + time, rate)); }
         internal static void CancelInvoke(MonoBehaviour owner, string method) { invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method)); }
-        internal static bool IsInvoking(MonoBehaviour owner, string method) { return invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method)); }
         static void RunInvokes() {
             foreach (var i in invokes.ToArray()) {
                 if (i.time > Time.time + 1e-5f || !invokes.Contains(i)) continue;

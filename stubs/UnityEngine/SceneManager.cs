@@ -15,12 +15,8 @@ namespace UnityEngine.SceneManagement {
         public string name { get { return data?.name; } }
         public int buildIndex { get { return data?.buildIndex ?? -1; } }
         public bool isLoaded { get { return data != null && data.loaded; } }
-        public string path { get { return data == null ? "" : "Assets/Scenes/" + data.name + ".unity"; } }
-        public int rootCount { get { return data?.roots.Count ?? 0; } }
         public bool IsValid() { return data != null; }
         public GameObject[] GetRootGameObjects() { return data?.roots.Where(g => !g.destroyed).ToArray() ?? new GameObject[0]; }
-        public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-        public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
         public override bool Equals(object o) { return o is Scene s && s.data == data; }
         public override int GetHashCode() { return data?.GetHashCode() ?? 0; }
     }
@@ -31,7 +27,6 @@ namespace UnityEngine.SceneManagement {
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         public static int sceneCount { get { return Host.scenes.Count; } }
-        public static int sceneCountInBuildSettings { get { return Host.buildList.Count; } }
         public static Scene GetActiveScene() { return new Scene(Host.activeScene); }
         public static Scene GetSceneAt(int index) { return new Scene(Host.scenes[index]); }
         public static Scene GetSceneByName(string name) { return new Scene(Host.scenes.FirstOrDefault(s => s.name == name)); }
@@ -46,7 +41,6 @@ namespace UnityEngine.SceneManagement {
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(int sceneBuildIndex) { LoadScene(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(NameOf(sceneBuildIndex), mode); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Host.Queue(() => Load(Check(sceneName), mode, null)); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return LoadSceneAsync(NameOf(sceneBuildIndex), mode); }
@@ -61,7 +55,6 @@ namespace UnityEngine.SceneManagement {
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return Unload(GetSceneByName(sceneName)); }
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return Unload(GetSceneByBuildIndex(sceneBuildIndex)); }
-        public static AsyncOperation UnloadSceneAsync(Scene scene) { return Unload(scene); }
 
         static string NameOf(int index) {
             if (index < 0 || index >= Host.buildList.Count) throw new ArgumentException("Scene with build index " + index + " is not in the build list");
