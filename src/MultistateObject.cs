@@ -584,7 +584,7 @@ public class MultistateObject : MonoBehaviour
             }
             else
             {
-                Invoke("DestroyObject", 0.5f);
+                Invoke("StartDestroy", 0.5f);
             }
             return;
 
@@ -780,14 +780,6 @@ public class MultistateObject : MonoBehaviour
         destroying = false;
     }
 
-
-    /// <summary>
-    /// The destroy without animation, invoked by name half a second after the last state.
-    /// </summary>
-    void DestroyObject()
-    {
-        StartDestroy();
-    }
 
     void StartDestroy()
     {
