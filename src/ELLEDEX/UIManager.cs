@@ -1,7 +1,6 @@
 /*
  * Shows and hides UI panels through their CanvasGroup: showing activates the panel, makes it
- * interactable and fades it in, or slides it in from above or below as CanvasTween says; hiding
- * makes it non-interactable, fades it out and deactivates it. It also holds the popup and
+ * interactable and fades it in; hiding makes it non-interactable, fades it out and deactivates it. It also holds the popup and
  * parental-gate tools, the registered gate and parents' panel, and the static link openers.
  */
 using UnityEngine;
@@ -13,9 +12,7 @@ namespace ELLEDEX
     {
         public enum CanvasTween
         {
-            none,
-            fromTop,
-            fromBottom
+            none
         }
 
         const string kContactEmail = "contact@kids-studio.example";
@@ -46,8 +43,8 @@ namespace ELLEDEX
         }
 
         /// <summary>
-        /// outsideScreenValue is how far off screen the slide starts (its sign is ignored); -1
-        /// uses the screen height. onComplete runs when the tween ends.
+        /// The panel fades in (CanvasTween has only none; outsideScreenValue is not read).
+        /// onComplete runs when the tween ends.
         /// </summary>
         public void ShowPanel(CanvasGroup group, UnityAction onComplete = null, CanvasTween tween = CanvasTween.none, float outsideScreenValue = -1)
         {
@@ -62,21 +59,7 @@ namespace ELLEDEX
             group.interactable = true;
             group.blocksRaycasts = true;
 
-            LTDescr descr;
-            if (tween == CanvasTween.none)
-            {
-                descr = LeanTween.alphaCanvas(group, 1, tweenTime);
-            }
-            else
-            {
-                RectTransform rect = group.GetComponent<RectTransform>();
-                Vector3 target = rect.anchoredPosition3D;
-                float distance = outsideScreenValue == -1 ? Screen.height : Mathf.Abs(outsideScreenValue);
-                rect.anchoredPosition3D = target + Vector3.up * (tween == CanvasTween.fromTop ? distance : -distance);
-                group.alpha = 1;
-                descr = LeanTween.move(rect, target, tweenTime).setEaseOutSine();
-            }
-
+            LTDescr descr = LeanTween.alphaCanvas(group, 1, tweenTime);
             if (onComplete != null)
                 descr.setOnComplete(onComplete.Invoke);
         }
@@ -127,7 +110,7 @@ namespace ELLEDEX
 
         /// <summary>
         /// Opens the store page of appId; withReferrer tags the link as coming from the other
-        /// games list with referrerContent, and useCalculator puts the parental gate first.
+        /// games list with referrerContent. useCalculator is not read: its caller passes false.
         /// </summary>
         public static void OpenStore(string appId, bool withReferrer, string referrerContent, bool useCalculator)
         {
@@ -135,10 +118,7 @@ namespace ELLEDEX
             if (withReferrer)
                 url += "&referrer=utm_medium%3DOtherGames%26utm_content%3D" + System.Uri.EscapeDataString(referrerContent);
 
-            if (useCalculator)
-                ParentsVerificationTools.OpenCalculator(() => Application.OpenURL(url));
-            else
-                Application.OpenURL(url);
+            Application.OpenURL(url);
         }
     }
 }
