@@ -1,5 +1,7 @@
-// Shared game data: the random helper, the online flag set by WWWUtility's check, and the answers
-// the user gave about age and gender.
+/*
+ * Shared game data: the random helper, the online flag set by WWWUtility's check, and the answers
+ * the user gave about age and gender.
+ */
 using System;
 using UnityEngine;
 

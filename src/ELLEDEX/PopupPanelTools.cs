@@ -1,5 +1,7 @@
-// Fills and opens the scene's PopupPanel as the like (rate us) popup or the no-internet popup,
-// and closes it; the panel is found the first time it is needed (its Awake closes its menus).
+/*
+ * Fills and opens the scene's PopupPanel as the like (rate us) popup or the no-internet popup,
+ * and closes it; the panel is found the first time it is needed (its Awake closes its menus).
+ */
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -33,12 +35,14 @@ namespace ELLEDEX
             inLikePanel = true;
             Show(panel, null);
             panel.SetTitleInfo(PopupPanel.TitleInfo.TitleType.Stars, string.Empty);
-            panel.SetCarlPlusTextPanel(PopupPanel.CarlPlusTextPanel.CarlPanelType.Happy, "POPUP_LIKE_TEXT");
-            panel.SetTextButtonsPanel(PopupPanel.TextButtonsPanel.PanelType.AcceptOrCancel, "POPUP_LIKE_RATE", () =>
-            {
-                UIManager.WriteGoodFeedback();
-                panel.ClosePopup();
-            }, true, "POPUP_LIKE_LATER", panel.ClosePopup);
+            panel.SetCarlPlusTextPanel(PopupPanel.CarlPlusTextPanel.CarlPanelType.Happy,
+                "POPUP_LIKE_TEXT");
+            panel.SetTextButtonsPanel(PopupPanel.TextButtonsPanel.PanelType.AcceptOrCancel,
+                "POPUP_LIKE_RATE", () =>
+                {
+                    UIManager.WriteGoodFeedback();
+                    panel.ClosePopup();
+                }, true, "POPUP_LIKE_LATER", panel.ClosePopup);
         }
 
         // Runs onLikePanelClosedAction once.
@@ -60,8 +64,10 @@ namespace ELLEDEX
             CloseAllMenus();
             Show(panel, onPanelClosed);
             panel.SetTitleInfo(PopupPanel.TitleInfo.TitleType.TextOnly, "POPUP_NO_INTERNET_TITLE");
-            panel.SetCarlPlusTextPanel(PopupPanel.CarlPlusTextPanel.CarlPanelType.Sad, "POPUP_NO_INTERNET_TEXT");
-            panel.SetTextButtonsPanel(PopupPanel.TextButtonsPanel.PanelType.OneOption, "POPUP_OK", panel.ClosePopup);
+            panel.SetCarlPlusTextPanel(PopupPanel.CarlPlusTextPanel.CarlPanelType.Sad,
+                "POPUP_NO_INTERNET_TEXT");
+            panel.SetTextButtonsPanel(PopupPanel.TextButtonsPanel.PanelType.OneOption, "POPUP_OK",
+                panel.ClosePopup);
         }
 
         static void Show(PopupPanel panel, UnityAction onPanelClosed)
@@ -82,8 +88,9 @@ namespace ELLEDEX
             UIManager.Instance.HidePanel(panel.canvasGroup, onPanelClosed);
         }
 
-        // Deactivates every sub-panel, so only those a Set method turns on are shown; the text buttons' panel stays
-        // active, as SetTextButtonsPanel reads its buttons' labels through the active hierarchy and shows each button itself.
+        // Deactivates every sub-panel, so only those a Set method turns on are shown; the text
+        // buttons' panel stays active, as SetTextButtonsPanel reads its buttons' labels through
+        // the active hierarchy and shows each button itself.
         public static void CloseAllMenus()
         {
             PopupPanel panel = Panel;
@@ -95,7 +102,8 @@ namespace ELLEDEX
             Hide(panel.imageButtonsPanel?.panel);
             Hide(panel.complexButton1?.panel);
             Hide(panel.complexButton2?.panel);
-            Hide(panel.thanksForBuyingSpecialPanel == null ? null : panel.thanksForBuyingSpecialPanel.gameObject);
+            Hide(panel.thanksForBuyingSpecialPanel == null
+                ? null : panel.thanksForBuyingSpecialPanel.gameObject);
             Hide(panel.backCoolStuff);
             Hide(panel.frontCoolStuff);
         }

@@ -1,5 +1,7 @@
-// Parental gate: shows the registered ParentsVerification panel and runs the guarded action (or
-// opens the guarded canvas) only when the adult answers right.
+/*
+ * Parental gate: shows the registered ParentsVerification panel and runs the guarded action (or
+ * opens the guarded canvas) only when the adult answers right.
+ */
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -31,7 +33,8 @@ namespace ELLEDEX
             UIManager.Instance.ShowPanel(verificator.GetComponent<CanvasGroup>());
         }
 
-        public void OpenCalculatorAndSetToOpenCanvas(CanvasGroup canvas, UnityAction onOpened, UIManager.CanvasTween tween, float outsideScreenValue)
+        public void OpenCalculatorAndSetToOpenCanvas(CanvasGroup canvas, UnityAction onOpened,
+            UIManager.CanvasTween tween, float outsideScreenValue)
         {
             OpenCalculator(() =>
             {
