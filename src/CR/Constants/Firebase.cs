@@ -1,7 +1,8 @@
 /*
- * Analytics event, parameter and screen name strings, plus two CR enums for screen kinds and event
- * callbacks. The strings are exact, case-sensitive keys: screen names are lower case, while event
- * and parameter names start with a capital, as in "Exit_Game".
+ * Analytics event, parameter and screen name strings, plus a CR enum for screen kinds and, in the
+ * global namespace, the program's LogEventCallback for event callbacks. The strings are exact,
+ * case-sensitive keys: screen names are lower case, while event and parameter names start with a
+ * capital, as in "Exit_Game".
  */
 using System;
 using UnityEngine;
