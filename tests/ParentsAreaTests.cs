@@ -61,14 +61,12 @@ public class ParentsAreaTests {
         Assert.Equal("https://www.facebook.com/studio", Host.OpenedUrls[2]);
     }
 
+    // the buy through this panel is PurchaseTests'; its restore reaches the scene's purchaser
     [Fact]
-    public void Buying_and_restoring_reach_the_unpaid_store() {
+    public void Restoring_reaches_the_purchaser() {
         var area = new Area(boot: true);
-        area.panel.BuyFullProduct();
         area.panel.RestorePurchase();
-        Assert.Contains(Scenes.Log, l => l.StartsWith("OnPurchaseFailed"));
         Assert.Contains("RestorePurchases FAIL. Not supported on this platform. Current = Android", Scenes.Log);
-        Assert.Equal(0, PlayerPrefs.GetInt(CompleteProject.Purchaser.kPremiumUser));
     }
 
     [Fact]
