@@ -81,7 +81,7 @@ public class DebugToolsTests {
     public void The_test_interactable_ignores_a_touch_once_it_is_no_longer_interactable() {
         TestIInteractable box = null;
         Scenes.Start(CCScenesManager.SceneName_Road, scene => {
-            var camera = Program.Tag(new GameObject("Main Camera"), "MainCamera").AddComponent<Camera>();
+            var camera = Scenes.Tag(new GameObject("Main Camera"), "MainCamera").AddComponent<Camera>();
             camera.transform.position = new Vector3(0f, 0f, -10f);
             new GameObject("TouchManager").AddComponent<TouchManager>();
             box = new GameObject("Box", typeof(BoxCollider2D)).AddComponent<TestIInteractable>();

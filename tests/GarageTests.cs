@@ -25,7 +25,7 @@ public class GarageTests {
     static void Build(Scene scene) {
         var root = new GameObject("Garage");
         root.SetActive(false);
-        var camera = Program.Tag(Program.Child(root, "Main Camera"), "MainCamera").AddComponent<Camera>();
+        var camera = Scenes.Tag(Program.Child(root, "Main Camera"), "MainCamera").AddComponent<Camera>();
         camera.orthographicSize = 5f;
         camera.transform.position = new Vector3(0f, 0f, -10f);
 

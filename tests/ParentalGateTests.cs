@@ -22,7 +22,7 @@ public class ParentalGateTests {
             Host.OnSceneLoad(CCScenesManager.SceneName_TitleScreen, scene => {
                 var root = new GameObject("Title");
                 root.SetActive(false);
-                var camera = Program.Tag(Program.Child(root, "Main Camera"), "MainCamera").AddComponent<Camera>();
+                var camera = Scenes.Tag(Program.Child(root, "Main Camera"), "MainCamera").AddComponent<Camera>();
                 camera.orthographicSize = 5f;
                 camera.transform.position = new Vector3(0f, 0f, -10f);
                 Program.Child(root, "Car", typeof(Rigidbody2D)).AddComponent<WheelJointCarMovement>();

@@ -50,6 +50,9 @@ static class Scenes {
         }
     }
 
+    // a scene object with its tag, as the editor sets it
+    public static GameObject Tag(GameObject go, string tag) { go.tag = tag; return go; }
+
     public static void RunUntil(Func<bool> condition, float seconds = 10f) {
         for (float t = 0; t < seconds && !condition(); t += Host.FrameTime) Host.Step();
         Assert.True(condition());

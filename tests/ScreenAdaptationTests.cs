@@ -44,7 +44,7 @@ public class ScreenAdaptationTests : IDisposable {
         Scenes.Start(CCScenesManager.SceneName_Garage, scene => {
             var root = new GameObject("Scene");
             root.SetActive(false);
-            var cameraSetter = Program.Tag(Program.Child(root, "Main Camera"), "MainCamera").AddComponent<SetCameraSizeAndPositionDependingOnDevicePhysicalSize>();
+            var cameraSetter = Scenes.Tag(Program.Child(root, "Main Camera"), "MainCamera").AddComponent<SetCameraSizeAndPositionDependingOnDevicePhysicalSize>();
             Add<SaveParams>(root, "SaveParams").carID = 3;
             grue = Add<ChangeCameraSizeOnRatio>(root, "Grue Camera").GetComponent<Camera>();
             var lerp = Add<SetCameraSizeDependingOnScreenRatio>(root, "Lerp Camera");

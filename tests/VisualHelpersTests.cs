@@ -15,7 +15,7 @@ public class VisualHelpersTests {
         Scenes.Start(CCScenesManager.SceneName_Road, scene => {
             var root = new GameObject("Scene");
             root.SetActive(false);
-            camera = Program.Tag(Program.Child(root, "Main Camera"), "MainCamera").AddComponent<Camera>();
+            camera = Scenes.Tag(Program.Child(root, "Main Camera"), "MainCamera").AddComponent<Camera>();
             camera.transform.position = new Vector3(0f, 0f, -10f);
             build(root);
             root.SetActive(true);
