@@ -61,8 +61,6 @@ public static class Program {
         return go;
     }
 
-    public static GameObject Tag(GameObject go, string tag) { go.tag = tag; return go; }
-
     public static void Set(object target, string field, object value) {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }

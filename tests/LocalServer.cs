@@ -19,6 +19,8 @@ sealed class LocalServer : IDisposable {
     public readonly string Base;
 
     public LocalServer() {
+        // Scenes' first use points the proxy nowhere: it comes before this server's, not after
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Scenes).TypeHandle);
         listener.Start();
         Base = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
         Environment.SetEnvironmentVariable("UNITY_STUB_WEB_BASE", Base);

@@ -69,7 +69,7 @@ static class MinigameScenes {
     // the camera, and the back button on its canvas
     public static GameObject CameraAndBackButton() {
         var root = Root("Scene");
-        var camera = Program.Tag(Program.Child(root, "Main Camera"), "MainCamera").AddComponent<Camera>();
+        var camera = Scenes.Tag(Program.Child(root, "Main Camera"), "MainCamera").AddComponent<Camera>();
         camera.transform.position = new Vector3(0f, 0f, -10f);
         var canvas = Program.Child(root, "Canvas", typeof(RectTransform), typeof(Canvas));
         Program.Child(canvas, "Back", typeof(RectTransform)).AddComponent<LoadSceneOnClickCanvas>().firebaseScreenToLoadName = "garage";

@@ -86,7 +86,7 @@ static class RoadScene {
         generator.maps = Enumerable.Range(0, 16).Select(i => Map(i / 4, i % 4)).ToArray();
         generator.defaultCarlMap = Map(-1, -1);
 
-        var cameraObject = Program.Tag(Inactive("Main Camera", typeof(Camera), typeof(FollowCamera)), "MainCamera");
+        var cameraObject = Scenes.Tag(Inactive("Main Camera", typeof(Camera), typeof(FollowCamera)), "MainCamera");
         cameraObject.transform.position = new Vector3(0f, 5f, -10f);
         cameraObject.GetComponent<Camera>().orthographicSize = 10f;
         var follow = cameraObject.GetComponent<FollowCamera>();
@@ -107,7 +107,7 @@ static class RoadScene {
         var roots = new[] {
             generator.gameObject, generator.carStartPosition.gameObject, cameraObject, Inactive("TouchManager", typeof(TouchManager)), arrow,
             activator, paralax.gameObject,
-            Program.Tag(Inactive("Car in the scene"), "Player Car")
+            Scenes.Tag(Inactive("Car in the scene"), "Player Car")
         };
         foreach (var go in roots) go.SetActive(true);
     }
@@ -124,7 +124,7 @@ static class RoadScene {
     static void Register() {
         for (int i = 0; i < Cars.Length; i++) Prefab("Drivables/" + Cars[i], () => Car(Cars[i]));
         Prefab("PNJ/Truck", () => {
-            var truck = Program.Tag(Car("Truck"), "Untagged");
+            var truck = Scenes.Tag(Car("Truck"), "Untagged");
             Child(truck.transform.Find("Body").gameObject, "Cache", 0f, 0f, typeof(SpriteRenderer));
             return truck;
         });
@@ -148,7 +148,7 @@ static class RoadScene {
     // body, two wheels on motors, input and skeleton (the drill car a digging part); it rests on the road (no gravity:
     // the stand-in has no contact response)
     static GameObject Car(string name) {
-        var car = Program.Tag(new GameObject(name, typeof(Rigidbody2D), typeof(WheelJointCarMovement)), "Player Car");
+        var car = Scenes.Tag(new GameObject(name, typeof(Rigidbody2D), typeof(WheelJointCarMovement)), "Player Car");
         car.GetComponent<Rigidbody2D>().gravityScale = 0f;
         car.GetComponent<WheelJointCarMovement>().brakeSounds = new[] { Brake };
         car.AddComponent<SetCarInteractable>().notInteractableTriggerMask = LayerMask.GetMask("NoCarTouch");

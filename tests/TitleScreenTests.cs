@@ -24,7 +24,7 @@ public class TitleScreenTests {
         generator.updateTime = 0.5f;
         car = Program.Child(root, "Carl", typeof(Rigidbody2D)).AddComponent<WheelJointCarMovement>();
         Program.Child(car.gameObject, "Input").AddComponent<MoveCarInput>();
-        camera = Program.Tag(Program.Child(root, "Main Camera"), "MainCamera").AddComponent<Camera>();
+        camera = Scenes.Tag(Program.Child(root, "Main Camera"), "MainCamera").AddComponent<Camera>();
         var follow = camera.gameObject.AddComponent<FollowCamera>();
         follow.target = car.transform;
         follow.carScript = car;
