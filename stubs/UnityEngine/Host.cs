@@ -19,9 +19,7 @@ namespace UnityEngine {
 
     public sealed class Coroutine : YieldInstruction {
         internal MonoBehaviour owner;
-        internal string method;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal IEnumerator Root;
         internal Func<bool> wait;
         internal object awaited;
         internal int phase, frame;
@@ -34,7 +32,7 @@ namespace UnityEngine {
         internal static SceneData activeScene, dontDestroyScene;
         static readonly List<Component> all = new List<Component>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(MonoBehaviour owner, string method, float time, float rate)> invokes = new List<(MonoBehaviour, string, float, float)>();
+        static readonly List<(MonoBehaviour owner, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly List<(Object obj, float time)> doomed = new List<(Object, float)>();
         static readonly List<Action> pendingLoads = new List<Action>();
         static readonly Dictionary<string, Action<Scene>> builders = new Dictionary<string, Action<Scene>>();
@@ -348,8 +346,8 @@ namespace UnityEngine {
         }
 
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method = null) {
-            var co = new Coroutine { owner = owner, method = method, Root = routine };
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
+            var co = new Coroutine { owner = owner };
             if (routine == null) return co;
             co.stack.Push(routine);
             coroutines.Add(co);
@@ -400,14 +398,13 @@ namespace UnityEngine {
         }
 
         // ---- Invoke ----
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate) { invokes.Add((owner, method, Time.time + time, rate)); }
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time) { invokes.Add((owner, method, Time.time + time)); }
         internal static void CancelInvoke(MonoBehaviour owner, string method) { invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method)); }
         static void RunInvokes() {
             foreach (var i in invokes.ToArray()) {
                 if (i.time > Time.time + 1e-5f || !invokes.Contains(i)) continue;
                 invokes.Remove(i);
                 if (i.owner == null) continue;
-                if (i.rate >= 0) invokes.Add((i.owner, i.method, i.time + Mathf.Max(i.rate, FrameTime), i.rate));
                 if (!Call(i.owner, i.method, null)) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
             }
         }
