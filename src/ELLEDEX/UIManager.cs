@@ -1,7 +1,8 @@
 /*
  * Shows and hides UI panels through their CanvasGroup: showing activates the panel, makes it
- * interactable and fades it in; hiding makes it non-interactable, fades it out and deactivates it. It also holds the popup and
- * parental-gate tools, the registered gate and parents' panel, and the static link openers.
+ * interactable and fades it in; hiding makes it non-interactable, fades it out and deactivates
+ * it. It also holds the popup and parental-gate tools, the registered gate and parents' panel,
+ * and the static link openers.
  */
 using UnityEngine;
 using UnityEngine.Events;
