@@ -77,6 +77,7 @@ public class Animationtouch : MonoBehaviour, IInteractable
         if (skeleton == null)
         {
             Debug.LogError("No Skeleton data found for animationtouch");
+            enabled = false;
             Destroy(this);
         }
 
