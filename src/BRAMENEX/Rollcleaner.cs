@@ -142,17 +142,15 @@ namespace BRAMENEX
             // Placement is switched off here so it no longer moves the roller once the hint tweens
             // run from its current position.
             GetComponent<PlaceObjectInScreenSpaceCR>().enabled = false;
-            // Bounds extents are multiplied again by local scale here; OnTouchBegan later
-            // recomputes the y values without that factor.
             carStartYPos = carCollider.transform.position.y -
-                           carCollider.bounds.extents.y * carCollider.transform.localScale.y;
+                           carCollider.bounds.extents.y;
             carFinishYPos = carCollider.transform.position.y +
-                            carCollider.bounds.extents.y * carCollider.transform.localScale.y;
+                            carCollider.bounds.extents.y;
 
             carStartXPos = carCollider.transform.position.x -
-                           carCollider.bounds.extents.x * carCollider.transform.localScale.x;
+                           carCollider.bounds.extents.x;
             carFinishXPos = carCollider.transform.position.x +
-                            carCollider.bounds.extents.x * carCollider.transform.localScale.x;
+                            carCollider.bounds.extents.x;
             Vector2 posToCheck = new Vector2(0, 0);
             // Random steps make the hidden bubble grid irregular; each step range must stay above
             // zero or these loops never end.
@@ -182,15 +180,13 @@ namespace BRAMENEX
             // Reveal is skipped unless the roller moved more than 0.1 units since the last step.
             if (Mathf.Abs(lastFrameRollPos.x - transform.position.x) > .1f)
             {
-                for (int i = 0; i < invisibleBubbles.Count; i++)
+                for (int i = invisibleBubbles.Count - 1; i >= 0; i--)
                 {
                     // Bubbles to the right of the roll collider are revealed.
                     if (rollCollider.transform.position.x < invisibleBubbles[i].transform.position.x)
                     {
                         invisibleBubbles[i].enabled = true;
                         visibleBubbles.Add(invisibleBubbles[i]);
-                        // Removing while indexing forward skips the element that slides into slot
-                        // i; it is picked up on a later step.
                         invisibleBubbles.Remove(invisibleBubbles[i]);
                     }
                 }
@@ -294,6 +290,8 @@ namespace BRAMENEX
         private void OnDestroy()
         {
             ELLEDEX.SoundManager.StopLoopSound(rollerClip, false, 0.8f);
+            ELLEDEX.SoundManager.StopLoopSound(rollerOnCarClip, false, 0.8f);
+            ELLEDEX.SoundManager.StopLoopSound(bubblesClip, false, 0.8f);
         }
 
         public void OnTouchBegan()
@@ -382,6 +380,7 @@ namespace BRAMENEX
                     .setOnUpdate((float val) => { rollerAnimation.timeScale = val; })
                     .setEaseInOutSine(), null);
                 lastAllowInteraction = false;
+                startedNotAllowingInteraction = true;
             }
 
             if (!IsInteractable)
@@ -396,11 +395,16 @@ namespace BRAMENEX
                 OnTouchBegan();
             }
             
-            // Resumes spin and foam when a touch that began in a blocked area moves into an
-            // allowed one.
+            // Resumes spin and foam when a touch that began in, or moved into, a blocked area
+            // moves into an allowed one.
             if (startedNotAllowingInteraction && !lastAllowInteraction && allowInteraction)
             {
                 touchIsFar = Mathf.Abs(transform.position.x - CCTouchInfo.GetCurrentTouchPosition(transform).x) > 1;
+
+                if (rollerClip != null)
+                {
+                    rollerClip.SetTargetVolume(1);
+                }
 
                 ELLEDEX.Tween.Launch(LeanTween.value(rollerAnimation.gameObject, rollerAnimation.timeScale, 1, 1)
                     .setOnUpdate((float val) => { rollerAnimation.timeScale = val; })
@@ -474,7 +478,7 @@ namespace BRAMENEX
             }
             
             // The roller may already be destroyed when a touch ends.
-            if (transform == null || this == null)
+            if (this == null || transform == null)
             {
                 return;
             }
