@@ -62,6 +62,8 @@ namespace BRAMENEX
                 // the list read here.
                 enter[i] = p;
             }
+
+            ps.SetTriggerParticles(ParticleSystemTriggerEventType.Enter, enter);
         }
     }
 }
