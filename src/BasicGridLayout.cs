@@ -53,7 +53,7 @@ public class BasicGridLayout : MonoBehaviour
                 {
                     if (vertical)
                     {
-                        newPos.y = (i == 0 || i == 1) ? offset + cellSize.y / 2 : offset + cellSize.y + spacing.y;
+                        newPos.y = (i == 0 || i == 1) ? offset + cellSize.y / 2 : offset - cellSize.y - spacing.y;
                         var isELementAtRight = i % 2 == 0;
                         newPos.x = isELementAtRight ? cellSize.x / 2 + spacing.x / 2 : -cellSize.x / 2 - spacing.x / 2;
                     }
