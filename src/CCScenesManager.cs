@@ -356,7 +356,7 @@ public class CCScenesManager : Singleton<CCScenesManager> {
         yield return SceneManager.LoadSceneAsync( sceneIndex, LoadSceneMode.Additive );
 
         Scene newlyLoadedScene = SceneManager.GetSceneAt( SceneManager.sceneCount - 1 );
-
+        this.currentSceneName = newlyLoadedScene.name;
 
         SceneManager.SetActiveScene( newlyLoadedScene );
 
