@@ -71,8 +71,9 @@ namespace CR
 					{
 						if (activateOnDistanceGameObjects[j] != null)
 						{
-							// Objects stay active within distance on either side of the car.
-							activateOnDistanceGameObjects[j].gameObject.SetActive(Mathf.Abs(Singleton<Managers.DataRoadworks>.Instance.selectedCar.transform.position.x - activateOnDistanceGameObjects[j].transform.position.x) < distance);
+							// Objects stay active within distance plus updateDistance on either side of the car,
+							// so they are already active when the car gets near them before the next recheck.
+							activateOnDistanceGameObjects[j].gameObject.SetActive(Mathf.Abs(Singleton<Managers.DataRoadworks>.Instance.selectedCar.transform.position.x - activateOnDistanceGameObjects[j].transform.position.x) < distance + updateDistance);
 						}
 					}
 
