@@ -37,9 +37,8 @@ namespace CR
         public void Tween()
         {
             transform.localScale = startingScale;
-            // Pulses forever between the rest size and an even scale of minScale; the target
-            // ignores startingScale, so a non-unit rest size pulses toward a unit-based size.
-            this.theTween = ELLEDEX.Tween.Launch(LeanTween.scale(gameObject, ELLEDEX.Constants.Vectors.One * minScale, leanTime).setEaseInOutSine().setLoopPingPong(-1).setDelay(0.05f));
+            // Pulses forever between the rest size and the rest size scaled by minScale.
+            this.theTween = ELLEDEX.Tween.Launch(LeanTween.scale(gameObject, startingScale * minScale, leanTime).setEaseInOutSine().setLoopPingPong(-1).setDelay(0.05f));
         }
 
         public void SetStartingScale()
