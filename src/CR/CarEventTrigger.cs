@@ -159,7 +159,7 @@ public class CarEventTrigger : MonoBehaviour, IInteractable, ISoundLoader
 
         if (objectToPlace == null)
         {
-            transform.Find("BumpObject/ObjectToPlace");
+            objectToPlace = transform.Find("BumpObject/ObjectToPlace");
         }
 
         if(pnjGenerator == null && transform.parent != null)
@@ -195,7 +195,7 @@ public class CarEventTrigger : MonoBehaviour, IInteractable, ISoundLoader
         if (isForreuseCasserRocher)
         {
             // The drill's rock trigger starts disabled. It is enabled when the event starts.
-            Transform rockTrans = bumpTransform.Find("Rocktobreak");
+            Transform rockTrans = (bumpTransform != null ? bumpTransform : transform).Find("Rocktobreak");
             rockTrans.Find("Trigger").GetComponent<Collider2D>().enabled = false;
         }
 
@@ -249,13 +249,18 @@ public class CarEventTrigger : MonoBehaviour, IInteractable, ISoundLoader
         yield return new WaitForSeconds(randomWait);
 
         InitializeCar();
+        while (carScript == null)
+        {
+            yield return null;
+            InitializeCar();
+        }
         init = true;
     }
 
     private void InitializeCar()
     {
-        // If the camera has no target yet, the car stays unassigned and Update will later
-        // dereference carScript.
+        // If the camera has no target yet, the car stays unassigned and TempStart tries again on
+        // a later frame.
         if (cameraScript == null || cameraScript.target == null)
             return;
 
@@ -537,8 +542,9 @@ public class CarEventTrigger : MonoBehaviour, IInteractable, ISoundLoader
     {
         DebugManager.Log("Touch end interactable object", null);
 
-        // Ends are ignored while the car is airborne or before a touch has begun on this event.
-        if (!carScript.isGrounded || !cleanFirstTouch) {
+        // Ends are ignored while the car is airborne or, once the event has started, before a
+        // touch has begun on it.
+        if (!carScript.isGrounded || (eventEnabled && !cleanFirstTouch)) {
             return;
         }
 
@@ -1164,7 +1170,8 @@ public class CarEventTrigger : MonoBehaviour, IInteractable, ISoundLoader
                         pnjGenerator = transform.parent.GetComponentInChildren<GeneratePNJ>();
                     }
 
-                    pnjCar = pnjGenerator.generatedPNJ.transform;
+                    if (pnjGenerator != null)
+                        pnjCar = pnjGenerator.generatedPNJ.transform;
                 }
 
 
@@ -1271,7 +1278,8 @@ public class CarEventTrigger : MonoBehaviour, IInteractable, ISoundLoader
                         bumpFeedbackTween2 = Tween.Launch(LeanTween.scale(bumpFeedbackTransform2.gameObject, bumpFeedbackStartScale2 * bumpFeedbackForce, 0.5f).setEaseInOutCirc().setRepeat(-1).setLoopPingPong());
                     }
 
-                    bumpFeedbackTween.toggle = false;
+                    if (bumpFeedbackTween != null)
+                        bumpFeedbackTween.toggle = false;
                     if (bumpFeedbackTransform)
                     {
                         Tween.Launch(LTT.scale(bumpFeedbackTransform.gameObject, bumpFeedbackStartScale, 0.3f).setEase(LeanTweenType.easeOutBounce));
