@@ -42,10 +42,10 @@ namespace CR
                 paintshop.PlaceBrush(this);
             }
 
-            // Unlike the check above, this reads DataRoadworks.Instance without a null check. The
+            // Like the check above, this only reads DataRoadworks.Instance when it exists. The
             // tiny Invoke delay applies the default one frame later, after other Start calls have
             // run.
-            if(CR.Managers.DataRoadworks.Instance.disguiseIDtmp == disguiseID)
+            if(CR.Managers.DataRoadworks.Instance != null && CR.Managers.DataRoadworks.Instance.disguiseIDtmp == disguiseID)
             {
                 Invoke("SetDefaultDisgise", 0.0001f);
             }
