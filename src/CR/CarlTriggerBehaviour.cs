@@ -245,11 +245,11 @@ namespace CR
 
         private void OnTriggerEnter2D(Collider2D col)
         {
-            // Physics-touch objects are cleared on contact but then fall through as if they were
-            // the player, so the rest of the method still runs for them.
+            // Physics-touch objects are cleared on contact; only the player goes on past this
+            // point.
             if (makeScreenPhysicsTouchFallDownOnEnter && col.GetComponent<Physicstouch>() != null)
                 col.GetComponent<Physicstouch>().MakeDisappearFromScreen();
-            else if (!DataRoadworks.PlayerIsCollider(col))
+            if (!DataRoadworks.PlayerIsCollider(col))
                 return;
 
             insideZone = true;
@@ -294,7 +294,7 @@ namespace CR
                     tickTimerPhysicsTouchDisappear = 0f;
                 }
             }
-            else if (!DataRoadworks.PlayerIsCollider(col))
+            if (!DataRoadworks.PlayerIsCollider(col) || car == null)
                 return;
 
             // Settings are reapplied every physics step so other scripts cannot override them
@@ -532,6 +532,7 @@ namespace CR
                 // followTime is set to camFollowTime; Update then eases it back to
                 // startFollowTime.
                 cam.followTime = camFollowTime;
+                smoothSizeTime = 0f;
                 cam.carScreenPosAmplitude = startCarScreenPosAmplitude;
                 cam.fixedScreenOffset = startFixedScreenOffset;
             }
