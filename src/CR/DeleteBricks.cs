@@ -111,6 +111,8 @@ namespace CR
 
         public void KillWithJump()
         {
+            if (rb == null)
+                rb = transform.GetComponent<Rigidbody2D>();
             transform.GetComponent<Collider2D>().enabled = false;
             rb.gravityScale = 2;
             activatedB = true;
