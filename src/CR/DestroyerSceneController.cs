@@ -30,7 +30,7 @@ namespace CR
         public Transform spawnersParent;
 
         public float dynamitePositioningSpeed = 5.0f;
-        public AnimationCurve dynamitePositioningCurve = AnimationCurve.EaseInOut(0, 1, 0, 1);
+        public AnimationCurve dynamitePositioningCurve = AnimationCurve.EaseInOut(0, 1, 1, 0);
         [Range(3, 10)]
         public int maxNumberOfFireworks = 8;
         public float timeToWaitAfterExplodedBeforeLoadNewScene = 5.0f;
@@ -105,9 +105,9 @@ namespace CR
                     }
                     break;
                 case DestroyerState.movingDynamiteExploder:
-                    // With speed 5 the slide lasts about 0.2 seconds. The curve runs from 1 to 1,
-                    // so the evaluated value maps through the range to a constant X of 115 until
-                    // the snap below.
+                    // With speed 5 the slide lasts about 0.2 seconds. The curve runs from 1 to 0,
+                    // so the evaluated value maps through the range from X 115 back towards the
+                    // recorded X before the snap below.
                     if (timer < 1)
                     {
                         // xPos
@@ -355,7 +355,7 @@ namespace CR
 
                 if (explosionButton == null)
                 {
-                    FindObjectOfType<PlaceObjectInScreenSpaceCR>();
+                    explosionButton = FindObjectOfType<PlaceObjectInScreenSpaceCR>();
                 }
             }
 
