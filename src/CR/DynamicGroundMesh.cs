@@ -243,7 +243,7 @@ namespace CR
             // column 10; clamped so the left corner is never moved.
             int x = (int)(((transformedPos.x) / GetComponent<MeshFilter>().mesh.bounds.size.x) * divisions);
 
-            x = Mathf.Clamp(x, 1, desiredVerticesList.Length - 1);
+            x = Mathf.Clamp(x, 1, desiredVerticesList.Length - 2);
 
 
             float startPos;
@@ -261,7 +261,7 @@ namespace CR
 
                 x = (int)(((transformedPos.x) / GetComponent<MeshFilter>().mesh.bounds.size.x) * divisions + i);
 
-                x = Mathf.Clamp(x, 1, desiredVerticesList.Length - 1);
+                x = Mathf.Clamp(x, 1, desiredVerticesList.Length - 2);
 
                 float valueToRemove = (eatCurve.Evaluate((.15f / modRadius) * j)) * scaleFactor;
 
@@ -371,11 +371,13 @@ namespace CR
             //Create list for polycollider shape
             List<Vector2> path = new List<Vector2>();
             // Takes every second vertex to halve the collider point count; the loop stops below
-            // divisions, so the last surface points and base corner are left out of the path.
+            // divisions, so the last surface point and base corner are added after it.
             for (int i = 0; i < divisions; i++, i++)
             {
                 path.Add(verticesList[i]);
             }
+            path.Add(verticesList[verticesList.Length - 2]);
+            path.Add(verticesList[verticesList.Length - 1]);
 
             transform.GetComponent<PolygonCollider2D>().SetPath(0, path.ToArray());
         }
