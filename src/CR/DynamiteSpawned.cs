@@ -208,7 +208,7 @@ namespace CR
                 else if (col[i].gameObject.layer == 25)
                 {
                     placedOnConstruction = true;
-                    break;
+                    continue;
                 }
             }
 
