@@ -94,6 +94,9 @@ namespace CR {
         }
 
         void OnTriggerEnter2D(Collider2D other) {
+            if (isInEnding) {
+                return;
+            }
 
             // && binds tighter than ||, so there are two separate tests. With DataRoadworks
             // present, the collider must be on layer 9 and have the selected car as its root.
@@ -106,7 +109,7 @@ namespace CR {
 
                 isInEnding = true;
 
-                carScript = Singleton<DataRoadworks>.Instance.selectedCar;
+                carScript = DataRoadworks.Instance != null ? Singleton<DataRoadworks>.Instance.selectedCar : other.GetComponentInParent<WheelJointCarMovement>();
                 carScript.allowLifting = false;
 
                 var moveCarInput = carScript.GetComponentInChildren<MoveCarInput>();
