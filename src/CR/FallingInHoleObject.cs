@@ -55,7 +55,7 @@ namespace CR
         // Update is called once per frame
         void Update()
         {
-            if (!active)
+            if (!active && state < 2)
                 return;
 
             // Within 1 unit horizontally of the fall point, the collider is switched off so the
