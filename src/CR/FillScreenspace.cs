@@ -89,7 +89,7 @@ namespace CR
             {
                 if (!Application.isPlaying && fillScreenAtStart)
                 {
-                    FillScreenTrans(pivot, GetComponent<SpriteRenderer>().bounds, xPosInPorcentage, yPosInPorcentage, useWidth, useHeight, false);
+                    FillScreenTrans(pivot, GetComponent<SpriteRenderer>().bounds, xPosInPorcentage, yPosInPorcentage, useWidth, useHeight, true);
 
 
                 }
@@ -218,6 +218,9 @@ namespace CR
                     transform.localScale = new Vector3(xVal, yVal, 1.0f);
                 }
             }
+
+            if (recalculateBounds)
+                transform.position = ScreenInfo.SetScreenPositionInPorcentage(xPos, yPos, spriteR.bounds, pivot);
            
         }
         #endregion
