@@ -87,8 +87,8 @@ public class GetCurrentSystemInfo : Singleton<GetCurrentSystemInfo>
         }
         else
         {
-            // With remote data off, remoteInfoInit stays false, so InitCallback never fires and
-            // Initialized stays false.
+            // With remote data off, the device clock stands in for the remote time.
+            SetDefaultTime();
             storeCurrency = string.Empty;
             storeInfoInit = true;
             localInfoInit = true;
@@ -147,7 +147,7 @@ public class GetCurrentSystemInfo : Singleton<GetCurrentSystemInfo>
     public bool IsInChina()
     {
         // An unset localRegion would throw here. GetLocalInfo runs before this is called.
-        return localRegion.Equals("CH") || localRegion.Equals("CN");
+        return localRegion.Equals("CN");
     }
 
     private void SetDefaultTime()
@@ -212,8 +212,8 @@ public class GetCurrentSystemInfo : Singleton<GetCurrentSystemInfo>
                 catch
                 {
                     Debug.Log("format is not correct for remote date");
-                    // Only the date string falls back to the local one. remoteDateTime keeps its
-                    // earlier value.
+                    // The remote date and date string fall back to the local ones.
+                    this.remoteDateTime = this.localDateTime;
                     this.remoteDateString = this.localDateString;
                     remoteInfoInit = true;
 
