@@ -21,6 +21,7 @@ namespace CR
         public float sumEffect = 0.01f;
         public float sumTime = 0.2f;
         float autoFinishTimer;
+        bool autoFinishLaunched;
 
         void Start()
         {
@@ -76,8 +77,9 @@ namespace CR
                 autoFinishTimer += Time.deltaTime;
                 // After 10 s of play with startEvent set, the fill is tweened to full and the
                 // event finished.
-                if (autoFinishTimer > 10)
+                if (autoFinishTimer > 10 && !autoFinishLaunched)
                 {
+                    autoFinishLaunched = true;
                     AutoFinishEvent(FinishEvent);
                 }
             }
@@ -134,8 +136,9 @@ namespace CR
         void FinishEvent()
         {
             if (!Application.isPlaying) return;
-            // finished blocks further Update work, so TriggerMove is called once from Update; the
-            // auto-finish tween callback can call it again.
+            // finished blocks further Update work and repeated calls, so TriggerMove is called
+            // once, whether from Update or the auto-finish tween callback.
+            if (finished) return;
             movePNJ.TriggerMove();
             finished = true;
         }
