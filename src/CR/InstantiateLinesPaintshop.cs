@@ -29,6 +29,8 @@ namespace CR
                     Debug.Log("destroying child");
                     DestroyImmediate(transform.GetChild(i).gameObject);
                 }
+
+                recalculate = false;
             }
         }
     }
