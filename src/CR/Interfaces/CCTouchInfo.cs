@@ -371,9 +371,10 @@ namespace CR.Interfaces {
             }
 
             if (touchInfo != null) {
-                // Unlike the other assign methods, interactableTransform is not set here, so it
-                // keeps whatever the touch held before.
+                // As in the other assign methods, interactableTransform is set to the new
+                // interactable's transform.
                 touchInfo.interactableSelected = selectedInteractable;
+                touchInfo.interactableTransform = (selectedInteractable as Component).transform;
                 touchInfo.isUsingTouch = true;
                 if (callOnBegan) {
                     touchInfo.interactableSelected.OnTouchBegan();
