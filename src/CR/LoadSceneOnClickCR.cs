@@ -138,7 +138,7 @@ namespace CR
 					DataRoadworks.GetCar().GetComponentInChildren<MoveCarInput>().allowCarMovement = false;  
 				}
 			}
-			else if(FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>() != null)
+			else if(FindObjectOfType<WheelJointCarMovement>() != null && FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>() != null)
 			{
 				FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>().allowCarMovement = false;
 			}
@@ -173,6 +173,11 @@ namespace CR
 					//return if the collider isnt allowed because it is below the blocker
 					if(BlockingCanvasRoadworksManager.Instance.colsToBlock[i].Equals(col2D))
 					{
+						if(beepScale != null && firstClick && beepScale.theTween != null)
+						{
+							beepScale.theTween.resume();
+						}
+						AllowCarlMovement();
 						return;
 					}
 				}
@@ -235,7 +240,7 @@ namespace CR
 								DataRoadworks.GetCar().carMove.allowCarMovement = true;
 							}
 						}
-						else if(FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>() != null &&
+						else if(FindObjectOfType<WheelJointCarMovement>() != null &&
 							FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>() != null)
 						{
 							FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>().allowCarMovement = true;
@@ -283,7 +288,7 @@ namespace CR
 						
 						if(theCamera && theCamera.carScript)
 						{
-							if(CarlComebackPos)
+							if(CarlComebackPos && DataRoadworks.Instance != null)
 							{
 								// The return point takes only x from CarlComebackPos; y is the
 								// car's current height plus 1 and z stays the car's own depth.
@@ -298,14 +303,12 @@ namespace CR
 
 							
 							
-							ELLEDEX.SoundManager.PlaySound(loadSceneSound);
 							
 							// The second argument is true only when no return point is set.
 							theCamera.LoadLevel(sceneNameToLoad, CarlComebackPos == null);
 						}
 						else
 						{
-							ELLEDEX.SoundManager.PlaySound(loadSceneSound);
 							ScenesManager.Instance.FadeAndLoadScene(sceneNameToLoad);
 						}
 					}
@@ -328,7 +331,7 @@ namespace CR
 						DataRoadworks.Instance.selectedCar.GetComponentInChildren<MoveCarInput>().allowCarMovement = true;
 					}
 				}
-				else if(FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>() != null &&
+				else if(FindObjectOfType<WheelJointCarMovement>() != null &&
 					FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>() != null)
 				{
 					FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>().allowCarMovement = true;
