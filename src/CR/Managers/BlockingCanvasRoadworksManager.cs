@@ -16,6 +16,7 @@ namespace CR.Managers {
 
         public List<CanvasGroup> uiPanels = new List<CanvasGroup>(); // Add any UI panel you need block. OBS: Remember to RemovePanel!
         public List<Collider2D> colsToBlock = new List<Collider2D>(); // Add any collider you need block. OBS: Remember to RemoveCol!
+        private static List<CanvasGroup> pendingPanels = new List<CanvasGroup>(); // Panels added before init and not yet removed
 
         private void Start() {
             // Subscribed in Start and removed in OnDestroy, so a destroyed manager gets no
@@ -85,10 +86,13 @@ namespace CR.Managers {
             if (Singleton<BlockingCanvasRoadworksManager>.Instance != null) {
                 Singleton<BlockingCanvasRoadworksManager>.Instance.uiPanels.Add(canvasGroup);
             } else {
-                // Same deferral as for colliders: a panel added before init is put in once the
-                // singleton is ready.
+                // A panel added before init is put in once the singleton is ready, unless it was
+                // removed in the meantime.
+                pendingPanels.Add(canvasGroup);
                 Singleton<BlockingCanvasRoadworksManager>.OnInitializedSingleton += () => {
-                    Singleton<BlockingCanvasRoadworksManager>.Instance.uiPanels.Add(canvasGroup);
+                    if (pendingPanels.Remove(canvasGroup)) {
+                        Singleton<BlockingCanvasRoadworksManager>.Instance.uiPanels.Add(canvasGroup);
+                    }
                 };
             }
         }
@@ -98,6 +102,8 @@ namespace CR.Managers {
                 // Removes one copy only; a panel added twice keeps blocking until it is removed
                 // twice.
                 Singleton<BlockingCanvasRoadworksManager>.Instance.uiPanels.Remove(canvasGroup);
+            } else {
+                pendingPanels.Remove(canvasGroup);
             }
         }
     }
