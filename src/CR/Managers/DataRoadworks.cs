@@ -88,7 +88,7 @@ namespace CR.Managers
         }
         public static bool PlayerIsCollider(Collider2D col)
         {
-            return (col.gameObject.layer == 9 || col.gameObject.layer.Equals(18)) && col.transform.root.Equals(GetCar().transform);
+            return (col.gameObject.layer == 9 || col.gameObject.layer.Equals(18)) && GetCar() != null && col.transform.root.Equals(GetCar().transform);
         }
 
         public static void RestartSaveParams()
@@ -111,7 +111,7 @@ namespace CR.Managers
 
         public static GameObject InstantiateCar()
         {
-            GameObject car = Instance.carID == -1 ? 
+            GameObject car = Instance == null || Instance.carID == -1 ? 
                 Instantiate<GameObject>(ResourcesManager.Load<GameObject>("Prefabs/Drivables/Carl_Minigames",
                 AssetBundleInfo.TYPE.PREFABS))
               : Instantiate<GameObject>(ResourcesManager.Load<GameObject>("Prefabs/Drivables/"
