@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
@@ -77,15 +78,15 @@ namespace CR.Managers
 
 
 		/// <summary>
-		/// Parsing follows the current culture, so a mm/dd/yyyy string can fail or swap day and
-		/// month under another locale. An unparsable value gives a fixed fallback date instead of
+		/// Parsing uses the invariant culture, so a mm/dd/yyyy string reads the same under every
+		/// locale. An unparsable value gives a fixed fallback date instead of
 		/// throwing.
 		/// </summary>
 		public DateTime GetStartingDate()
 		{
 			try
 			{
-				return Convert.ToDateTime(startingDate);
+				return Convert.ToDateTime(startingDate, CultureInfo.InvariantCulture);
 			}
 			catch
 			{
@@ -99,7 +100,7 @@ namespace CR.Managers
 		{
 			try
 			{
-				return Convert.ToDateTime(endingDate);
+				return Convert.ToDateTime(endingDate, CultureInfo.InvariantCulture);
 			}
 			catch
 			{
