@@ -54,13 +54,15 @@ namespace CR.Managers
 			if (File.Exists(path))
 			{
 				var serializer = new XmlSerializer(typeof(SalesData));
-				var stream = new FileStream(path, FileMode.Open);
-				// DTDs are refused and external resources are not resolved while reading the file.
-				// A missing file gives null after logging an error.
-				var result = serializer.Deserialize(XmlReader.Create(stream, CreateSafeXmlSettings())) as SalesData;
-				stream.Close();
+				using (var stream = new FileStream(path, FileMode.Open))
+				{
+					// DTDs are refused and external resources are not resolved while reading the file.
+					// A missing file gives null after logging an error.
+					var result = serializer.Deserialize(XmlReader.Create(stream, CreateSafeXmlSettings())) as SalesData;
+					stream.Close();
 
-				return result;
+					return result;
+				}
 			}
 			else
 			{
@@ -133,8 +135,11 @@ namespace CR.Managers
 			//
 			for (int i = 0; i < sales.Count; i++)
 			{
-				// No newline is appended after each sale, so with more than one sale all of them
-				// run together on the third line.
+				// Each sale after the first starts on a new line.
+				if (i > 0)
+				{
+					stringBuilder.Append(newLine);
+				}
 				stringBuilder.Append(sales[i].name + delimiter + sales[i].promotionID + delimiter + sales[i].regionID + delimiter + sales[i].currency + delimiter + sales[i].specialImageLink + delimiter + sales[i].backgroundImageLink + delimiter + sales[i].startingDate + delimiter + sales[i].endingDate + delimiter + sales[i].colorCode + delimiter + sales[i].salesSpecialText1 + delimiter + sales[i].salesSpecialText2 + delimiter + sales[i].salesSpecialText3);
 			}
 
@@ -167,13 +172,13 @@ namespace CR.Managers
 					// A missing or non-numeric ID becomes -1, the same as the field default.
 					salesData.promotionID = int.TryParse(splitByTab[1], out int result) ? result : -1;
 					salesData.regionID = splitByTab[2];
-					// The column order here differs from the order SaveAsTSVHorizontal writes:
-					// index 3 holds CURRENCY in the saved sheet. Index 8 is not read.
-					salesData.specialImageLink = splitByTab[3];
-					salesData.backgroundImageLink = splitByTab[4];
-					salesData.startingDate = splitByTab[5];
-					salesData.endingDate = splitByTab[6];
-					salesData.colorCode = splitByTab[7];
+					// The column order here matches the order SaveAsTSVHorizontal writes.
+					salesData.currency = splitByTab[3];
+					salesData.specialImageLink = splitByTab[4];
+					salesData.backgroundImageLink = splitByTab[5];
+					salesData.startingDate = splitByTab[6];
+					salesData.endingDate = splitByTab[7];
+					salesData.colorCode = splitByTab[8];
 					salesData.salesSpecialText1 = splitByTab[9];
 					salesData.salesSpecialText2 = splitByTab[10];
 					salesData.salesSpecialText3 = splitByTab[11];
@@ -391,14 +396,14 @@ namespace CR.Managers
 					{
 						for (int j = 2; j < str.Length; j++)
 						{
-							// Blank name cells are skipped, so a sale's index no longer matches
-							// its column once a blank cell comes before it.
+							// Blank name cells still get a sale, so each sale's index matches its
+							// column; those sales are removed below.
+							LocalizedSalesData salesData = new LocalizedSalesData();
 							if (!string.IsNullOrEmpty(str[j]))
 							{
-								LocalizedSalesData salesData = new LocalizedSalesData();
 								salesData.name = str[j];
-								sales.Add(salesData);
 							}
+							sales.Add(salesData);
 						}
 					}
 					else
@@ -415,16 +420,15 @@ namespace CR.Managers
 				return;
 			}
 
-			for (int i = 0; i < sales.Count; i++)
+			for (int i = sales.Count - 1; i >= 0; i--)
 			{
-				// The name is read again by column position. After a skipped blank column this
-				// gives a later sale's name, or an empty one.
+				// The name is read again by column position. A blank column gives an empty one.
 				sales[i].name = parts[0][i + 2];
 				if (string.IsNullOrEmpty(sales[i].name))
 				{
-					// Removing a sale while the loop goes forward shifts the following sales down,
-					// so the next sale is not checked.
-					sales.Remove(sales[i]);
+					// The loop goes backward, so removing a sale does not shift the sales still
+					// to be checked.
+					sales.RemoveAt(i);
 				}
 				else
 				{
