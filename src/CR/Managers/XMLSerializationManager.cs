@@ -196,6 +196,10 @@ namespace CR.Managers
                                 break;
                             }
                         }
+                        if (currentSales != null)
+                        {
+                            break;
+                        }
                     }
                 }
                 else
@@ -262,7 +266,14 @@ namespace CR.Managers
         {
             if (currentSales != null)
             {
-                SetCanvasValuesToSales(currentSales, options);
+                if (options == null)
+                {
+                    SetCanvasValuesToSales(currentSales);
+                }
+                else
+                {
+                    SetCanvasValuesToSales(currentSales, options);
+                }
             }
         }
 
@@ -290,6 +301,7 @@ namespace CR.Managers
                 }
                 else
                 {
+                    sysInfo.InitCallback -= ReloadSalesData;
                     sysInfo.InitCallback += ReloadSalesData;
                 }
             }
@@ -447,8 +459,6 @@ namespace CR.Managers
             if (PlayerPrefs.GetInt("promotion_times_showed", 0) < numberOfTimesToShowPromo)
             {
                 StartCoroutine(ShowCanvasCoroutine());
-                int numberOfTimesShowed = PlayerPrefs.GetInt("promotion_times_showed", 0) + 1;
-                PlayerPrefs.SetInt("promotion_times_showed", numberOfTimesShowed);
             }
 
             promotionShowedWhileSession = true;
@@ -508,16 +518,18 @@ namespace CR.Managers
                 yield return www.SendWebRequest();
             }
 
-            if (www.isNetworkError)
+            if (www.isNetworkError || www.isHttpError)
             {
                 DebugText(www.error);
                 Debug.Log(www.error);
+                www.Dispose();
             }
             else
             {
                 tsvAsText = www.downloadHandler.text;
 
                 string[] lines = www.downloadHandler.text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+                www.Dispose();
 
 
                 DebugText("Sales found: " + lines[0]);
@@ -566,14 +578,16 @@ namespace CR.Managers
                 yield return www.SendWebRequest();
             }
 
-            if (www.isNetworkError)
+            if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error);
+                www.Dispose();
                 yield break;
             }
             else
             {
                 LocalizationImporter.ImportTextFile(www.downloadHandler.text, LocalizationAssetFormat.TSV_Vertical);
+                www.Dispose();
                 LocalizationImporter.Refresh();
             }
         }
@@ -597,6 +611,8 @@ namespace CR.Managers
                 try
                 {
                     UIManager.GetFullVersionTools.Open(false, UIManager.CanvasTween.fromTop, 1000f);
+                    int numberOfTimesShowed = PlayerPrefs.GetInt("promotion_times_showed", 0) + 1;
+                    PlayerPrefs.SetInt("promotion_times_showed", numberOfTimesShowed);
                 }
                 catch
                 {
