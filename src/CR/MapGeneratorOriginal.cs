@@ -115,30 +115,29 @@ namespace CR
                     }
                 }
             }
-            // The retry loop below matches selectedCarID and selectedMapID, which this block does
-            // not change, and its else branch quits on a match while selectedMap is still null.
+            // The retry loop below matches the fallback car id and a random map id, taking the
+            // first configured map that fits.
             if (selectedMap == null)
             {
                 Debug.LogError("mapID or carID was not valid or empty, setting car automatically");
                 Singleton<DataRoadworks>.Instance.mapID = DataManager.GetRandomRange(0, 4);
                 Singleton<DataRoadworks>.Instance.carID = 3;
+                selectedCarID = Singleton<DataRoadworks>.Instance.carID;
+                selectedMapID = Singleton<DataRoadworks>.Instance.mapID;
                 
                 for (int i = 0; i < maps.Length; ++i)
                 {
                     if (selectedCarID == maps[i].carID && selectedMapID == maps[i].mapID)
                     {
-                        if (selectedMap != null)
-                        {
-                            selectedMap = maps[i];
-                            break;
-                        }
-                        else
-                        {
-                            Debug.LogError("Something really really bad happened. Quitting Application");
-                            Application.Quit();
-                        }
-
+                        selectedMap = maps[i];
+                        break;
                     }
+                }
+                if (selectedMap == null)
+                {
+                    Debug.LogError("Something really really bad happened. Quitting Application");
+                    Application.Quit();
+                    yield break;
                 }
             }
 
@@ -175,7 +174,8 @@ namespace CR
                     {
                         index = DataManager.GetRandomRange(0, genericMinigamePossibilities.Length);
                         minigame = (genericMinigamePossibilities.Length > 0) ? genericMinigamePossibilities[index] : null;
-                        Singleton<DataRoadworks>.Instance.currentMinigamePath = genericMinigamePossibilities[index].blockPath;
+                        if (minigame != null)
+                            Singleton<DataRoadworks>.Instance.currentMinigamePath = minigame.blockPath;
                     }
                     else if (Singleton<DataRoadworks>.Instance.firstEnteredMinigame)
                     {
@@ -223,7 +223,8 @@ namespace CR
                         {
                             Debug.LogWarning("Be careful, minigames positions and minigames possibilities should have the same length");
                         }
-                        minigame.mapPosition = selectedMap.minigamePositions[index];
+                        if (index < selectedMap.minigamePositions.Length)
+                            minigame.mapPosition = selectedMap.minigamePositions[index];
                     }
 
                 }
@@ -279,7 +280,7 @@ namespace CR
                             }
                             // Removing the used path means later Road entries draw from what is
                             // left; the map needs no more Road entries than there are paths.
-                            if (dontRepeatBlocks)
+                            if (dontRepeatBlocks && randomNumberRoad < roadBlocksPath.Count)
                                 roadBlocksPath.Remove(roadBlocksPath[randomNumberRoad]);
 
                             PositionInstance(ref roadToInt, ref xOffset);
@@ -301,7 +302,8 @@ namespace CR
                                 {
                                     // The used event path is dropped from the map's own list, so
                                     // later random Event entries never pick it again.
-                                    selectedMap.eventBlocksPath.Remove(selectedMap.eventBlocksPath[randomNumberRoad]);
+                                    if (randomNumberRoad < selectedMap.eventBlocksPath.Count)
+                                        selectedMap.eventBlocksPath.Remove(selectedMap.eventBlocksPath[randomNumberRoad]);
                                     PositionInstance(ref roadToInt, ref xOffset);
                                 }
                             }
@@ -345,8 +347,9 @@ namespace CR
                             }
                             else
                             {
-                                // Free users get a road block in place of the paint shop, reusing
-                                // the last road index drawn.
+                                // Free users get a road block in place of the paint shop, drawn
+                                // from the remaining road paths.
+                                randomNumberRoad = DataManager.GetRandomRange(0, roadBlocksPath.Count);
                                 roadToInt = Instantiate(ResourcesManager.Load<GameObject>("Prefabs/" + roadBlocksPath[randomNumberRoad], AssetBundleInfo.TYPE.PREFABS), this.transform.position, Quaternion.identity) as GameObject;
 
                             }
