@@ -132,6 +132,11 @@ namespace CR
                     xOffest += go.transform.GetChild(i).GetComponent<Collider2D>().bounds.size.x;
                     break;
                 }
+                else if (go.transform.GetChild(i).gameObject.name == "GroundWithHole")
+                {
+                    xOffest += go.transform.GetChild(i).GetComponent<Collider2D>().bounds.size.x;
+                    break;
+                }
             }
             go.transform.SetParent(this.transform);
         }
