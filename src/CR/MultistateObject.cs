@@ -118,8 +118,8 @@ namespace CR
             this.trigEvent = this.GetComponentInParent<CarEventTrigger>();
 
             this.cameraScript = Camera.main.GetComponent<FollowCameraCR>();
-            // Without velocity breaking, the ring buffer is resized to lastPositionsLength.
-            if (!this.useVelocityToBreak) { this.lastPositions = new float[lastPositionsLength]; }
+            // With velocity breaking, the ring buffer is resized to lastPositionsLength.
+            if (this.useVelocityToBreak) { this.lastPositions = new float[lastPositionsLength]; }
             if (this.cameraScript != null && this.cameraScript.target != null)
             {
                 this.carScript = this.cameraScript.target.GetComponent<WheelJointCarMovement>();
@@ -165,9 +165,7 @@ namespace CR
                 if (!carScript || carScript.currentEvent == null || !carScript.currentEvent.Equals(trigEvent)) { return; }
             }
 
-            // This reads breakingTool before the null check on the next line, so a missing tool
-            // throws here.
-            var dist = Vector3.Distance(this.breakingTool.transform.position, this.lastImpactPos);
+            var dist = this.breakingTool != null ? Vector3.Distance(this.breakingTool.transform.position, this.lastImpactPos) : 0f;
             // Impacts stay blocked after a hit until the tool has moved more than one unit from
             // lastImpactPos.
             if (this.breakingTool != null && carScript.currentEvent && dist > 1.0f) { this.autorizeImpact = true; }
@@ -227,7 +225,7 @@ namespace CR
                         "starting carl shaking".Log();
                         // Endless ping-pong wobble of the car body; StopShaking cancels it.
                         carlTween = Tween.Launch(LeanTween.rotateZ(carScript.spineTransform.gameObject,
-                                                           carScript.spineTransform.rotation.z - 3.0f, 0.03f)
+                                                           carScript.spineTransform.localEulerAngles.z - 3.0f, 0.03f)
                             .setEaseInOutCirc().setRepeat(-1).setLoopPingPong());
                     }
                     firstCollisionDone = true;
@@ -276,7 +274,7 @@ namespace CR
                     {
                         "starting carl shaking".Log();
                         carlTween = Tween.Launch(LeanTween.rotateZ(carScript.spineTransform.gameObject,
-                                                       carScript.spineTransform.rotation.z - 3.0f, 0.03f)
+                                                       carScript.spineTransform.localEulerAngles.z - 3.0f, 0.03f)
                              .setEaseInOutCirc().setRepeat(-1).setLoopPingPong());
                     }
                     firstCollisionDone = true;
@@ -343,7 +341,7 @@ namespace CR
             {
                 if (this.carScript.isPlayer && this.carScript.toolTransform.name.Contains("pin"))
                 {
-                    this.carScript.SetForeuseToolAnimation(true);
+                    this.carScript.SetForeuseToolAnimation(false);
                 }
                 if (Touched()) { this.hasBeenTouched = false; }
             }
@@ -449,7 +447,7 @@ namespace CR
         private void Impact(GameObject col)
         {
             this.IncrementeState();
-            this.lastImpactPos = this.gameObject.transform.position;
+            this.lastImpactPos = this.breakingTool.transform.position;
             this.autorizeImpact = false;
             this.hasBeenTouched = true;
         }
@@ -463,10 +461,11 @@ namespace CR
         {
             var averageDist = 0;
             // Steps under 0.5 round to zero, so slow movement can add nothing.
-            for (var i = 0; i < lastPositions.Length - 1; i++)
+            var len = lastPositions.Length;
+            for (var i = 0; i < len - 1; i++)
             {
-                var currVal = lastPositions[i];
-                var nextVal = lastPositions[i + 1];
+                var currVal = lastPositions[(currIndex + i) % len];
+                var nextVal = lastPositions[(currIndex + i + 1) % len];
                 averageDist += Mathf.RoundToInt(Mathf.Abs(currVal - nextVal));
             }
 
