@@ -243,6 +243,7 @@ namespace CR
             if (carScript != null && col.transform.root.Equals(carScript.transform))
             {
                 following = false;
+                exitedForward = false;
 
                 // Forward means the player's car is right of the zone's centre when leaving;
                 // leaving left stops the vehicle instead.
