@@ -95,7 +95,7 @@ namespace CR
                     for (int i = 0; i < car.wheels.Length; i++)
                     {
                         car.wheels[i].GetComponent<Rigidbody2D>().velocity = Vector2.zero;
-                        car.GetComponent<Rigidbody2D>().angularVelocity = 0;
+                        car.wheels[i].GetComponent<Rigidbody2D>().angularVelocity = 0;
                     }
                 }
                 Singleton<PNJManagerRoadworks>.Instance.pnjGO.SetActive(active);
@@ -332,9 +332,8 @@ namespace CR
             var scale = scaleMultiplier >= 0 ? new Vector3(scaleFactor, scaleFactor, 1) : new Vector3(scaleFactor, -scaleFactor, 1);
             go.transform.localScale = scale;
 
-            // Uses pnjIndex rather than the possibly substituted pnjCarIndex for the trailer
-            // check.
-            var pos = carWithRemorquePos != null && Singleton<PNJManagerRoadworks>.Instance.pnjs[Singleton<PNJManagerRoadworks>.Instance.pnjIndex].carWithRemorque ? carWithRemorquePos.position : transformPosition.position;
+            // Uses the possibly substituted pnjCarIndex for the trailer check.
+            var pos = carWithRemorquePos != null && Singleton<PNJManagerRoadworks>.Instance.pnjs[pnjCarIndex].carWithRemorque ? carWithRemorquePos.position : transformPosition.position;
             pos.z = -0.5f;
 
             go.transform.position = pos;
