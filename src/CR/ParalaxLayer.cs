@@ -145,9 +145,9 @@ namespace CR
             }
             else
             {
-                // For clouds the wrap length is the span from first to last cloud, so a wrapped
-                // cloud lands just past the far end.
-                distanceBetweenAllBlocks = Mathf.Abs(listOfObjects[0].transform.position.x - listOfObjects[listOfObjects.Count - 1].transform.position.x);
+                // For clouds the wrap length is the span from first cloud to one gap past the last,
+                // so a wrapped cloud lands just past the far end.
+                distanceBetweenAllBlocks = Mathf.Abs(xPosProgress);
             }
 
             if (loop)
@@ -190,9 +190,7 @@ namespace CR
                     // Smaller clouds get a larger factor, so they drift faster; at startScale 1 a
                     // 0.5 cloud moves with 0.6, a 1.5 cloud with -0.4, which drifts the other way.
                     auxiliar.x -= parallaxMovement.x * cloudSpeed * Time.deltaTime * (startScale.x - listOfObjects[i].transform.localScale.x + 0.1f);
-                    // Uses the x scale for the vertical factor too, since clouds are scaled
-                    // evenly.
-                    auxiliar.y -= parallaxMovement.y * cloudSpeed * Time.deltaTime * (startScale.y - listOfObjects[i].transform.localScale.x + 0.1f);
+                    auxiliar.y -= parallaxMovement.y * cloudSpeed * Time.deltaTime * (startScale.y - listOfObjects[i].transform.localScale.y + 0.1f);
                     listOfObjects[i].transform.position = auxiliar;
                 }
             }
