@@ -26,8 +26,8 @@ namespace CR
             pizza = GetComponentInParent<PizzaController>();
             if(biteMarks == null || biteMarks.Length <= 0f)
             {
-                // The fallback includes this object's own Transform, so it is hidden too.
-                biteMarks = gameObject.GetComponentsInChildren<Transform>(true);
+                // The fallback takes the child Transforms and leaves this object's own Transform out.
+                biteMarks = System.Array.FindAll(gameObject.GetComponentsInChildren<Transform>(true), t => t != transform);
             }
 
             foreach(var item in biteMarks)
