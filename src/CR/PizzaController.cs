@@ -263,12 +263,13 @@ namespace CR
 				case PizzaState.EatingPizza:
 					if (bitePizza.pizzaEaten == true)
 					{
+						timer = 0f;
 						pizzaState = PizzaState.PizzaEaten;
 					}
 					break;
 				case PizzaState.PizzaEaten:
-					// Reuses timer, which still holds the sauce wait, so the exit delay can be
-					// shorter than timeToWaitBeforeExitingScene.
+					// Reuses timer, which is cleared when the pizza is eaten, so the exit delay
+					// lasts timeToWaitBeforeExitingScene.
 					if (timer < timeToWaitBeforeExitingScene)
 					{
 						timer += Time.deltaTime;
