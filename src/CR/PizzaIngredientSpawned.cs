@@ -179,9 +179,9 @@ namespace CR
 				this.autoPlacement = true;
 				if (pizzaCol != null)
 				{
-					// A random point within 1.9 radii of the pizza centre; the random sign flips
+					// A random point within the pizza's world-space radius of its centre; the random sign flips
 					// only mirror it, so the spread stays circular.
-					Vector3 result = (Vector3)UnityEngine.Random.insideUnitCircle * pizzaCol.radius * 1.9f;
+					Vector3 result = (Vector3)UnityEngine.Random.insideUnitCircle * pizzaCol.bounds.extents.x;
 					result.x *= Mathf.Sign(UnityEngine.Random.Range(-1f, 1f));
 					result.y *= Mathf.Sign(UnityEngine.Random.Range(-2f, 2f));
 					result += pizzaCol.transform.position;
