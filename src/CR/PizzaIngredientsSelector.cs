@@ -50,7 +50,7 @@ namespace CR
 	    {
 	        // Spices are taken from the children only when no array is assigned, so an assigned
 	        // array sets which spicers are tweened and in what order.
-	        if (spicesPositioning == null)
+	        if (spicesPositioning == null || spicesPositioning.Length == 0)
 	        {
 	           spicesPositioning = spicesParent.GetComponentsInChildren<PlaceObjectInScreenSpaceCR>();            
 	        }
