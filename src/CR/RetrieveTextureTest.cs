@@ -34,29 +34,31 @@ namespace CR
             {
                 UIImage = GetComponent<Image>();
             }
-            UnityWebRequest www = UnityWebRequestTexture.GetTexture(wwwTexture);
-            yield return www.SendWebRequest();
-            if (www.isNetworkError)
+            using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(wwwTexture))
             {
-                Debug.Log(www.error);
-            }
-            else
-            {
-                Debug.Log("retrieved texture");
-                Texture2D myTexture = ((DownloadHandlerTexture)www.downloadHandler).texture;
-                texture = myTexture;
-                sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f);
-                if (spriterRenderer)
+                yield return www.SendWebRequest();
+                if (www.isNetworkError || www.isHttpError)
                 {
-                    spriterRenderer.sprite = sprite;
+                    Debug.Log(www.error);
                 }
-                if (UIImage)
+                else
                 {
-                    UIImage.sprite = sprite;
-                }
-                if (AfterInfoFound != null)
-                {
-                    AfterInfoFound();
+                    Debug.Log("retrieved texture");
+                    Texture2D myTexture = ((DownloadHandlerTexture)www.downloadHandler).texture;
+                    texture = myTexture;
+                    sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f);
+                    if (spriterRenderer)
+                    {
+                        spriterRenderer.sprite = sprite;
+                    }
+                    if (UIImage)
+                    {
+                        UIImage.sprite = sprite;
+                    }
+                    if (AfterInfoFound != null)
+                    {
+                        AfterInfoFound();
+                    }
                 }
             }
         }
