@@ -53,9 +53,9 @@ namespace CR
 			{
 				if(useRandom)
 				{
-					// The upper bound is colorsToChange.Length, so the number of colour entries is
-					// used as the number of palette choices.
-					currentIndex = DataManager.GetRandomRange(0, colorsToChange.Length);
+					// The upper bound is the number of replacement colours of an entry, the
+					// number of palette choices.
+					currentIndex = DataManager.GetRandomRange(0, colorsToChange.Length > 0 ? colorsToChange[0].newColors.Length : 0);
 				}
 
 				twoColors = new SVGColorSubstitution.TwoColors[colorsToChange.Length];
