@@ -82,6 +82,9 @@ namespace CR
 
         private int numUpdates;
 
+        private List<LTDescr> televisionScaleTweens = new List<LTDescr>();
+        private Dictionary<GameObject, Vector3> televisionStartScales = new Dictionary<GameObject, Vector3>();
+
         private void Start()
         {
             Resources.UnloadUnusedAssets();
@@ -311,8 +314,8 @@ namespace CR
                 LeanTween.cancel(televisionSelected.television);
                 // The pulse tween is stored in tweensToCancel so that later CancelTweens calls,
                 // such as in LiftCarl, can stop it. The idle scale loops started in
-                // ShowTelevisions are not stored; the LeanTween.cancel on the television object
-                // just above is what stops them.
+                // ShowTelevisions are not stored in tweensToCancel; the LeanTween.cancel on the
+                // television object just above is what stops them.
                 tweensToCancel.Add(LeanTween.scale(televisionSelected.television, televisionSelected.television.transform.localScale * .8f, .25f).setEaseInOutSine().setLoopPingPong(1));
 
                 Singleton<DataManager>.Instance.RestartRandomSeed(false);
@@ -832,9 +835,7 @@ namespace CR
             televisionMiddle.screenSpriteRenderer.sprite = televisionMiddle.screenSpritePerCarID[DataRoadworks.Instance.carID];
             televisionRight.screenSpriteRenderer.sprite = televisionRight.screenSpritePerCarID[DataRoadworks.Instance.carID];
 
-            LeanTween.scale(televisionLeft.television, televisionLeft.television.transform.localScale * .9f, 1f).setEaseInOutSine().setLoopPingPong(-1);
-            LeanTween.scale(televisionMiddle.television, televisionMiddle.television.transform.localScale * .9f, 1f).setEaseInOutSine().setLoopPingPong(-1);
-            LeanTween.scale(televisionRight.television, televisionRight.television.transform.localScale * .9f, 1f).setEaseInOutSine().setLoopPingPong(-1);
+            RestartTelevisionScaleLoops();
 
             MoveTelevision(ref televisionMiddle, true, televisionsPositioningTime);
             yield return wfs;
@@ -859,6 +860,29 @@ namespace CR
             }
 
             isInteractable = true;
+        }
+
+        private void RestartTelevisionScaleLoops()
+        {
+            for (int i = 0; i < televisionScaleTweens.Count; i++)
+            {
+                if (televisionScaleTweens[i] != null)
+                {
+                    LeanTween.cancel(televisionScaleTweens[i].id);
+                }
+            }
+            televisionScaleTweens.Clear();
+            foreach (GameObject tv in new GameObject[] { televisionLeft.television, televisionMiddle.television, televisionRight.television })
+            {
+                Vector3 scale;
+                if (!televisionStartScales.TryGetValue(tv, out scale))
+                {
+                    scale = tv.transform.localScale;
+                    televisionStartScales[tv] = scale;
+                }
+                tv.transform.localScale = scale;
+                televisionScaleTweens.Add(LeanTween.scale(tv, scale * .9f, 1f).setEaseInOutSine().setLoopPingPong(-1));
+            }
         }
 
         private void MoveTelevision(ref TelevisionSelector tv, bool insideScreen, float positioningTime, bool playSound = true)
