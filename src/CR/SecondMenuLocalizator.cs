@@ -76,12 +76,14 @@ namespace CR {
                             }
 
                             if (precisedLocale.Equals(localizedText[i].unknownUnityLanguageString)) {
-                                // A Hindi match puts back the defaults; any other match stops the
-                                // search but keeps the default texts too, as no entry text is
-                                // copied here.
+                                // A Hindi match puts back the defaults; any other match copies the
+                                // entry's texts. Either way the search stops.
                                 if (precisedLocale.Equals("hi")) { // Exceptional case for Hindi: keeps the default texts
                                     getFullVersionText = defaultLocalization.getFullVersion;
                                     restoreIAPText = defaultLocalization.restoreIAP;
+                                } else {
+                                    getFullVersionText = localizedText[i].getFullVersion;
+                                    restoreIAPText = localizedText[i].restoreIAP;
                                 }
                                 break;
                             }
