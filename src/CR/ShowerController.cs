@@ -94,6 +94,7 @@ namespace CR
                 lineRenderer.SetPosition(0, firstVec);
                 Vector3 lastVec = showerMover.position;
                 lastVec.z += 0.1f;
+                lineRenderer.SetPosition(1, lastVec);
             }
 
             // The checks below run only while the last touch position was allowed by the scene
