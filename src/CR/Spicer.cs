@@ -44,6 +44,7 @@ namespace CR
         public bool randomRotationToSpawned = true;
 
         bool onPizza = false;
+        bool overPizza = false;
         bool rightOfPizza = false;
         bool lastRightOfPizza = false;
 
@@ -168,16 +169,17 @@ namespace CR
             // Only colliders on layer 24 count.
             if (other.gameObject.layer == 24)
             {
+                overPizza = true;
                 rightOfPizza = transform.position.x > pizza.transform.position.x;
 
                 if (rightOfPizza)
                 {
                     // onPizza is set only after the tilt ends, so spawning waits for it.
-                    ELLEDEX.Tween.Launch(LeanTween.rotateZ(gameObject, onPizzaRightRotation, onPizzaRotationTime).setEaseInOutSine(), () => { onPizza = true; });
+                    ELLEDEX.Tween.Launch(LeanTween.rotateZ(gameObject, onPizzaRightRotation, onPizzaRotationTime).setEaseInOutSine(), () => { onPizza = overPizza; });
                 }
                 else
                 {
-                    ELLEDEX.Tween.Launch(LeanTween.rotateZ(gameObject, onPizzaLeftRotation, onPizzaRotationTime).setEaseInOutSine(), () => { onPizza = true; });
+                    ELLEDEX.Tween.Launch(LeanTween.rotateZ(gameObject, onPizzaLeftRotation, onPizzaRotationTime).setEaseInOutSine(), () => { onPizza = overPizza; });
                 }
             }
         }
@@ -194,6 +196,7 @@ namespace CR
 
             if (other.gameObject.layer == 24)
             {
+                overPizza = false;
                 onPizza = false;
                 ELLEDEX.Tween.Launch(LeanTween.rotateZ(gameObject, takenRotation, onPizzaRotationTime).setEaseInOutSine());
             }
