@@ -79,7 +79,7 @@ namespace CR
 						 {
 							// Snaps to the exact target on completion, since the last update value
 							// may fall short.
-							alpha = target;
+							SetAlpha(target);
 						 });
 										   
 		}
