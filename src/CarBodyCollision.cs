@@ -210,7 +210,7 @@ public class CarBodyCollision : MonoBehaviour
 				car.carRigidbody2D.freezeRotation = true;
 				if (SaveParams.GetCar().GetComponentInChildren<MoveCarInput>().touchFound)
 				{
-					SaveParams.GetCar().carRigidbody2D.AddForce(SaveParams.GetCar().transform.right * 200f, ForceMode2D.Impulse);
+					car.carRigidbody2D.AddForce(car.transform.right * 200f, ForceMode2D.Impulse);
 				}
 			}
 			else
@@ -427,8 +427,8 @@ public class CarBodyCollision : MonoBehaviour
 
 	private bool IsOutsideAngle()
 	{
-		bool flag = car.transform.eulerAngles.z > angMax;
-		bool flag2 = car.transform.eulerAngles.z < angMin;
+		bool flag = Mathf.DeltaAngle(0f, car.transform.eulerAngles.z) > angMax;
+		bool flag2 = Mathf.DeltaAngle(0f, car.transform.eulerAngles.z) < angMin;
 		return car.autorizeRotate && !car.isDigging && (!car.isGrounded || flag || flag2);
 	}
 
