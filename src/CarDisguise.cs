@@ -51,6 +51,11 @@ public class CarDisguise : MonoBehaviour
     public void ChangeColors(int disguiseID)
     {
         if (!changeColors11 && !changeColors5) { return; }
+        if (disguiseID >= (changeColors11 ? colors.Length : colors5.Length))
+        {
+            Debug.Log("colors not found");
+            return;
+        }
         Renderer rend = GetComponent<Renderer>();
         MaterialPropertyBlock block = new MaterialPropertyBlock();
         rend.GetPropertyBlock(block);
