@@ -192,15 +192,15 @@ public class CarEventTrigger : MonoBehaviour, IInteractable
 			};
 		}
 
+		if (bumpTransform == null)
+		{
+			bumpTransform = transform;
+		}
+
 		if (isForreuseCasserRocher)
 		{
 			Transform rock2Break = bumpTransform.Find("Rocktobreak");
 			rock2Break.Find("Trigger").GetComponent<Collider2D>().enabled = false;
-		}
-
-		if (bumpTransform == null)
-		{
-			bumpTransform = transform;
 		}
 
 		bumpStartScale = bumpTransform.localScale;
@@ -229,11 +229,21 @@ public class CarEventTrigger : MonoBehaviour, IInteractable
 
 	}
 
+	private void OnDestroy()
+	{
+		UnloadSounds();
+	}
+
 	private IEnumerator TempStart()
 	{
 		float randomWait = UnityEngine.Random.Range(2, 3f);
 		yield return new WaitForSeconds(randomWait);
 		InitializeCar();
+		while (carScript == null)
+		{
+			yield return null;
+			InitializeCar();
+		}
 		init = true;
 	}
 
@@ -1195,7 +1205,10 @@ public class CarEventTrigger : MonoBehaviour, IInteractable
 							.setLoopPingPong(), null);
 					}
 
-					bumpFeedbackTween.toggle = false;
+					if (bumpFeedbackTween != null)
+					{
+						bumpFeedbackTween.toggle = false;
+					}
 					if (bumpFeedbackTransform)
 					{
 						CCTween.Launch(LeanTween.scale(bumpFeedbackTransform.gameObject, bumpFeedbackStartScale, .3f).setEase(LeanTweenType.easeOutBounce), null);
