@@ -232,7 +232,8 @@ public class CarlTriggerBehaviour : MonoBehaviour
         {
             col.GetComponent<Physicstouch>().MakeDisappearFromScreen();
         }
-        else if (!SaveParams.PlayerIsCollider(col))
+
+        if (!SaveParams.PlayerIsCollider(col))
             return;
 
         insideZone = true;
@@ -281,7 +282,8 @@ public class CarlTriggerBehaviour : MonoBehaviour
                 tickTimerPhysicsTouchDisappear = 0f;
             }
         }
-        else if (!SaveParams.PlayerIsCollider(col))
+
+        if (!SaveParams.PlayerIsCollider(col))
             return;
 
         insideZone = true;
@@ -500,6 +502,7 @@ public class CarlTriggerBehaviour : MonoBehaviour
         {
             cam.enabled = true;
             cam.followTime = camFollowTime;
+            smoothSizeTime = 0f;
             cam.carScreenPosAmplitude = startCarScreenPosAmplitude;
             cam.fixedScreenOffset = startFixedScreenOffset;
         }
