@@ -16,7 +16,7 @@ public class CopyMainCameraSize : MonoBehaviour
         cam = GetComponent<Camera>();
         startCamSize = cam.orthographicSize;
 
-        child = transform.GetChild(0);
+        child = transform.childCount > 0 ? transform.GetChild(0) : null;
 
         if(child != null)
         {
