@@ -30,6 +30,10 @@ public class DebugManager : Singleton<DebugManager> {
         SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
+    void OnDestroy () {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     void Start () {
         if (Singleton<TouchManager>.Instance == null) {
             Singleton<TouchManager>.Init(null);
