@@ -86,6 +86,19 @@ public class DeformationMeshController : MonoBehaviour
 
 
 
+    void OnDisable()
+    {
+        // The sprite texture copy is rebuilt in OnEnable, so the previous one is released here.
+        if (spriteTexture != null)
+        {
+            if (Application.isPlaying)
+                Destroy(spriteTexture);
+            else
+                DestroyImmediate(spriteTexture);
+            spriteTexture = null;
+        }
+    }
+
     void Update()
     {
         if (!init)
