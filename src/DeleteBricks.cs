@@ -88,6 +88,8 @@ public class DeleteBricks : MonoBehaviour
 
     public void KillWithJump()
     {
+        if (rb == null)
+            rb = transform.GetComponent<Rigidbody2D>();
         transform.GetComponent<Collider2D>().enabled = false;
         rb.gravityScale = 2;
         activatedB = true;
