@@ -14,12 +14,18 @@ public class DigginWheel : MonoBehaviour
 
 	private DistanceJoint2D distJoint;
 
+	private float startGravityScale;
+
+	private RigidbodyConstraints2D startConstraints;
+
 	public bool isInDiggingZone;
 
 	private void Start()
 	{
 		wheelHingeJoint = GetComponent<HingeJoint2D>();
 		rb2d = GetComponent<Rigidbody2D>();
+		startGravityScale = rb2d.gravityScale;
+		startConstraints = rb2d.constraints;
 		if (carScript == null)
 		{
 			carScript = GetComponentInParent<WheelJointCarMovement>();
@@ -66,8 +72,11 @@ public class DigginWheel : MonoBehaviour
 			isInDiggingZone = false;
 			if ((bool)wheelHingeJoint && carScript.isPlayer)
 			{
-				wheelHingeJoint.enabled = false;
+				wheelHingeJoint.enabled = true;
 			}
+			distJoint.enabled = true;
+			rb2d.gravityScale = startGravityScale;
+			rb2d.constraints = startConstraints;
 		}
 	}
 
