@@ -114,7 +114,7 @@ public class DynamicGroundMesh : MonoBehaviour
             }
         }
 
-        if(carScript.currentEvent != null && carScript.currentEvent.eventState % 2 == 0 && isForEvent){
+        if(carScript != null && carScript.currentEvent != null && carScript.currentEvent.eventState % 2 == 0 && isForEvent){
             if(coll.gameObject.name == "Pince"){
                 CCTween.Launch(LeanTween.rotateZ(coll.transform.Find("Pince_right").gameObject, -42, 0.5f).setEaseInOutCirc(), null);
                 CCTween.Launch(LeanTween.rotateZ(coll.transform.Find("Pince_left").gameObject, 42, 0.5f).setEaseInOutCirc(), null);
@@ -168,7 +168,7 @@ public class DynamicGroundMesh : MonoBehaviour
         
 
         int posIndex = (int)((localPosForEach.x / GetComponent<MeshFilter>().mesh.bounds.size.x) * divisions);
-        posIndex = Mathf.Clamp(posIndex, 1, desiredVerticesList.Length - 1);
+        posIndex = Mathf.Clamp(posIndex, 1, desiredVerticesList.Length - 2);
 
         float localPosY;
 
@@ -182,7 +182,7 @@ public class DynamicGroundMesh : MonoBehaviour
         for (int i = (int)-((float)howManyIndex / 2f); i < (int)((float)howManyIndex / 2f); i++)
         {
             int currentIndex = (int)((localPosForEach.x / GetComponent<MeshFilter>().mesh.bounds.size.x) * divisions + i);
-            currentIndex = Mathf.Clamp(currentIndex, 1, desiredVerticesList.Length - 1);
+            currentIndex = Mathf.Clamp(currentIndex, 1, desiredVerticesList.Length - 2);
 
             float curveEffect = eatCurve.Evaluate(0.15f / (float)howManyIndex * (float)currentIteration) * scaleFactor;
 
@@ -258,6 +258,10 @@ public class DynamicGroundMesh : MonoBehaviour
         msh.RecalculateNormals();
         msh.RecalculateBounds();
 
+        if (mesh != null)
+            Destroy(mesh);
+        mesh = msh;
+
         GetComponent<MeshFilter>().mesh = msh;
     }
 
@@ -269,6 +273,8 @@ public class DynamicGroundMesh : MonoBehaviour
         {
             newVertices.Add(verticesList[i]);
         }
+        newVertices.Add(verticesList[verticesList.Length - 2]);
+        newVertices.Add(verticesList[verticesList.Length - 1]);
 
         transform.GetComponent<PolygonCollider2D>().SetPath(0, newVertices.ToArray());
     }
