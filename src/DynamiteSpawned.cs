@@ -218,7 +218,7 @@ public class DynamiteSpawned : MonoBehaviour, IInteractable
             if (colliders[i].gameObject.layer == LayerMask.NameToLayer(constructionColLayerName))
             {
                 placedOnConstruction = true;
-                break;
+                continue;
             }
         }
 
