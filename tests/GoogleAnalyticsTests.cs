@@ -63,7 +63,7 @@ public class GoogleAnalyticsTests {
     }
 
     [Fact]
-    public void A_scene_change_is_timed_under_the_loading_screen_then_the_scene_screen_comes_back() {
+    public void A_scene_change_times_the_screen_left_then_the_scene_screen_comes_back() {
         Boot();
         GAManager.SetCurrentScreen(ScreenType.main_menu_screen);
         Host.Run(1f);
@@ -72,6 +72,6 @@ public class GoogleAnalyticsTests {
         GAManager.SetCurrentScreen(ScreenType.map_screen);
 
         Assert.Equal(new[] { "system/language/english/0", "screen main_menu_screen",
-            "game/loading_screen/time_screen/10", "screen main_menu_screen", "game/main_menu_screen/time_screen/3", "screen map_screen" }, Events());
+            "game/main_menu_screen/time_screen/10", "screen main_menu_screen", "game/main_menu_screen/time_screen/3", "screen map_screen" }, Events());
     }
 }

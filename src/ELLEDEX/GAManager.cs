@@ -334,8 +334,9 @@ namespace ELLEDEX
                 return;
             }
 
-            if (Instance.CurrentScreen.Equals(ScreenType.loading_screen))
+            if (screenToLog == ScreenType.loading_screen.ToString())
             {
+                Instance.m_currentScreenTime = 0.0f;
                 return;
             }
 
@@ -587,13 +588,18 @@ namespace ELLEDEX
         }
 
         /// <summary>
-        /// Unlike the other loggers this does not check TrackerInit, so Tracker may be null here.
+        /// Unlike the other loggers this does not check TrackerInit; on a device the exception is
+        /// skipped when no tracker is found.
         /// </summary>
         public static void LogException(string exception, bool isFatal)
         {
             if (!InEditor())
             {
-                Tracker.LogException(exception, isFatal);
+                CustomGoogleAnalyticsV4 currentTracker = Tracker;
+                if (currentTracker != null)
+                {
+                    currentTracker.LogException(exception, isFatal);
+                }
             }
             else
             {
