@@ -291,7 +291,7 @@ namespace ELLEDEX {
 				}else{
 					// The size is saved before zeroing so that a later call with two or more
 					// elements can restore it. This only works once a real size has been stored.
-					m_oldSize = m_rectTransform.sizeDelta;
+					if(m_oldSize == null) m_oldSize = m_rectTransform.sizeDelta;
 					m_rectTransform.sizeDelta = Vector2.zero;
 				}
 			}
