@@ -290,7 +290,7 @@ namespace ELLEDEX
                 // The target is checked again after the wait because the RawImage can be destroyed
                 // while the request is in flight, and Unity's == reports destroyed objects as
                 // null.
-                if (textureRequest.isDone)
+                if (textureRequest.isDone && string.IsNullOrEmpty(textureRequest.error))
                 {
                     if (image != null)
                     {
@@ -311,6 +311,8 @@ namespace ELLEDEX
             // The reply is kept in the shared m_request field instead of being returned; callers
             // read m_request.text right after yielding on this coroutine, so requests must run one
             // after another or a later reply would overwrite the one being parsed.
+            if (m_request != null)
+                CleanRequest(m_request);
             m_request = new WWW(url);
             yield return m_request;
         }
@@ -593,6 +595,8 @@ namespace ELLEDEX
                 // Fetches the cards of the current list; each card's name selects a label branch
                 // below, and the card's attachments are fetched next.
                 yield return StartCoroutine(SendRequest(BaseUrl + "list/" + list.id + "/cards/?" + ApiKey + "&" + Token));
+                if (!string.IsNullOrEmpty(m_request.error))
+                    continue;
 
                 // The builder is emptied before each reply so the previous JSON is not parsed
                 // again.
@@ -612,6 +616,11 @@ namespace ELLEDEX
                     var card = trelloCard.itemArray[j];
 
                     yield return StartCoroutine(SendRequest(BaseUrl + "cards/" + card.id + "/attachments/?" + ApiKey + "&" + Token));
+                    if (!string.IsNullOrEmpty(m_request.error))
+                    {
+                        skipThisList = true;
+                        break;
+                    }
                     informations.Remove(0, informations.Length);
                     informations.Append(FormatJson(m_request.text));
 
@@ -688,7 +697,7 @@ namespace ELLEDEX
                             Debug.LogWarning("SERIALIZATION DEPTH LIMIT 7 REACHED", gameObject);
                             ItemArray trelloCheckLists = JsonUtility.FromJson<ItemArray>(informations.ToString());
 
-                            Item[] checkItems = trelloCheckLists.itemArray[0].checkItems;
+                            Item[] checkItems = trelloCheckLists.itemArray.Length > 0 ? trelloCheckLists.itemArray[0].checkItems : new Item[0];
 
                             string titleName = DetectCorrectLanguage(checkItems, "name");
                             if (!string.IsNullOrEmpty(titleName) && titleName.Split(new string[] { "::" }, StringSplitOptions.None).Length > 1)
@@ -712,7 +721,7 @@ namespace ELLEDEX
                             Debug.LogWarning("SERIALIZATION DEPTH LIMIT 7 REACHED", gameObject);
                             ItemArray trelloCheckLists = JsonUtility.FromJson<ItemArray>(informations.ToString());
 
-                            Item[] checkItems = trelloCheckLists.itemArray[0].checkItems;
+                            Item[] checkItems = trelloCheckLists.itemArray.Length > 0 ? trelloCheckLists.itemArray[0].checkItems : new Item[0];
                             string descriptionName = DetectCorrectLanguage(checkItems, "name");
                             // Parsed like the title, and in addition [NEWLINE] becomes two line
                             // breaks and [NEXTLINE] one; for example "English::A[NEWLINE]B" gives
