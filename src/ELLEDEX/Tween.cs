@@ -72,11 +72,6 @@ namespace ELLEDEX
 
             if (GameObjectTweens.ContainsKey(go))
             {
-                // Chains removal from the list with the caller's callback so the cancelled tween's
-                // completion also runs it.
-                Action stateCallback = () => { RemoveFromList(go, descr); };
-                stateCallback += onCompleteCallback;
-
                 int i = GameObjectTweens[go].Count - 1;
 
                 // Walks backwards because entries are removed from the list while iterating.
@@ -85,24 +80,24 @@ namespace ELLEDEX
 
                     if (GameObjectTweens[go][indexTween].type == descr.type)
                     {
-                        GameObjectTweens[go][indexTween].toggle = false;
+                        LTDescr oldTween = GameObjectTweens[go][indexTween];
+                        oldTween.toggle = false;
                         if (onCompleteCallback != null)
                         {
-                            GameObjectTweens[go][indexTween].setOnComplete(stateCallback);
                             // With a callback, cancel fires onComplete; without one, the old tween
                             // is dropped silently.
-                            LeanTween.cancel(GameObjectTweens[go][indexTween].id, true);
+                            LeanTween.cancel(oldTween.id, true);
                         }
                         else
                         {
-                            LeanTween.cancel(GameObjectTweens[go][indexTween].id, false);
+                            LeanTween.cancel(oldTween.id, false);
                         }
 
                         // Cancelling may already have removed the entry through its completion
                         // callback, so removal is done only if the index is still valid.
                         if (GameObjectTweens[go] != null && GameObjectTweens[go].Count > indexTween && GameObjectTweens[go][indexTween] != null)
                         {
-                            GameObjectTweens[go].Remove(GameObjectTweens[go][indexTween]);
+                            GameObjectTweens[go].Remove(oldTween);
                         }
 
                     }
@@ -132,26 +127,24 @@ namespace ELLEDEX
 
         public static LTDescr OnCompleteLaunchTween(GameObject go, Vector3 to, float time, TweenAction tweenAction, LeanTweenType easeType, float delay = 0)
         {
-            LTDescr tween = Launch(LeanTween.scale(go, to, time)
+            LTDescr tween = LeanTween.scale(go, to, time)
             .setEase(easeType)
-            .setDelay(delay));
-            // Changes the recorded type after Launch, so the same-type cancel in Launch is done
-            // against the scale type, not tweenAction.
+            .setDelay(delay);
+            // Changes the recorded type before Launch, so the same-type cancel in Launch is done
+            // against tweenAction.
             tween.toggle = false;
             tween.type = tweenAction;
-            tween.toggle = true;
-            return tween;
+            return Launch(tween);
         }
 
         public static LTDescr OnCompleteLaunchTween(GameObject go, float to, float time, TweenAction tweenAction, LeanTweenType easeType, float delay = 0)
         {
-            LTDescr tween = Launch(LeanTween.scaleX(go, to, time)
+            LTDescr tween = LeanTween.scaleX(go, to, time)
             .setEase(easeType)
-            .setDelay(delay));
+            .setDelay(delay);
             tween.toggle = false;
             tween.type = tweenAction;
-            tween.toggle = true;
-            return tween;
+            return Launch(tween);
         }
 
         /// <summary>
@@ -256,8 +249,9 @@ namespace ELLEDEX
                 {
                     if (GameObjectTweens[gameObject][indexTween].id == id)
                     {
-                        LeanTween.cancel(GameObjectTweens[gameObject][indexTween].id, callOnComplete);
-                        RemoveFromList(gameObject, GameObjectTweens[gameObject][indexTween]);
+                        LTDescr actualTween = GameObjectTweens[gameObject][indexTween];
+                        LeanTween.cancel(actualTween.id, callOnComplete);
+                        RemoveFromList(gameObject, actualTween);
 
                         return true;
                     }
