@@ -70,6 +70,8 @@ public class EndGameAnimationController : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D other)
     {
+        if (isInEnding) return;
+
         // There are two cases. With a SaveParams instance, the collider must be on the CarBody
         // layer and belong to the saved car's root. Without one, any collider under a
         // WheelJointCarMovement flagged isPlayer counts. && binds tighter than ||, so each line
