@@ -43,14 +43,14 @@ public class EndMinigameButton : MonoBehaviour, IInteractable
 
 	void Start()
 	{
-		if(pizza == null && destroyer == null && destroyer == null)
+		if(pizza == null && destroyer == null && painter == null)
 		{
 			pizza = GetComponentInParent<PizzaController>();
 			destroyer = GetComponentInParent<DestroyerSceneController>();
 			painter = GetComponentInParent<PaintshopController>();
 		}
 
-		if(pizza == null && destroyer == null && destroyer == null)
+		if(pizza == null && destroyer == null && painter == null)
 		{
 			if(pizza == null)
 				pizza = FindObjectOfType<PizzaController>();
@@ -89,7 +89,7 @@ public class EndMinigameButton : MonoBehaviour, IInteractable
 			{
 				timer = 0;
 				maxTime = Random.Range(randomTimerMoveRange.x, randomTimerMoveRange.y);
-				gameObject.CancelTween(TweenAction.SCALE_Z);
+				gameObject.CancelTween(TweenAction.ROTATE_Z);
 				CCTween.Launch(LeanTween.rotateZ(gameObject, rotationDestination, rotationTime).setLoopPingPong(numOfRotations));
 			}
 		}
