@@ -33,15 +33,13 @@ namespace EvraLio.Functions {
 
 				DebugManager.LogCustom(logTweenMessages,"GameObject aready in dictionary");
 
-				// This combined action is used only on the replaced tween, and only when
+				// This action is used only on the replaced tween, and only when
 				// onCompleteCallback is given.
 				Action DynamicRemoveFromListOnComplete = () => {
 					RemoveFromList(tweenGO, descr);
 				};
 
-				DynamicRemoveFromListOnComplete += onCompleteCallback;
-
-				for(var i = 0; i < GameObjectTweens[tweenGO].Count; i++) {
+				for(var i = GameObjectTweens[tweenGO].Count - 1; i >= 0; i--) {
 					// Replacement is decided by TweenAction type alone: a new tween of one type
 					// cancels the tracked tween of that type on the same object but leaves tweens
 					// of other types running.
@@ -108,13 +106,12 @@ namespace EvraLio.Functions {
 		/// <param name="easeType">Ease type to be used</param>
 		/// <param name="delay">Delay of the animation start</param>
 		public static LTDescr OnCompleteLaunchTween(GameObject go, Vector3 to, float time, TweenAction tweenAction, LeanTweenType easeType, float delay = 0f) {
-			// Launch compares the tween's own scale type against existing entries before the type
-			// is overwritten below; later Launch, CancelTween and HasTweenOfType calls on this
-			// object match on tweenAction instead.
-			LTDescr descr = Launch(LeanTween.scale(go, to, time).setEase(easeType).setDelay(delay));
+			// The type is overwritten before Launch, so Launch and later CancelTween and
+			// HasTweenOfType calls on this object match on tweenAction.
+			LTDescr descr = LeanTween.scale(go, to, time).setEase(easeType).setDelay(delay);
 			descr.toggle = false;
 			descr.type = tweenAction;
-			descr.toggle = true;
+			descr = Launch(descr);
 
 			return descr;
 		}
@@ -125,10 +122,10 @@ namespace EvraLio.Functions {
 		public static LTDescr OnCompleteLaunchTween(GameObject go, float to, float time, TweenAction tweenAction, LeanTweenType easeType, float delay = 0f) {
 			// Same as the Vector3 overload, but LeanTween.scaleX tweens only x, so y and z keep
 			// their current values.
-			LTDescr descr = Launch(LeanTween.scaleX(go, to, time).setEase(easeType).setDelay(delay));
+			LTDescr descr = LeanTween.scaleX(go, to, time).setEase(easeType).setDelay(delay);
 			descr.toggle = false;
 			descr.type = tweenAction;
-			descr.toggle = true;
+			descr = Launch(descr);
 
 			return descr;
 		}
@@ -245,8 +242,9 @@ namespace EvraLio.Functions {
 					if(GameObjectTweens[gameObject][i].id == id) {
 							// callOnComplete defaults to false here, unlike the type-based
 							// overload, which always runs onComplete.
-							LeanTween.cancel(GameObjectTweens[gameObject][i].id, callOnComplete);
-						RemoveFromList(gameObject, GameObjectTweens[gameObject][i]);
+							LTDescr tween = GameObjectTweens[gameObject][i];
+							LeanTween.cancel(tween.id, callOnComplete);
+						RemoveFromList(gameObject, tween);
 
 						return true;
 					}
