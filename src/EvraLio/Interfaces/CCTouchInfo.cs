@@ -167,15 +167,17 @@ namespace EvraLio.Interfaces {
 
             TouchInfo currentTouch = null;
             int index = -1;
+            float closestDistance = float.MaxValue;
             for(var i = 0; i < TouchManager.Instance.currentTouches.Count; i++) {
                 // A touch is a candidate only if it is unclaimed and its position is not
                 // Vector3.zero.
                 if(!TouchManager.Instance.currentTouches[i].isUsingTouch && TouchManager.Instance.currentTouches[i].touchPos != Vector3.zero) {
 
                     // Distance is measured to the object's own position rather than to a hit
-                    // point, with the same scaled radius as the other overload. Here the first
-                    // in-range touch in list order is taken, not the nearest one.
-                    if(Vector3.Distance(TouchManager.Instance.currentTouches[i].touchPos, transform.position) < Mathf.Abs(distanceToCheck * transform.localScale.x)) {
+                    // point, with the same scaled radius as the other overload. Here the nearest
+                    // in-range touch is taken.
+                    float distance = Vector3.Distance(TouchManager.Instance.currentTouches[i].touchPos, transform.position);
+                    if(distance < Mathf.Abs(distanceToCheck * transform.localScale.x) && distance < closestDistance) {
                         //found a touch that can be assigned to the button
                         if(!useTouchThatMovesCar && TouchManager.Instance.currentTouches[i].isMovingCar) {
                             // With useTouchThatMovesCar false, a touch that is steering the car is
@@ -189,12 +191,12 @@ namespace EvraLio.Interfaces {
                             // whether it moves the car or not.
                             currentTouch = TouchManager.Instance.currentTouches[i];
                             index = i;
-                            break;
+                            closestDistance = distance;
                         } else if(!TouchManager.Instance.currentTouches[i].isMovingCar) {
                             //if its not using the touch is moving car, found the touch to be used by the object 
                             currentTouch = TouchManager.Instance.currentTouches[i];
                             index = i;
-                            break;
+                            closestDistance = distance;
                         }
                     }
                 }
@@ -429,9 +431,8 @@ namespace EvraLio.Interfaces {
                 }
             }
             if(currentTouch != null) {
-                // Unlike the other assign methods, interactableTransform is not set here, so it
-                // keeps whatever value the TouchInfo already had.
                 currentTouch.interactableSelected = intersectedInteractable;
+                currentTouch.interactableTransform = ((Component)intersectedInteractable).transform;
                 currentTouch.isUsingTouch = true;
                 if(callOnBegan) {
                     currentTouch.interactableSelected.OnTouchBegan();
