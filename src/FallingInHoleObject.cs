@@ -48,7 +48,7 @@ public class FallingInHoleObject : MonoBehaviour
 
     void Update()
     {
-        if(!active) return;
+        if(!active && state < 2) return;
 
         if(Mathf.Abs(fallPoint.position.x - transform.position.x) < 1 && state == 0){
             EnableObjectFall();
@@ -93,7 +93,8 @@ public class FallingInHoleObject : MonoBehaviour
                 if (onTouchingTargetSounds.Length > 0)
                     SoundManager.PlayRandomSound(onTouchingTargetSounds);
 
-                transform.SetParent(col.transform);
+                if (setParentOnTouch)
+                    transform.SetParent(col.transform);
                 firstTargetTouch = false;
             }
         }
