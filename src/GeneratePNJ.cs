@@ -66,12 +66,21 @@ public class GeneratePNJ : MonoBehaviour
 		}
 		try
 		{
-			generatedPNJ.transform.Find("Pince").gameObject.SetActive(false);
-			generatedPNJ.transform.Find("Rope").gameObject.SetActive(false);
-			generatedPNJ.transform.Find("Poulie").gameObject.SetActive(false);
+			DeactivateChild("Pince");
+			DeactivateChild("Rope");
+			DeactivateChild("Poulie");
 		}
 		catch
 		{
+		}
+	}
+
+	private void DeactivateChild(string childName)
+	{
+		Transform child = generatedPNJ.transform.Find(childName);
+		if (child != null)
+		{
+			child.gameObject.SetActive(false);
 		}
 	}
 }
