@@ -31,6 +31,7 @@ public class GetCurrentSystemInfo : MonoBehaviour
 
     private Purchaser purchaser;
     private bool isConnected;
+    private bool isCheckingOnline;
 
     private bool localInfoInit;
     private bool storeInfoInit;
@@ -58,6 +59,11 @@ public class GetCurrentSystemInfo : MonoBehaviour
         {
             TryGetStoreInfo();
         }
+    }
+
+    private void OnDisable()
+    {
+        isCheckingOnline = false;
     }
 
     public void ReloadInfo()
@@ -107,7 +113,10 @@ public class GetCurrentSystemInfo : MonoBehaviour
             }
             if (purchaser != null && purchaser.IsInitialized())
             {
-                isConnected = IsOnline();
+                if (!isCheckingOnline)
+                {
+                    StartCoroutine(CheckOnline());
+                }
                 if (isConnected && purchaser.IsInitialized())
                 {
                     string localString = Purchaser.GetLocalizedPriceString();
@@ -203,6 +212,17 @@ public class GetCurrentSystemInfo : MonoBehaviour
     static CultureInfo GetCultureDefault(SystemLanguage language)
     {
         return CultureInfo.GetCultures(CultureTypes.AllCultures).FirstOrDefault(x => x.EnglishName == Enum.GetName(language.GetType(), language));
+    }
+
+    private IEnumerator CheckOnline()
+    {
+        isCheckingOnline = true;
+        using (UnityWebRequest www = UnityWebRequest.Get("http://www.google.com"))
+        {
+            yield return www.Send();
+            isConnected = !www.isError;
+        }
+        isCheckingOnline = false;
     }
 
     private bool IsOnline()
