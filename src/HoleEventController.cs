@@ -14,6 +14,7 @@ public class HoleEventController : MonoBehaviour
     private bool finished = false;
     public bool startEvent;
     private float autoFinishTimer = 0;
+    private bool autoFinishStarted = false;
 
     public float sumEffect = 0.01f;
     public float sumTime = 0.2f;
@@ -46,8 +47,11 @@ public class HoleEventController : MonoBehaviour
         {
             autoFinishTimer += Time.deltaTime;
 
-            if (autoFinishTimer > 10)
+            if (autoFinishTimer > 10 && !autoFinishStarted)
+            {
+                autoFinishStarted = true;
                 AutoFinishEvent(FinishEvent);
+            }
         }
 
 
@@ -90,7 +94,7 @@ public class HoleEventController : MonoBehaviour
 
     void FinishEvent()
     {
-        if (!Application.isPlaying)
+        if (!Application.isPlaying || finished)
             return;
 
         movePNJ.TriggerMove();
