@@ -82,9 +82,10 @@ public class LoadSceneOnClick : MonoBehaviour, IInteractable
         }
         else
         {
-            if (FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>() != null)
+            WheelJointCarMovement carMovement = FindObjectOfType<WheelJointCarMovement>();
+            if (carMovement != null && carMovement.GetComponentInChildren<MoveCarInput>() != null)
             {
-                FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>().allowCarMovement = false;
+                carMovement.GetComponentInChildren<MoveCarInput>().allowCarMovement = false;
             }
         }
 
@@ -121,7 +122,15 @@ public class LoadSceneOnClick : MonoBehaviour, IInteractable
             {
                 if (canvasBlockInfo.collidersToBlock[i].Equals(col2D))
                 {
-                    if (!canvasBlockInfo.ColliderIsAllowed()) { return; }
+                    if (!canvasBlockInfo.ColliderIsAllowed())
+                    {
+                        WheelJointCarMovement car = SaveParams.GetCar() != null ? SaveParams.GetCar() : FindObjectOfType<WheelJointCarMovement>();
+                        if (car != null && car.GetComponentInChildren<MoveCarInput>() != null)
+                        {
+                            car.GetComponentInChildren<MoveCarInput>().allowCarMovement = true;
+                        }
+                        return;
+                    }
                 }
             }
         }
@@ -130,7 +139,6 @@ public class LoadSceneOnClick : MonoBehaviour, IInteractable
 		Collider2D hitTouch = Physics2D.OverlapPoint(touchPos);
 		if (col2D == hitTouch && firstClick && !Singleton<CCScenesManager>.Instance.isFading)
 		{
-			SoundManager.PlaySound(loadSceneSound);
 			FirebaseManager.SetCurrentScreen(firebaseScreenToLoadName, firebaseScreenToLoadType);
 			firstClick = false;
 
@@ -148,7 +156,7 @@ public class LoadSceneOnClick : MonoBehaviour, IInteractable
 			if (followCamera && followCamera.carScript)
 			{
 				// comeback position
-				if (CarlComebackPos)
+				if (CarlComebackPos && SaveParams.Instance != null && SaveParams.Instance.selectedCar != null)
 				{
                     SaveParams.Instance.carPos = CarlComebackPos.position;
                     SaveParams.Instance.carPos.y = SaveParams.GetCar().transform.position.y + 1f;
@@ -189,7 +197,7 @@ public class LoadSceneOnClick : MonoBehaviour, IInteractable
             }
             else
             {
-                if (FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>() != null && FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>() != null)
+                if (FindObjectOfType<WheelJointCarMovement>() != null && FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>() != null)
                 {
                     FindObjectOfType<WheelJointCarMovement>().GetComponentInChildren<MoveCarInput>().allowCarMovement = true;
                 }
