@@ -51,10 +51,10 @@ public class MapGenerator2 : MonoBehaviour {
             myCurrentSingleton.mapID = -1;
         }
 
-        selectedCarID = Singleton<SaveParams>.Instance.carID;
-        selectedMapID = Singleton<SaveParams>.Instance.mapID;
+        selectedCarID = myCurrentSingleton.carID;
+        selectedMapID = myCurrentSingleton.mapID;
 
-        Random.state = Singleton<SaveParams>.Instance.randomSeed;
+        Random.state = myCurrentSingleton.randomSeed;
 
         if (!myCurrentSingleton.Equals(Singleton<SaveParams>.Instance)) {
             Debug.LogWarning("Save params different than singleton. This should never happen. Trying to fix.");
@@ -94,6 +94,7 @@ public class MapGenerator2 : MonoBehaviour {
             if (selectedMap == null) {
                 Debug.LogError("Something really really bad happened. Quitting Application");
                 Application.Quit();
+                return;
             }
         }
 
@@ -115,7 +116,7 @@ public class MapGenerator2 : MonoBehaviour {
             if (string.IsNullOrEmpty(Singleton<SaveParams>.Instance.currentMinigamePath)) {
                 mapIndex = Random.Range(0, genericMinigamePossibilities.Length);
                 minigameToSpawn = genericMinigamePossibilities.Length > 0 ? genericMinigamePossibilities[mapIndex] : null;
-                Singleton<SaveParams>.Instance.currentMinigamePath = genericMinigamePossibilities[mapIndex].blockPath;
+                Singleton<SaveParams>.Instance.currentMinigamePath = minigameToSpawn != null ? minigameToSpawn.blockPath : null;
             } else {
                 if (Singleton<SaveParams>.Instance.firstEnteredMinigame) {
                     for (int i = 0; i < genericMinigamePossibilities.Length; i++) {
@@ -129,10 +130,11 @@ public class MapGenerator2 : MonoBehaviour {
                     mapIndex = Random.Range(0, genericMinigamePossibilities.Length);
                     if (Singleton<SaveParams>.Instance.currentMinigamePath == genericMinigamePossibilities[mapIndex].blockPath) {
                         if (mapIndex == genericMinigamePossibilities.Length - 1) {
-                            minigameToSpawn = genericMinigamePossibilities[0];
+                            mapIndex = 0;
                         } else {
-                            minigameToSpawn = genericMinigamePossibilities[mapIndex + 1];
+                            mapIndex = mapIndex + 1;
                         }
+                        minigameToSpawn = genericMinigamePossibilities[mapIndex];
                     } else {
                         minigameToSpawn = genericMinigamePossibilities[mapIndex];
                     }
@@ -146,7 +148,9 @@ public class MapGenerator2 : MonoBehaviour {
                 if (selectedMap.minigamePositions.Length != genericMinigamePossibilities.Length) {
                     Debug.LogWarning("Be careful, minigames positions and minigames possibilities should have the same length");
                 }
-                minigameToSpawn.mapPosition = selectedMap.minigamePositions[mapIndex];
+                if (mapIndex < selectedMap.minigamePositions.Length) {
+                    minigameToSpawn.mapPosition = selectedMap.minigamePositions[mapIndex];
+                }
             }
         } else {
             Debug.LogWarning("Something went wrong selecting a minigame. Assigning pizza by default");
@@ -201,7 +205,9 @@ public class MapGenerator2 : MonoBehaviour {
                                     transform.position, Quaternion.identity) as GameObject;
                         }
 
-                        selectedMap.eventBlocksPath.Remove(selectedMap.eventBlocksPath[randomChoice]);
+                        if (randomChoice < selectedMap.eventBlocksPath.Count) {
+                            selectedMap.eventBlocksPath.Remove(selectedMap.eventBlocksPath[randomChoice]);
+                        }
                         PositionInstance(ref go, ref xOffset);
                         eventCreated = true;
                     } else {
@@ -244,7 +250,7 @@ public class MapGenerator2 : MonoBehaviour {
                     go = Instantiate(Resources.Load<GameObject>("Prefabs/LD/Road/LD_Sol_plat_1"),
                         transform.position, Quaternion.identity) as GameObject;
                 }
-                if (dontRepeatBlocks) {
+                if (dontRepeatBlocks && randomChoice < roadBlocksPath.Count) {
                     roadBlocksPath.Remove(roadBlocksPath[randomChoice]);
                 }
                 PositionInstance(ref go, ref xOffset);
