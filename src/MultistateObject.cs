@@ -208,7 +208,7 @@ public class MultistateObject : MonoBehaviour
 
         cameraScript = Camera.main.GetComponent<FollowCamera>();
 
-        if (!useVelocityToBreak)
+        if (useVelocityToBreak)
         {
             lastPositions = new float[lastPositionsLength];
         }
@@ -281,7 +281,7 @@ public class MultistateObject : MonoBehaviour
         }
 
 
-        float dist = Vector3.Distance(breakingTool.transform.position, lastImpactPos);
+        float dist = breakingTool != null ? Vector3.Distance(breakingTool.transform.position, lastImpactPos) : 0f;
         if (breakingTool != null && carScript.currentEvent && dist > 1)
         {
             authorizeImpact = true;
@@ -348,10 +348,10 @@ public class MultistateObject : MonoBehaviour
 
             if (shakeCarlWhileTouchingRocks && !firstCollisionDone)
             {
-                if(carScript && (col.transform.root).Equals(carScript.gameObject))
+                if(carScript && (col.transform.root.gameObject).Equals(carScript.gameObject))
                 {
                     DebugManager.Log("starting carl shaking");
-                    carlTween = CCTween.Launch(LeanTween.rotateZ(carScript.spineTransform.gameObject, carScript.spineTransform.rotation.z - 3, 0.03f).setEaseInOutCirc().setRepeat(-1).setLoopPingPong());
+                    carlTween = CCTween.Launch(LeanTween.rotateZ(carScript.spineTransform.gameObject, carScript.spineTransform.localEulerAngles.z - 3, 0.03f).setEaseInOutCirc().setRepeat(-1).setLoopPingPong());
                 }
                 
                 firstCollisionDone = true;
@@ -398,10 +398,10 @@ public class MultistateObject : MonoBehaviour
 
             if (shakeCarlWhileTouchingRocks && !firstCollisionDone)
             {
-                if(carScript && (col.transform.root).Equals(carScript.gameObject))
+                if(carScript && (col.transform.root.gameObject).Equals(carScript.gameObject))
                 {
                     DebugManager.Log("starting carl shaking");
-                    carlTween = CCTween.Launch(LeanTween.rotateZ(carScript.spineTransform.gameObject, carScript.spineTransform.rotation.z - 3, 0.03f).setEaseInOutCirc().setRepeat(-1).setLoopPingPong());
+                    carlTween = CCTween.Launch(LeanTween.rotateZ(carScript.spineTransform.gameObject, carScript.spineTransform.localEulerAngles.z - 3, 0.03f).setEaseInOutCirc().setRepeat(-1).setLoopPingPong());
                 }
                 
                 firstCollisionDone = true;
@@ -474,7 +474,7 @@ public class MultistateObject : MonoBehaviour
 
             if (carScript.isPlayer && carScript.toolTransform.name.Contains("pin"))
             {
-                carScript.SetForeuseToolAnimation(true);
+                carScript.SetForeuseToolAnimation(false);
             }
 
 
@@ -643,7 +643,7 @@ public class MultistateObject : MonoBehaviour
     void Impact(GameObject col)
     {
         IncrementeState();
-        lastImpactPos = this.gameObject.transform.position;
+        lastImpactPos = breakingTool.transform.position;
         authorizeImpact = false;
         hasBeenTouched = true;
 
@@ -672,7 +672,7 @@ public class MultistateObject : MonoBehaviour
     {
         int result = 0;
         for (int i = 0; i < (lastPositions.Length - 1); i++)
-            result += Mathf.RoundToInt(Mathf.Abs(lastPositions[i] - lastPositions[i + 1]));
+            result += Mathf.RoundToInt(Mathf.Abs(lastPositions[(currIndex + i) % lastPositions.Length] - lastPositions[(currIndex + i + 1) % lastPositions.Length]));
 
         result *= 100;
         result /= lastPositions.Length;
