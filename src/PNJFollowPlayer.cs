@@ -188,6 +188,10 @@ public class PNJFollowPlayer : MonoBehaviour
                 exitedForward = true;
                 if (disableTriggerWhenExitForward) GetComponent<BoxCollider2D>().enabled = false;
             }
+            else
+            {
+                exitedForward = false;
+            }
             // Any other exit stops automatic drive wherever the car is.
             if (!exitedForward) carPnj.SetAutomaticDrive(false, 0f);
         }
