@@ -95,7 +95,7 @@ public class PNJManager : Singleton<PNJManager>
 
             if (Instance.pnjCacheID == -1)
             {
-                Instance.pnjCacheID = Random.Range(0, Instance.carsWithCacheID.Count);
+                Instance.pnjCacheID = Instance.carsWithCacheID[Random.Range(0, Instance.carsWithCacheID.Count)];
             }
         }
 
@@ -148,15 +148,15 @@ public class PNJManager : Singleton<PNJManager>
         // A negative scaleMultiplier gives a negative multiplier; negating it for y keeps the car
         // upright and mirrors only x. For example, -1 × 1.3 gives (-1.3, 1.3, 1).
         pnjCar.transform.localScale = (scaleMultiplier >= 0) ? new Vector3(multiplier, multiplier, 1.0f) : new Vector3(multiplier, -multiplier, 1.0f);
-        // The trailer spawn point is used only when one is given and the entry at pnjID has a
+        // The trailer spawn point is used only when one is given and the spawned entry has a
         // trailer.
-        pnjCar.transform.position = carWithRemorquePos != null && Instance.pnjs[Instance.pnjID].carWithRemorque ? carWithRemorquePos.position : transform.position;
+        pnjCar.transform.position = carWithRemorquePos != null && Instance.pnjs[generatedCarID].carWithRemorque ? carWithRemorquePos.position : transform.position;
         // Parenting after placing keeps the world position just set.
         pnjCar.transform.parent = transform;
 
         try
         {
-            pnjCar.GetComponent<WheelJointCarMovement>().AssignPNJInfo(Instance.pnjs[Instance.pnjID]);
+            pnjCar.GetComponent<WheelJointCarMovement>().AssignPNJInfo(Instance.pnjs[generatedCarID]);
         }
         catch
         {
