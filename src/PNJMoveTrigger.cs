@@ -48,6 +48,7 @@ public class PNJMoveTrigger : MonoBehaviour
             {
                 Debug.LogError("PNJ Generator not assigned to follower script. Please, manually assign", gameObject);
                 Destroy(this);
+                return;
             }
         }
 
