@@ -95,7 +95,7 @@ public class ParalaxLayer : MonoBehaviour {
         if (!isCloud) {
             distanceBetweenAllBlocks -= numberOfSpawns * 0.1f;
         } else {
-            distanceBetweenAllBlocks = Mathf.Abs(listOfObjects[0].transform.position.x - listOfObjects[listOfObjects.Count - 1].transform.position.x);
+            distanceBetweenAllBlocks = Mathf.Abs(xPosProgress);
         }
 
 
@@ -128,7 +128,7 @@ public class ParalaxLayer : MonoBehaviour {
             for (int i = 0; i < listOfObjects.Count; i++) {
                 Vector3 parentPos = listOfObjects[i].transform.position;
                 parentPos.x -= (parallaxMovement.x * cloudSpeed * Time.deltaTime * (startScale.x - listOfObjects[i].transform.localScale.x + 0.1f));
-                parentPos.y -= (parallaxMovement.y * cloudSpeed * Time.deltaTime * (startScale.y - listOfObjects[i].transform.localScale.x + 0.1f));
+                parentPos.y -= (parallaxMovement.y * cloudSpeed * Time.deltaTime * (startScale.y - listOfObjects[i].transform.localScale.y + 0.1f));
                 listOfObjects[i].transform.position = parentPos;
             }
         }
