@@ -35,7 +35,7 @@ public class ParentsOperations : MonoBehaviour {
         {
             firstValue = UnityEngine.Random.Range(20, 41);
             secondValue = UnityEngine.Random.Range(5, firstValue - 9);
-            operationType = (OperationType)UnityEngine.Random.Range(0,3);
+            operationType = (OperationType)UnityEngine.Random.Range(0,2);
         }
 
     }
