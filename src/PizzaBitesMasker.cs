@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 public class PizzaBitesMasker : MonoBehaviour
@@ -21,7 +22,7 @@ public class PizzaBitesMasker : MonoBehaviour
 
         if (biteMarks == null || biteMarks.Length <= 0)
         {
-            biteMarks = gameObject.GetComponentsInChildren<Transform>(true);
+            biteMarks = gameObject.GetComponentsInChildren<Transform>(true).Where(t => t != transform).ToArray();
         }
 
         foreach (Transform t in biteMarks)
