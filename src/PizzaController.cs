@@ -205,6 +205,7 @@ public class PizzaController : MonoBehaviour, IInteractable
             case PizzaState.EatingPizza:
                 if (bitePizza.pizzaEaten)
                 {
+                    timer = 0;
                     pizzaState = PizzaState.PizzaEaten;
                 }
                 break;
