@@ -123,17 +123,18 @@ public class PizzaIngredientSpawned : MonoBehaviour, IInteractable
 
     public void OnTouchEnded()
     {
-        if (pizzaCol != null && pizzaCol == Physics2D.OverlapPoint(transform.position))
+        bool droppedOnPizza = pizzaCol != null && pizzaCol == Physics2D.OverlapPoint(transform.position);
+        if (droppedOnPizza)
         {
             placedOnPizza = true;
         }
-        else if (spawner != null && spawner.GetComponent<Collider2D>() == Physics2D.OverlapPoint(transform.position))
+        if (!droppedOnPizza && spawner != null && spawner.GetComponent<Collider2D>() == Physics2D.OverlapPoint(transform.position))
         {
             autoPlacement = true;
 
             if (pizzaCol != null)
             {
-                Vector3 newPos = Random.insideUnitCircle * pizzaCol.radius * 1.9f;
+                Vector3 newPos = Random.insideUnitCircle * pizzaCol.bounds.extents.x;
                 newPos.x *= Mathf.Sign(Random.Range(-1f, 1f));
                 newPos.y *= Mathf.Sign(Random.Range(-2f, 2f));
                 newPos += pizzaCol.transform.position;
