@@ -94,7 +94,7 @@ public class RainMaker : MonoBehaviour
         drop.transform.position = finalPos;
 
         var angles = transform.eulerAngles;
-        angles.z += Random.Range(-angles.z / 2, angles.z / 2);
+        angles.z += Random.Range(-angle / 2, angle / 2);
         drop.transform.eulerAngles = angles;
     }
 
@@ -108,7 +108,7 @@ public class RainMaker : MonoBehaviour
         drop.transform.position = transform.position;
 
         var angles = transform.eulerAngles;
-        angles.z += Random.Range(-angles.z / 2, angles.z / 2);
+        angles.z += Random.Range(-angle / 2, angle / 2);
         drop.transform.eulerAngles = angles;
 
         return drop;
