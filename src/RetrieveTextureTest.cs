@@ -41,14 +41,16 @@ public class RetrieveTextureTest : MonoBehaviour
         UnityWebRequest www = UnityWebRequest.GetTexture(wwwTexture);
         yield return www.Send();
  
-        if(www.isError) 
+        if(www.isError || www.responseCode >= 400) 
         {
             Debug.Log(www.error);
+            www.Dispose();
         }
         else 
         {
             Debug.Log("retrieved texture");
             Texture2D texture2d = ((DownloadHandlerTexture)www.downloadHandler).texture;
+            www.Dispose();
 
             texture = texture2d;
             sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f);
