@@ -123,11 +123,11 @@ public class Rollcleaner : MonoBehaviour, IInteractable
 
         GetComponent<PlaceObjectInScreenSpace>().enabled = false;
 
-        carStartYPos = carCollider.transform.position.y - (carCollider.bounds.extents.y * carCollider.transform.localScale.y);
-        carFinishYPos = carCollider.transform.position.y + (carCollider.bounds.extents.y * carCollider.transform.localScale.y);
+        carStartYPos = carCollider.transform.position.y - carCollider.bounds.extents.y;
+        carFinishYPos = carCollider.transform.position.y + carCollider.bounds.extents.y;
 
-        carStartXPos = carCollider.transform.position.x - (carCollider.bounds.extents.x * carCollider.transform.localScale.x);
-        carFinishXPos = carCollider.transform.position.x + (carCollider.bounds.extents.x * carCollider.transform.localScale.x);
+        carStartXPos = carCollider.transform.position.x - carCollider.bounds.extents.x;
+        carFinishXPos = carCollider.transform.position.x + carCollider.bounds.extents.x;
 
         Vector2 checkPoint = new Vector2(0f, 0f);
 
@@ -154,7 +154,7 @@ public class Rollcleaner : MonoBehaviour, IInteractable
     {
         if (Mathf.Abs(lastFrameRollPos.x - transform.position.x) > 0.1f) //if it's moving left or right
         {
-            for (int i = 0; i < invisibleBubbles.Count; i++)
+            for (int i = invisibleBubbles.Count - 1; i >= 0; i--)
             {
                 if (rollCollider.transform.position.x < invisibleBubbles[i].transform.position.x)
                 {
@@ -250,6 +250,8 @@ public class Rollcleaner : MonoBehaviour, IInteractable
     private void OnDestroy()
     {
         SoundManager.StopLoopSoundClip(rollerClip, false, 0.8f);
+        SoundManager.StopLoopSoundClip(rollerOnCarClip, false, 0.8f);
+        SoundManager.StopLoopSoundClip(bubblesClip, false, 0.8f);
     }
 
     public void OnTouchBegan()
@@ -335,6 +337,7 @@ public class Rollcleaner : MonoBehaviour, IInteractable
             }).setEaseInOutSine(), null);
 
             lastAllowInteraction = false;
+            startedNotAllowingInteraction = true;
         }
 
         if (!IsInteractable)
@@ -351,6 +354,11 @@ public class Rollcleaner : MonoBehaviour, IInteractable
         if (startedNotAllowingInteraction && !lastAllowInteraction && allowInteraction)
         {
             touchIsFar = Mathf.Abs(transform.position.x - CCTouchInfo.GetCurrentTouchPosition(transform, false).x) > 1f;
+
+            if (rollerClip != null)
+            {
+                rollerClip.SetTargetVolume(1f);
+            }
             
             CCTween.Launch(LeanTween.value(rollerAnimation.gameObject, rollerAnimation.timeScale, 1f, 1f).setOnUpdate((float val) =>
             {
@@ -423,7 +431,7 @@ public class Rollcleaner : MonoBehaviour, IInteractable
             return;
         }
 
-        if (transform == null || this == null)
+        if (this == null || transform == null)
         {
             return;
         }
