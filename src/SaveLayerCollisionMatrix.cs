@@ -31,7 +31,7 @@ public class SaveLayerCollisionMatrix : MonoBehaviour
         else
         if (resetCollisionMatrix)
         {
-            for (int i = 0; i < 31; i++)
+            for (int i = 0; i <= 31; i++)
             {
                 Physics2D.SetLayerCollisionMask(i, -1);
             }
