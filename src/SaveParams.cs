@@ -91,7 +91,8 @@ public class SaveParams : Singleton<SaveParams>
         {
             // A collider counts only if it is on the CarBody or PNJ layer and its root is the
             // player car's transform.
-            return col.transform.root.Equals(GetCar().transform);
+            WheelJointCarMovement car = GetCar();
+            return car != null && col.transform.root.Equals(car.transform);
         }
 
         return false;
