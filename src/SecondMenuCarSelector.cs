@@ -81,6 +81,7 @@ public class SecondMenuCarSelector : MonoBehaviour, IInteractable
     private bool isInteractable = true;
     bool firstUpdate = true;
     bool secondUpdate = false;
+    private Dictionary<GameObject, Vector3> televisionStartScales = new Dictionary<GameObject, Vector3>();
 
     public bool IsInteractable { get { return isInteractable; } set { isInteractable = value; } }
 
@@ -322,12 +323,20 @@ public class SecondMenuCarSelector : MonoBehaviour, IInteractable
 
         television.startPos = television.television.transform.position;
         television.postStartPos = television.post.transform.position;
+        televisionStartScales[television.television] = television.television.transform.localScale;
 
         television.television.transform.position += television.television.transform.up * 10f;
         television.post.transform.position += television.post.transform.up * 10f;
 
         television.outsidePos = television.television.transform.position;
         television.postOutsidePos = television.post.transform.position;
+    }
+
+    private void ResetTelevisionScale(GameObject tv)
+    {
+        LeanTween.cancel(tv);
+        Vector3 scale;
+        if (televisionStartScales.TryGetValue(tv, out scale)) tv.transform.localScale = scale;
     }
 
     private void CarlOnAir()
@@ -532,6 +541,9 @@ public class SecondMenuCarSelector : MonoBehaviour, IInteractable
         televisionMiddle.screenSpriteRenderer.sprite = televisionMiddle.screenSpritePerCarID[Singleton<SaveParams>.Instance.carID];
         televisionRight.screenSpriteRenderer.sprite = televisionRight.screenSpritePerCarID[Singleton<SaveParams>.Instance.carID];
 
+        ResetTelevisionScale(televisionLeft.television);
+        ResetTelevisionScale(televisionMiddle.television);
+        ResetTelevisionScale(televisionRight.television);
         LeanTween.scale(televisionLeft.television, televisionLeft.television.transform.localScale * 0.9f, 1).setEaseInOutSine().setLoopPingPong(-1);
         LeanTween.scale(televisionMiddle.television, televisionMiddle.television.transform.localScale * 0.9f, 1).setEaseInOutSine().setLoopPingPong(-1);
         LeanTween.scale(televisionRight.television, televisionRight.television.transform.localScale * 0.9f, 1).setEaseInOutSine().setLoopPingPong(-1);
