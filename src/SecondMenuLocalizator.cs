@@ -55,6 +55,9 @@ public class SecondMenuLocalizator : MonoBehaviour
 							unknownLanguage = AssignSpriteDependingOnDeviceLanguage.GetLocaleCode ();
 						}
 						if (unknownLanguage.Equals (localizedText [i].unknownUnityLanguageString)) {
+							getFullVersion = localizedText [i].getFullVersion;
+							information = localizedText [i].information;
+							restoreIAP = localizedText [i].restoreIAP;
 							if (unknownLanguage.Equals ("hi")) {
 								getFullVersion = defaultLocalization.getFullVersion;
 								information = defaultLocalization.information;
