@@ -31,8 +31,7 @@ public class SetCarInteractable : MonoBehaviour
 
         isInEvent = car.currentEvent;
 
-        // Writes only on a change, so after a trigger exit IsInteractable stays true until the
-        // event state next differs from lastIsInEvent.
+        // Writes only on a change; a trigger exit resyncs the flag with the current event state.
         if (lastIsInEvent != isInEvent)
         {
             car.IsInteractable = !isInEvent;
@@ -57,7 +56,9 @@ public class SetCarInteractable : MonoBehaviour
         {
             isInsideTrigger = false;
 
-            car.IsInteractable = true;
+            isInEvent = car.currentEvent;
+            lastIsInEvent = isInEvent;
+            car.IsInteractable = !isInEvent;
         }
     }
 
