@@ -22,7 +22,7 @@ public class ShowHidePanel : MonoBehaviour, IInteractable {
 	public bool blockColliders;
 	public Collider2D[] collidersToBlock;
 	/// <summary>
-	/// Holds only the group from the most recent HidePanel call, which SetActiveFalse deactivates
+	/// Holds the group whose HidePanel fade has just ended, which SetActiveFalse deactivates
 	/// when that fade ends.
 	/// </summary>
 	CanvasGroup selectedGroup;
@@ -181,7 +181,11 @@ public class ShowHidePanel : MonoBehaviour, IInteractable {
 		selectedGroup = group;
 		// Deactivation and any unblocking happen in SetActiveFalse only after the fade to 0
 		// finishes.
-		CCTween.Launch(LeanTween.alphaCanvas(group, 0, animTime), SetActiveFalse);
+		CCTween.Launch(LeanTween.alphaCanvas(group, 0, animTime), delegate
+		{
+			selectedGroup = group;
+			SetActiveFalse();
+		});
 
 		var gradients = group.GetComponentsInChildren<SpriteGradient>();
 		for (int i = 0; i < gradients.Length; i++)
