@@ -50,5 +50,7 @@ public class ShowerBubbleParticles : MonoBehaviour
             p.remainingLifetime = 0.01f;
             enter[i] = p;
         }
+
+        ps.SetTriggerParticles(ParticleSystemTriggerEventType.Enter, enter);
     }
 }

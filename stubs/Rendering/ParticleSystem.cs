@@ -63,6 +63,8 @@ namespace UnityEngine {
             return 0;
         }
 
+        public void SetTriggerParticles(ParticleSystemTriggerEventType type, List<Particle> particles) { }
+
         void OnEnable() {
             if (playOnAwake) Play(false);
         }
