@@ -92,6 +92,7 @@ public class ShowerController : MonoBehaviour, IInteractable
 
             Vector3 linePoint1 = showerMover.position;
             linePoint1.z = linePoint1.z + 0.1f;
+            lineRenderer.SetPosition(1, linePoint1);
         }
 
         if (!allowInteraction)
