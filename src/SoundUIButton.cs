@@ -25,9 +25,16 @@ public class SoundUIButton : MonoBehaviour
         Button button = GetComponent<Button>();
 
         if(desactivatedImage == null){
-            // With no image assigned, the first Image found on this object or its children is
+            // With no image assigned, the first Image found among this object's children is
             // used.
-            desactivatedImage = GetComponentInChildren<Image>();
+            foreach (Image image in GetComponentsInChildren<Image>(true))
+            {
+                if (image.gameObject != gameObject)
+                {
+                    desactivatedImage = image;
+                    break;
+                }
+            }
         }
 
         desactivatedImage.gameObject.SetActive(isMuted);
