@@ -65,7 +65,7 @@ public class SwapColour : MonoBehaviour {
     	float progress = 0.0f;
 		float increment = smoothness / duration;
 
-		while (progress < 1)
+		while (progress < 1 + increment)
 		{
 			rend.GetPropertyBlock(matPropBlock);
 			matPropBlock.SetColor("_Color1", Color.Lerp(oldColors[0], baseColors[0], progress));
