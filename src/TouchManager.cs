@@ -300,7 +300,8 @@ public class TouchManager : Singleton<TouchManager>
 									// transform, OnTouchBegan is skipped and only the finger flag
 									// is set.
 									if(!allowToTakeObjects && touchInfo.interactableTransform.GetComponent<Physicstouch>() != null){
-										touchInfo = new TouchInfo(null, touchStates[i].fingerId, touchPos, null, false);
+										touchInfo.interactableSelected = null;
+										touchInfo.touchCol = null;
 										touchInfo.interactableTransform = null;
 										touchInfo.isUsingTouch = false;
 										
