@@ -30,6 +30,8 @@ public class UIBump : MonoBehaviour
 
 	public void StartTween(){
 
+		if (id != 0) LeanTween.cancel(id);
+
 		GetComponent<RectTransform>().localScale = Vector3.one;
 
 		id = CCTween.Launch(LeanTween.scale(GetComponent<RectTransform>(), targetScale, bumpTime)
