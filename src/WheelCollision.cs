@@ -8,22 +8,26 @@ public class WheelCollision : MonoBehaviour
 {
     public bool touchingRamp;
 
+    private int rampContacts;
+
     private void OnTriggerEnter2D(Collider2D collision)
     {
         if (collision.gameObject.layer == LayerMask.NameToLayer("Ramp"))
         {
+            rampContacts++;
             touchingRamp = true;
         }
     }
 
     /// <summary>
-    /// Any single exit clears the flag, even if another ramp collider is still touching.
+    /// The flag is cleared only when no ramp collider is still touching.
     /// </summary>
     private void OnTriggerExit2D(Collider2D collision)
     {
         if (collision.gameObject.layer == LayerMask.NameToLayer("Ramp"))
         {
-            touchingRamp = false;
+            rampContacts = Mathf.Max(0, rampContacts - 1);
+            touchingRamp = rampContacts > 0;
         }
     }
 
@@ -36,6 +40,7 @@ public class WheelCollision : MonoBehaviour
 
         if (collision.gameObject.layer == LayerMask.NameToLayer("Ramp"))
         {
+            rampContacts++;
             touchingRamp = true;
         }
 
@@ -47,7 +52,8 @@ public class WheelCollision : MonoBehaviour
 
         if (collision.gameObject.layer == LayerMask.NameToLayer("Ramp"))
         {
-            touchingRamp = false;
+            rampContacts = Mathf.Max(0, rampContacts - 1);
+            touchingRamp = rampContacts > 0;
         }
 
     }
