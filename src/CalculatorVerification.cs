@@ -232,7 +232,7 @@ public class CalculatorVerification : ParentsVerification
             // secondValue's upper bound of firstValue - 9 keeps it below firstValue, so a
             // subtraction result stays positive.
             secondValue = DataManager.GetRandomRange(5, firstValue - 9);
-            operationType = (OperationType)DataManager.GetRandomRange(0, 3);
+            operationType = (OperationType)DataManager.GetRandomRange(0, 2);
         }
     }
 }
