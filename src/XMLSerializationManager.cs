@@ -203,6 +203,10 @@ public class XMLSerializationManager : Singleton<XMLSerializationManager>
                             break;
                         }
                     }
+                    if (currentSale != null)
+                    {
+                        break;
+                    }
                 }
             }
         }
@@ -429,9 +433,6 @@ public class XMLSerializationManager : Singleton<XMLSerializationManager>
             if (PlayerPrefs.GetInt(promotion_times_showed) < numberOfTimesToShowPromo)
             {
                 StartCoroutine(ShowCanvasCoroutine());
-
-                int currentShowed = PlayerPrefs.GetInt(promotion_times_showed) + 1;
-                PlayerPrefs.SetInt(promotion_times_showed, currentShowed);
             }
 
             promotionShowedWhileSession = true;
@@ -509,6 +510,8 @@ public class XMLSerializationManager : Singleton<XMLSerializationManager>
                 Debug.Log("could not format https://downloads.example/sales/game_sales.xml to SalesData");
             }
         }
+
+        www.Dispose();
     }
 
     private IEnumerator ShowCanvasCoroutine()
@@ -524,6 +527,9 @@ public class XMLSerializationManager : Singleton<XMLSerializationManager>
             try
             {
                 canvasOptions.GetComponent<ShowHidePanel>().ShowPanel(canvasOptions.GetComponent<CanvasGroup>());
+
+                int currentShowed = PlayerPrefs.GetInt(promotion_times_showed) + 1;
+                PlayerPrefs.SetInt(promotion_times_showed, currentShowed);
             }
             catch
             {
@@ -687,11 +693,10 @@ public class SalesData
         if (File.Exists(path))
         {
             XmlSerializer serializer = new XmlSerializer(typeof(SalesData));
-            FileStream stream = new FileStream(path, FileMode.Open);
-            SalesData container = serializer.Deserialize(stream) as SalesData;
-            stream.Close();
-
-            return container;
+            using (FileStream stream = new FileStream(path, FileMode.Open))
+            {
+                return serializer.Deserialize(stream) as SalesData;
+            }
         }
         else
         {
