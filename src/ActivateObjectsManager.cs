@@ -64,7 +64,7 @@ public class ActivateObjectsManager : MonoBehaviour
                 {
                     if (activateOnDistanceGameObjects[i] != null)
                     {
-                        activateOnDistanceGameObjects[i].gameObject.SetActive((Mathf.Abs(SaveParams.Instance.selectedCar.transform.position.x - activateOnDistanceGameObjects[i].transform.position.x) < distance));
+                        activateOnDistanceGameObjects[i].gameObject.SetActive((Mathf.Abs(SaveParams.Instance.selectedCar.transform.position.x - activateOnDistanceGameObjects[i].transform.position.x) < distance + updateDistance));
                     }
                 }
                 calculated = true;
