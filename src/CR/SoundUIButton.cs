@@ -31,9 +31,15 @@ namespace CR
 
             if (desactivatedImage == null)
             {
-                // Without an assigned image the first child Image is used, which may be the
-                // button's own Image, and hiding it hides the button.
-                desactivatedImage = GetComponentInChildren<Image>();
+                // Without an assigned image the first Image among this object's children is used.
+                foreach (Image image in GetComponentsInChildren<Image>(true))
+                {
+                    if (image.gameObject != gameObject)
+                    {
+                        desactivatedImage = image;
+                        break;
+                    }
+                }
             }
 
             desactivatedImage.gameObject.SetActive(isMuted);
