@@ -120,6 +120,21 @@ public class OtherGamesTests : IDisposable {
     }
 
     [Fact]
+    public void A_description_card_without_a_checklist_still_leaves_its_game_in_the_grid() {
+        using (var server = new LocalServer()) {
+            server.Answer(Api + "board/YOUR_TRELLO_BOARD_ID/lists/", "[{\"id\":\"truck\",\"name\":\"Truck game\"}]");
+            server.Answer(Api + "list/truck/cards/", "[{\"id\":\"d\",\"name\":\"featuredAppTitle\"},{\"id\":\"n\",\"name\":\"name\"},{\"id\":\"t\",\"name\":\"titleImage\"}]");
+            server.Answer(Api + "cards/d/attachments/", "[]");
+            server.Answer(Api + "cards/d/checklists/", "[]");
+            server.Answer(Api + "cards/n/attachments/", Attachments("http://play.google.com/store/apps/details?id=com.studio.truck"));
+            server.Answer(Api + "cards/t/attachments/", Attachments("http://images.example/English.png"));
+            var screen = new Screen();
+            RunUntil(() => screen.content.childCount == 1);
+            Assert.Contains("/English.png", server.Requests);
+        }
+    }
+
+    [Fact]
     public void When_the_list_cannot_be_had_the_default_games_fill_the_grid() {
         foreach (bool reachable in new[] { true, false }) {
             using (var server = new LocalServer()) {

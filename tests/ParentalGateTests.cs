@@ -170,4 +170,20 @@ public class ParentalGateTests {
         Host.Run(0.5f);
         Assert.True(CCScenesManager.Instance.isFading);
     }
+
+    [Fact]
+    public void Hiding_the_gate_and_the_parents_panel_together_frees_the_door() {
+        var title = new Title(blockColliders: false);
+        title.Tap(Center);
+        title.button.ShowPanel(title.panel.GetComponent<CanvasGroup>());
+        Host.Run(1.1f);
+        title.button.HideCalculator();
+        title.button.HidePanel(title.panel.GetComponent<CanvasGroup>());
+        Host.Run(1.1f);
+        Assert.False(title.calculator.gameObject.activeSelf);
+        Assert.False(title.panel.gameObject.activeSelf);
+        title.Tap(DoorPoint);
+        Host.Run(0.5f);
+        Assert.True(CCScenesManager.Instance.isFading);
+    }
 }

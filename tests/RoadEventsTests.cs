@@ -380,6 +380,20 @@ public class RoadEventsTests {
     }
 
     [Fact]
+    public void A_drill_event_without_a_bump_object_sets_up_on_its_own_transform() {
+        CarEventTrigger drill = null;
+        Collider2D rockTrigger = null;
+        Start(() => {
+            drill = Event("drill", 15f);
+            drill.isForreuseCasserRocher = true;
+            drill.bumpTransform = null;
+            rockTrigger = Child(Child(drill.gameObject, "Rocktobreak", Vector3.zero), "Trigger", Vector3.zero, typeof(BoxCollider2D)).GetComponent<Collider2D>();
+        });
+        Assert.False(rockTrigger.enabled);
+        Assert.Equal(LayerMask.NameToLayer("Ignore Raycast"), drill.gameObject.layer);
+    }
+
+    [Fact]
     public void Outside_events_the_crane_hangs_near_its_pulley_and_a_marker_follows_a_free_finger() {
         Transform hanging = null, marker = null;
         Start(() => {

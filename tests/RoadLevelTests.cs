@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class RoadLevelTests {
@@ -31,6 +32,22 @@ public class RoadLevelTests {
 
         Host.Run(5f);
         Assert.Equal(new[] { true, false }, Object.FindObjectOfType<MapGenerator2>().GetComponentsInChildren<ActivateOnDistance>(true).OrderBy(a => a.transform.position.x).Select(a => a.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void A_road_longer_than_its_list_of_road_blocks_is_built_to_the_end_with_its_car() {
+        UnityEngine.Events.UnityAction<Scene, LoadSceneMode> longer = (scene, mode) => {
+            if (scene.name == CCScenesManager.SceneName_Road)
+                foreach (var map in Object.FindObjectOfType<MapGenerator2>().maps) map.mapSize = 7;
+        };
+        SceneManager.sceneLoaded += longer;
+        try {
+            var car = RoadScene.Load();
+            Assert.Equal("End", RoadScene.Blocks().Last());
+            Assert.Equal(RoadScene.Start, car.transform.position);
+        } finally {
+            SceneManager.sceneLoaded -= longer;
+        }
     }
 
     [Fact]
@@ -69,6 +86,21 @@ public class RoadLevelTests {
         Assert.False(car.isSlowed);
         Assert.Equal(0f, car.carRigidbody2D.gravityScale);
         Assert.Contains(Firebase.Analytics.FirebaseAnalytics.Logged, e => e.name == "zone" && e.parameters[0].Name == "time");
+    }
+
+    [Fact]
+    public void A_prop_lying_in_a_zone_leaves_the_car_outside_alone() {
+        var car = RoadScene.Load();
+        var zone = Object.FindObjectOfType<CarlTriggerBehaviour>();
+        zone.makeScreenPhysicsTouchFallDownOnEnter = false;
+        zone.makeScreenPhysicsTouchFallDownInsideZone = true;
+        var prop = Object.FindObjectOfType<Physicstouch>().GetComponent<Rigidbody2D>();
+        prop.transform.position = zone.transform.position;
+        prop.gravityScale = 0f;
+        car.transform.position = new Vector3(16f, 1.5f, 0f);
+        Host.Run(1f);
+        Assert.False(car.isSlowed);
+        Assert.Equal(0f, car.carRigidbody2D.gravityScale);
     }
 
     static Vector2 Entrance() { return RoadScene.OnScreen(Object.FindObjectOfType<LoadSceneOnClick>().transform.position + new Vector3(5f, 4f, 0f)); }

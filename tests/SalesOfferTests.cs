@@ -175,6 +175,16 @@ public class SalesOfferTests {
     }
 
     [Fact]
+    public void A_sale_matched_on_the_language_is_not_replaced_by_a_later_sale_of_the_region() {
+        using (Serve(Sales(Sale("US", 7, -1, 1, "$", "<local_codes><code>en</code></local_codes>"), Sale("US", 5, -1, 1)))) {
+            Start();
+            Until(() => XMLSerializationManager.Instance.InSales);
+            Assert.Equal(7, PlayerPrefs.GetInt(XMLSerializationManager.current_promotion_ID));
+            Assert.Equal(7, PlayerPrefs.GetInt(XMLSerializationManager.last_promotion_ID));
+        }
+    }
+
+    [Fact]
     public void A_premium_user_is_offered_no_sale() {
         using (var server = Serve(Sales(Sale("US", 5, -1, 1)))) {
             Start();
