@@ -106,9 +106,7 @@ namespace BRAMENEX
             newPos += Random.onUnitSphere * randomPosForce;
             drop.transform.position = newPos;
             Vector3 newRotation = transform.eulerAngles;
-            // The random range is half the spawner's own z angle either way, so a spawner at 0
-            // degrees gets no rotation spread.
-            newRotation.z += Random.Range(-newRotation.z / 2, newRotation.z / 2);
+            newRotation.z += Random.Range(-angle / 2, angle / 2);
             drop.transform.eulerAngles = newRotation;
         }
 
@@ -121,7 +119,7 @@ namespace BRAMENEX
             drop.SetActive(false);
             drop.transform.position = transform.position;
             Vector3 newRotation = transform.eulerAngles;
-            newRotation.z += Random.Range(-newRotation.z / 2, newRotation.z / 2);
+            newRotation.z += Random.Range(-angle / 2, angle / 2);
             drop.transform.eulerAngles = newRotation;
 
             return drop;
