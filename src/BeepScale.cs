@@ -26,7 +26,7 @@ public class BeepScale : MonoBehaviour {
     public void Tween() {
         transform.localScale = startingScale;
         
-        CCTween.Launch(LeanTween.scale(gameObject, Vector3.one * minScale, leanTime).setEaseInOutSine().setLoopPingPong(-1).setDelay(0.05f), null);
+        CCTween.Launch(LeanTween.scale(gameObject, startingScale * minScale, leanTime).setEaseInOutSine().setLoopPingPong(-1).setDelay(0.05f), null);
     }   
 
     public void SetStartingScale() {
