@@ -92,6 +92,11 @@ namespace CR
 			{
 				return;
 			}
+			if(disguiseID >= (changeColors5 ? colors5.Length : colors.Length))
+			{
+				Debug.Log("colors not found");
+				return;
+			}
 			
 			Renderer rend = GetComponent<Renderer>();
 			MaterialPropertyBlock matPropBlock = new MaterialPropertyBlock();
@@ -101,7 +106,6 @@ namespace CR
 			// When both flags are set, the five-colour set wins.
 			if(changeColors5)
 			{
-				// Not bounds-checked, unlike WearDisguise; an id outside colors5 throws.
 				matPropBlock.SetColor("_Color1", colors5[disguiseID].color1);
 				matPropBlock.SetColor("_Color2", colors5[disguiseID].color2);
 				matPropBlock.SetColor("_Color3", colors5[disguiseID].color3);
