@@ -152,8 +152,8 @@ namespace CR
                 {
                     timer = 0;
                     maxTime = Random.Range(randomTimerMoveRange.x, randomTimerMoveRange.y);
-                    // Cancels a scale tween on Z before the ping-pong rotation is launched.
-                    Tween.CancelTween(gameObject, TweenAction.SCALE_Z);
+                    // Cancels the previous Z rotation tween before the ping-pong rotation is launched.
+                    Tween.CancelTween(gameObject, TweenAction.ROTATE_Z);
 
                     // Rotates to rotationDestination degrees and back numOfRotations times; with
                     // the defaults that is 15 degrees, 0.2 s per leg, 5 loops.
