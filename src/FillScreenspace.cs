@@ -45,7 +45,7 @@ public class FillScreenspace : MonoBehaviour
 				FillScreenRect();
 		}
 		else if (!Application.isPlaying && fillScreenAtStart)
-			FillScreenTrans(pivot, gameObject.GetComponent<SpriteRenderer>().bounds, xPosInPorcentage, yPosInPorcentage, useWidth, useHeight, false);
+			FillScreenTrans(pivot, gameObject.GetComponent<SpriteRenderer>().bounds, xPosInPorcentage, yPosInPorcentage, useWidth, useHeight, true);
 	}
 
 	public void FillScreenRect()
@@ -131,5 +131,8 @@ public class FillScreenspace : MonoBehaviour
 
 			transform.localScale = new Vector3(finalScaleX, finalScaleY, 1);
 		}
+
+		if (recalculateBounds)
+			transform.position = CCScreenInfo.SetScreenPositionInPorcentage(xPos, yPos, spriteRend.bounds, pivot, 0);
 	}
 }
