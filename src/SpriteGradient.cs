@@ -61,7 +61,7 @@ public class SpriteGradient : MonoBehaviour {
 		CCTween.Launch(LeanTween.value(gameObject, alpha, target, animTime).setOnUpdate((float value) => {
 			SetAlpha(value);
 		}), () => {
-			alpha = target;
+			SetAlpha(target);
 		});
 	}
 }
