@@ -24,6 +24,9 @@ public class CarwashTests {
             Program.Set(c, "rollCleanerTakeoutSpeed", 40f);
             Program.Set(c, "showerStartPlacingSpeed", 20f);
             Program.Set(c, "showerLeavingPlacingSpeed", 20f);
+            c.rollerActiveSound = "Roller";
+            c.rollerOnCarSound = "RollerOnCar";
+            c.bubblesOnScreenSound = "Bubbles";
             c.carPosition = Program.Child(root, "CarPosition").transform;
             c.carPosition.position = new Vector3(-1f, -1f, 0f);
             Program.Set(c, "specialToolPos", Program.Child(root, "SpecialToolPos").transform);
@@ -162,6 +165,29 @@ public class CarwashTests {
         BackOnTheRoad();
         Assert.Equal("ended=Finished", Logged("minigame_carwash").Split(',')[1]);
         Assert.Equal("screen_name=road,screen_class=Game", Logged("screen_view"));
+    }
+
+    [Fact]
+    public void A_quick_swipe_shows_every_bubble_the_roller_passed() {
+        var w = Enter(1, 0.5f);
+        Vector3 finger = At(w.roller);
+        Touch(finger);
+        Host.Step(2);
+        Touch(finger + new Vector3(-5.5f, 0f, 0f));
+        Host.Step(3);
+        float roll = w.roller.rollCollider.transform.position.x;
+        Assert.NotEmpty(w.roller.visibleBubbles);
+        Assert.DoesNotContain(w.roller.invisibleBubbles, b => b.transform.position.x > roll);
+    }
+
+    [Fact]
+    public void Leaving_by_the_back_button_releases_the_roller_loops() {
+        Enter(1);
+        System.Func<AudioSource, bool> rollerLoop = s => s.clip != null && (s.clip.name == "RollerOnCar" || s.clip.name == "Bubbles");
+        Assert.Equal(2, SoundManager.Instance.GetComponents<AudioSource>().Count(rollerLoop));
+        Object.FindObjectOfType<LoadSceneOnClickCanvas>().GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+        BackOnTheRoad();
+        Assert.DoesNotContain(SoundManager.Instance.GetComponents<AudioSource>(), s => rollerLoop(s));
     }
 
     [Fact]
