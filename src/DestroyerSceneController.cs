@@ -24,7 +24,7 @@ public class DestroyerSceneController : MonoBehaviour
     private Vector2 startingDynamitePosition;
     public float dynamitePositioningSpeed = 5f;
     private float timer;
-    public AnimationCurve dynamitePositioningCurve = AnimationCurve.EaseInOut(0, 1, 0, 1);
+    public AnimationCurve dynamitePositioningCurve = AnimationCurve.EaseInOut(0, 1, 1, 0);
     
     public float timeToWaitAfterExplodedBeforeLoadNewScene = 5;
     public float timeToShowTutorial = 5;
