@@ -44,7 +44,7 @@ public class PizzaIngredientsSelector : MonoBehaviour
     void OnEnable()
     {
         // Obtening spices objects
-        if (spicesPositioning == null)
+        if (spicesPositioning == null || spicesPositioning.Length == 0)
         {
             spicesPositioning = spicesParent.GetComponentsInChildren<PlaceObjectInScreenSpace>();
         }
