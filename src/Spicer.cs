@@ -29,6 +29,7 @@ public class Spicer : MonoBehaviour, IInteractable
     public float timeToSpawn = 0.5f;
 
     bool onPizza;
+    bool overPizza;
     bool rightOfPizza;
     bool lastRightOfPizza;
     float timer;
@@ -146,6 +147,7 @@ public class Spicer : MonoBehaviour, IInteractable
 
         if (other.gameObject.layer == LayerMask.NameToLayer("Tool"))
         {
+            overPizza = true;
             rightOfPizza = transform.position.x > pizza.transform.position.x;
             if (rightOfPizza)
             {
@@ -153,7 +155,7 @@ public class Spicer : MonoBehaviour, IInteractable
                 LeanTween.rotateZ(gameObject, onPizzaRightRotation, onPizzaRotationTime).setEaseInOutSine(),
                 () =>
                 {
-                    onPizza = true;
+                    onPizza = overPizza;
                 });
             }
             else
@@ -162,7 +164,7 @@ public class Spicer : MonoBehaviour, IInteractable
                 LeanTween.rotateZ(gameObject, onPizzaLeftRotation, onPizzaRotationTime).setEaseInOutSine(),
                 () =>
                 {
-                    onPizza = true;
+                    onPizza = overPizza;
                 });
             }
         }
@@ -179,6 +181,7 @@ public class Spicer : MonoBehaviour, IInteractable
 
         if (other.gameObject.layer == LayerMask.NameToLayer("Tool"))
         {
+            overPizza = false;
             onPizza = false;
             CCTween.Launch(LeanTween.rotateZ(gameObject, takenRotation, onPizzaRotationTime).setEaseInOutSine(), null);
         }
