@@ -175,4 +175,16 @@ public class PizzaTests {
         Scenes.RunUntil(() => fallen == null, 4f);
         Assert.True(p.controller.pizzaCollider.OverlapPoint(At(landed)));
     }
+
+    [Fact]
+    public void A_topping_dropped_on_the_pizza_settles_there_at_its_size() {
+        var p = Enter();
+        Scenes.RunUntil(() => p.controller.pizzaState == PizzaController.PizzaState.AddingIngredients, 3f);
+        Host.Run(1.2f);
+        Drag(At(p.spawners[0]), new Vector3(-0.5f, 0.5f, 0f));
+        Host.Run(1f);
+        var topping = p.spawned.GetChild(0);
+        Assert.True(topping.GetComponent<PizzaIngredientSpawned>().IsPlaced);
+        Assert.Equal(0.5f, topping.localScale.x, 3);
+    }
 }

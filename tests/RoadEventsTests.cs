@@ -414,4 +414,17 @@ public class RoadEventsTests {
         Host.Run(0.1f);
         Assert.Equal(Vector3.one * 1000f, marker.position);
     }
+
+    [Fact]
+    public void A_sensitive_brick_touched_by_a_tool_in_its_first_second_falls_away() {
+        DeleteBricks brick = null;
+        Start(() => {
+            brick = Wall().GetComponentInChildren<DeleteBricks>(true);
+            Root("Tool", new Vector3(17f, 0.5f), typeof(BoxCollider2D)).layer = LayerMask.NameToLayer("NoCarCol");
+        });
+        Host.Run(0.5f);
+        Assert.True(brick.activatedB);
+        Assert.Equal(2f, brick.GetComponent<Rigidbody2D>().gravityScale);
+        Assert.DoesNotContain(Scenes.Log, l => l.Contains("Exception"));
+    }
 }
