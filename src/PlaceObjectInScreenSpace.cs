@@ -1,7 +1,7 @@
 using UnityEngine;
 using ELLEDEX.Functions;
 
-	#region PlaceObjectInScreenSpaceCR
+	#region PlaceObjectInScreenSpace
 	/// <summary>
 	/// Places this object at a percentage of the main camera's visible area; 0,0 is bottom-left and
 	/// 100,100 is top-right.
