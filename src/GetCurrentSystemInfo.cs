@@ -224,32 +224,4 @@ public class GetCurrentSystemInfo : MonoBehaviour
         }
         isCheckingOnline = false;
     }
-
-    private bool IsOnline()
-    {
-        WebClient webClient = null;
-        Stream resourceStream = null;
-
-        try
-        {
-            webClient = new System.Net.WebClient();
-            resourceStream = webClient.OpenRead("http://www.google.com");
-            return true;
-        }
-        catch
-        {
-            return false;
-        }
-        finally
-        {
-            if (webClient != null)
-            {
-                webClient.Dispose();
-            }
-            if (resourceStream != null)
-            {
-                resourceStream.Dispose();
-            }
-        }
-    }
 }
