@@ -91,11 +91,11 @@ namespace CR
 			float smoothness = 0.02f;
 			float progress = 0.0f;
 			
-			// 0.02 / 0.5 = 0.04 per 0.02 s wait, so about 25 steps; the target colours are written
-			// once more after the loop.
+			// 0.02 / 0.5 = 0.04 per 0.02 s wait, so about 25 steps; the last step writes the target
+			// colours.
 			float increment = smoothness/duration;
 
-			while(progress < 1.0f)
+			while(progress < 1.0f + increment)
 			{
 				rend.GetPropertyBlock(matPropBlock);
 				
@@ -111,16 +111,6 @@ namespace CR
 				
 				yield return new WaitForSeconds(0.02f);
 			}
-
-			rend.GetPropertyBlock(matPropBlock);
-			
-			matPropBlock.SetColor("_Color1", baseColors[0]);
-			matPropBlock.SetColor("_Color2", baseColors[1]);
-			matPropBlock.SetColor("_Color3", baseColors[2]);
-			matPropBlock.SetColor("_Color4", baseColors[3]);
-			matPropBlock.SetColor("_Color5", baseColors[4]);
-			
-			rend.SetPropertyBlock(matPropBlock);
 
 			yield return true;
 		}
