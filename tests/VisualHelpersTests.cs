@@ -377,6 +377,22 @@ public class VisualHelpersTests {
     }
 
     [Fact]
+    public void A_tween_that_replaces_one_of_its_type_calls_back_only_when_it_ends() {
+        GameObject go = null;
+        Start(root => go = Program.Child(root, "Button"));
+        EvraLio.Functions.CCTween.Launch(LeanTween.scale(go, Vector3.one * 2f, 1f));
+        int calls = 0;
+        EvraLio.Functions.CCTween.Launch(LeanTween.scale(go, Vector3.one * 3f, 0.5f), () => calls++);
+        Host.Step();
+        Assert.Equal(0, calls);
+
+        Host.Run(0.6f);
+        Assert.Equal(1, calls);
+        Assert.Equal(Vector3.one * 3f, go.transform.localScale);
+        Assert.False(EvraLio.Functions.CCTween.HasTweenOfType(go, TweenAction.SCALE));
+    }
+
+    [Fact]
     public void Short_lived_objects_remove_themselves() {
         Deleteaftertime smoke = null;
         DeleteParticles far = null, near = null;
